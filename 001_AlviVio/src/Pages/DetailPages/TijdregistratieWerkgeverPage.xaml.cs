@@ -1,0 +1,348 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Acr.UserDialogs;
+using FontAwesome;
+using AlviVio.Pages.GlobalPages;
+using AlviVio.ViewModels.Classes;
+using AlviVio.ViewModels.DataServices;
+using AlviVio.ViewModels.Enums;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using XamForms.Controls;
+using Button = Xamarin.Forms.Button;
+using TextAlignment = Xamarin.Forms.TextAlignment;
+using TextAlignmentConverter = Xamarin.Forms.TextAlignmentConverter;
+
+namespace AlviVio.Pages.DetailPages
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class TijdregistratieWerkgeverPage : ContentPage
+    {
+        #region PRIVATE PROPERTIES
+
+        /// <summary>
+        /// Set elsewhere when text changes; Entry_Focused clears it, so a focus reacts to at most
+        /// one pending change.
+        /// </summary>
+        private bool _tekstChangedFlag;
+        private InlineValidationEntry _lastEditedEntry;
+        private (InlineValidationEntry, string)? _lastEditedOldEntryBinding;
+        private Action _doubleTapResult;
+
+        private static readonly Regex _numericRegEx = new Regex(@"^[0-9+\.]+$");
+        private static readonly Regex _cijferRegEx = new Regex(@"^[0-9+\.]+$");
+        /// <summary>
+        /// Accepts a run of digits 1 to 9, optionally followed by a '.' or ',' separator and one of
+        /// the listed two-digit fractions (with an optional leading 0), or by 50 or 25 written
+        /// straight after the digits.
+        /// </summary>
+        private static readonly Regex _cijferPreferredRegEx = new Regex("^[1-9]+(([0]?(\\.|,)(50|49|48|47|46|45|44|43|42|41|40|25|24|23|22|21|20)|(50|25))?)$");
+        private static readonly StepInput stepInput;
+
+        private bool CanClickRightArrow => (int) ((DateTimeEventArgs) calendar.DateCommand).Date.Month.CompareTo(DateTime.Today.Month) <= 0;
+        #endregion
+
+        #region CONTROLS
+
+        private Label dateLabel;
+        private SwitchCell aantalRegistratiesFilterSwitch;
+        private Entry zoekWerknemerEntry;
+        private ListView RegistratieListView;
+
+        #endregion
+
+        #region STATIC CONSTRUCTOR
+
+        /// <summary>
+        /// One StepInput is shared by every instance of this page, so the delegates assigned in the
+        /// constructor belong to the most recently built page.
+        /// </summary>
+        static TijdregistratieWerkgeverPage()
+        {
+            stepInput = new StepInput();
+        }
+
+        #endregion
+
+        public TijdregistratieWerkgeverPage()
+        {
+            this.InitializeComponent();
+
+            //dynamic list view heigth
+            if (RegistratieListView.HeightRequest == -1)
+                for (int index = 0; index < ((IEnumerable<object>)RegistratieListView.ItemsSource).Count<object>(); ++index)
+                    this.RegistratieListView.HeightRequest += (double)45;
+            // Each new page overwrites both handlers on the shared StepInput, so only the last
+            // constructed page receives step events.
+            stepInput.OnDecreaseStepped = new StepInput.OnSteppedDelegate(this.OnDecreaseStepped);
+            stepInput.OnIncreaseStepped = new StepInput.OnSteppedDelegate(this.OnIncreaseStepped);
+        }
+
+        #region LAYOUT
+
+        private void InitializeComponent()
+        {
+            var registratieKalender = new XamForms.Controls.Calendar
+            {
+                MinimumHeightRequest = 200
+            };
+            registratieKalender.SetDynamicResource(VisualElement.BackgroundColorProperty, "ListviewBackgroundColor");
+            registratieKalender.SetValue(XamForms.Controls.Calendar.SelectedBorderWidthProperty, 2);
+            registratieKalender.SetDynamicResource(XamForms.Controls.Calendar.SelectedBorderColorProperty, "LinkColor");
+            registratieKalender.SetDynamicResource(XamForms.Controls.Calendar.SelectedTextColorProperty, "LinkColor");
+            registratieKalender.SetValue(XamForms.Controls.Calendar.ShowNumberOfWeekProperty, true);
+            registratieKalender.SetDynamicResource(XamForms.Controls.Calendar.DatesBackgroundColorProperty, "ListviewBackgroundColor");
+            registratieKalender.SetValue(XamForms.Controls.Calendar.StartDayProperty, DayOfWeek.Monday);
+            registratieKalender.SetDynamicResource(XamForms.Controls.Calendar.NumberOfWeekTextColorProperty, "LighterLabelColor");
+            registratieKalender.SetValue(XamForms.Controls.Calendar.NumberOfWeekFontAttributesProperty, FontAttributes.Italic);
+            registratieKalender.SetDynamicResource(XamForms.Controls.Calendar.WeekdaysTextColorProperty, "LighterLabelColor");
+            registratieKalender.SetValue(XamForms.Controls.Calendar.WeekdaysFontSizeProperty, 12d);
+            registratieKalender.SetDynamicResource(XamForms.Controls.Calendar.TitleLabelTextColorProperty, "LabelColor");
+            registratieKalender.SetDynamicResource(XamForms.Controls.Calendar.TitleLeftArrowTextColorProperty, "FontAwesomeButtonColor");
+            registratieKalender.SetValue(XamForms.Controls.Calendar.TitleLeftArrowTextProperty, "\uF137");
+            registratieKalender.SetValue(XamForms.Controls.Calendar.TitleLeftArrowFontFamilyProperty, "FAS");
+            registratieKalender.SetValue(XamForms.Controls.Calendar.TitleLeftArrowFontSizeProperty, 30d);
+            registratieKalender.SetDynamicResource(XamForms.Controls.Calendar.TitleRightArrowTextColorProperty, "FontAwesomeButtonColor");
+            registratieKalender.SetValue(XamForms.Controls.Calendar.TitleRightArrowTextProperty, "\uF138");
+            registratieKalender.SetValue(XamForms.Controls.Calendar.TitleRightArrowFontFamilyProperty, "FAS");
+            registratieKalender.SetValue(XamForms.Controls.Calendar.TitleRightArrowFontSizeProperty, 30d);
+            registratieKalender.SetDynamicResource(XamForms.Controls.Calendar.DatesTextColorProperty, "LabelColor");
+            registratieKalender.SetDynamicResource(XamForms.Controls.Calendar.DatesTextColorOutsideMonthProperty, "GegevensHeaderColor");
+            registratieKalender.SetDynamicResource(XamForms.Controls.Calendar.DatesBackgroundColorOutsideMonthProperty, "ListviewBackgroundColor");
+            registratieKalender.RightArrowClicked += OnNextMonthPressed;
+            registratieKalender.LeftArrowClicked += OnPreviousMonthPressed;
+            registratieKalender.SetValue(XamForms.Controls.Calendar.DatesFontAttributesProperty, FontAttributes.Bold);
+            registratieKalender.SetDynamicResource(XamForms.Controls.Calendar.BorderColorProperty, "Primary");
+            registratieKalender.SetValue(XamForms.Controls.Calendar.OuterBorderWidthProperty, 0);
+            registratieKalender.SetValue(XamForms.Controls.Calendar.BorderWidthProperty, 0);
+            registratieKalender.SetBinding(XamForms.Controls.Calendar.SelectedDateProperty, "Date");
+            registratieKalender.SetBinding(XamForms.Controls.Calendar.SpecialDatesProperty, "RegistratieDates");
+            registratieKalender.SetBinding(XamForms.Controls.Calendar.DateCommandProperty, "DateChosen");
+            registratieKalender.DateClicked += OnDatumSelected;
+            registratieKalender.SetValue(XamForms.Controls.Calendar.ShowInBetweenMonthLabelsProperty, false);
+
+            var kalenderLayout = new StackLayout
+            {
+                VerticalOptions = LayoutOptions.Fill,
+                Children = { registratieKalender }
+            };
+
+            dateLabel = new Label
+            {
+                Margin = new Thickness(0),
+                HorizontalOptions = LayoutOptions.FillAndExpand,
+                VerticalOptions = LayoutOptions.End,
+                HorizontalTextAlignment = TextAlignment.Center,
+                FontAttributes = FontAttributes.Bold,
+                FontSize = 18
+            };
+            dateLabel.SetDynamicResource(Label.TextColorProperty, "LabelColor");
+
+            aantalRegistratiesFilterSwitch = new SwitchCell
+            {
+                Text = "Alleen werknemers met registraties",
+                On = true
+            };
+            aantalRegistratiesFilterSwitch.SetDynamicResource(SwitchCell.OnColorProperty, "SwitchIsOnColor");
+            aantalRegistratiesFilterSwitch.OnChanged += OnRegistratieCounterFilterChanged;
+
+            zoekWerknemerEntry = new Entry
+            {
+                Placeholder = "Zoek een werknemer",
+                PlaceholderColor = Device.RuntimePlatform == Device.Android ? Color.LightGray : default(Color),
+                TextColor = Device.RuntimePlatform == Device.Android ? Color.SlateGray : default(Color)
+            };
+            zoekWerknemerEntry.TextChanged += ZoekWerknemer;
+
+            RegistratieListView = new ListView
+            {
+                Margin = new Thickness(0),
+                HeightRequest = 450,
+                HasUnevenRows = true,
+                IsGroupingEnabled = true,
+                VerticalOptions = LayoutOptions.Fill,
+                GroupHeaderTemplate = new DataTemplate(LoadGroupHeaderTemplate),
+                ItemTemplate = new DataTemplate(LoadRegistratieTemplate)
+            };
+            RegistratieListView.SetDynamicResource(VisualElement.BackgroundColorProperty, "ListviewBackgroundColor");
+            RegistratieListView.SetDynamicResource(ListView.SeparatorColorProperty, "Primary");
+            RegistratieListView.ItemSelected += OnRegistratieSelected;
+
+            var registratieTabel = new TableView
+            {
+                Intent = TableIntent.Settings,
+                HasUnevenRows = true,
+                Root = new TableRoot
+                {
+                    new TableSection
+                    {
+                        aantalRegistratiesFilterSwitch,
+                        new ViewCell { View = zoekWerknemerEntry },
+                        new ViewCell { View = RegistratieListView }
+                    }
+                }
+            };
+
+            var paginaLayout = new StackLayout
+            {
+                Children = { kalenderLayout, dateLabel, registratieTabel }
+            };
+            paginaLayout.SetDynamicResource(VisualElement.BackgroundColorProperty, "ListviewBackgroundColor");
+
+            Content = paginaLayout;
+        }
+
+        #endregion
+
+        #region EVENTS
+
+        #region CALENDAR EVENTS
+
+        private void OnNextMonthPressed(object sender, DateTimeEventArgs e)
+        {
+            if (this.CanClickRightArrow)
+                return;
+
+            // Moves to the first day of the following month, using the year from the event
+            // arguments.
+            calendar.DateCommand = (object)new DateTimeEventArgs(new DateTime(e.Date.Year, calendar.DateCommand.Date.Month + 1, 1), false);
+            dateLabel.Text = ((DateTimeEventArgs)calendar.DateCommand).Date.Day + " " + ((DateTimeEventArgs)calendar.DateCommand).Date.ToString("MMMM") + " " + ((DateTimeEventArgs)calendar.DateCommand).Date.Year;
+        }
+
+        private void OnPreviousMonthPressed(object sender, DateTimeEventArgs e)
+        {
+            // Moves to the first day of the previous month, using the year from the event
+            // arguments.
+            calendar.DateCommand = (object)new DateTimeEventArgs(new DateTime(e.Date.Year, calendar.DateCommand.Date.Month - 1, 1), false);
+            dateLabel.Text = ((DateTimeEventArgs)calendar.DateCommand).Date.Day + " " + ((DateTimeEventArgs)calendar.DateCommand).Date.ToString("MMMM") + " " + ((DateTimeEventArgs)calendar.DateCommand).Date.Year;
+        }
+
+        private void OnDatumSelected(object sender, DateTimeEventArgs e)
+        {
+            if (!this.IsDatumSelected(e))
+                return;
+
+            RegistratieListView.ItemsSource = GetListViewRegistraties(e.Date);
+            // Reset to -1 so the loop below grows the height from scratch for the new date instead
+            // of adding to the previous total.
+            RegistratieListView.HeightRequest = -1;
+            RegistratieListView.ItemTemplate = RegistratieDataTemplate;
+
+            // Adds 48 per entry in ItemsSource. For example, 3 entries give -1 + 3 × 48 = 143.
+            if (RegistratieListView.HeightRequest == -1)
+                for (int index = 0; index < ((IEnumerable<object>)RegistratieListView.ItemsSource).Count(); ++index)
+                    RegistratieListView.HeightRequest += 48;
+
+            // Shown as day, full month name and year, e.g. "5 maart 2024" under a Dutch culture.
+            dateLabel.Text = e.Date.Day + " " + e.Date.ToString("MMMM") + " " + e.Date.Year;
+        }
+
+        private bool IsDatumSelected(DateTimeEventArgs dateTime)
+        {
+            // A null selection shows a toast and leaves the list and label unchanged.
+            if (dateTime == null)
+            {
+                UserDialogs.Instance.Toast("Maak een keuze");
+                return false;
+            }
+
+            calendar.DateCommand = dateTime;
+            dateLabel.Text = dateTime.Date.ToString();
+            return true;
+        }
+
+        #endregion
+
+        #region ENTRY EVENTS
+
+        public void ZoekWerknemer(object sender, TextChangedEventArgs e)
+        {
+            object selectedCalendarDate = calendar.SelectedDate;
+
+            var manager = new RegistratieDataManager();
+
+            var registraties = manager.GetRegistraties(GlobalUser.Persoon.Id);
+
+            bool withRegistraties = aantalRegistratiesFilterSwitch.On;
+
+            var localizedRegistraties = RegistratieDataManagerExtension.GetLocalizedRegistraties(registraties);
+
+            // The date is written as dd-MM-yyyy and parsed back with the current culture, which
+            // drops the time part. With no selected date, DateTime.MinValue is used. When the
+            // switch is on, RegistratieFilter.Normal is used, otherwise RegistratieFilter.Alles.
+            // The result is ordered by ascending key.
+            Dictionary<int, List<RegistratieCell>>  list =  manager.GetRegistratiesAndPrivates(localizedRegistraties, 
+                    withRegistraties ? RegistratieFilter.Normal : RegistratieFilter.Alles, 
+                    GlobalUser.Werkgever, 
+                    DateTime.Parse(calendar.SelectedDate?.ToString("dd-MM-yyyy") ?? DateTime.MinValue.ToString("dd-MM-yyyy")), 
+                     e.NewTextValue)
+                .OrderBy(x => x.Key).ToDictionary(x => x.Key, x => x.Value);
+        }
+
+        #endregion
+
+        #region ENTRY FOCUS / UNFOCUS EVENTS
+
+        private void Entry_Focused(object sender, FocusEventArgs e)
+        {
+            if (!this._tekstChangedFlag)
+                return;
+
+            InlineValidationEntry inlineValidationEntry = (InlineValidationEntry)sender;
+
+            this._tekstChangedFlag = false;
+            
+        }
+
+        #endregion
+
+        #region SWITCHES EVENTS
+
+        /// <summary>
+        /// Same query as ZoekWerknemer, but the switch state comes from the sender and the search
+        /// text is read from zoekWerknemerEntry, whose Text may be null before anything is typed.
+        /// </summary>
+        private void OnRegistratieCounterFilterChanged(object sender, ToggledEventArgs toggledEventArgs)
+        {
+            object selectedCalendarDate = calendar.SelectedDate;
+
+            var manager = new RegistratieDataManager();
+
+            var registraties = manager.GetRegistraties(GlobalUser.Persoon.Id);
+
+            bool withRegistraties = ((SwitchCell)sender).On;
+
+            var localizedRegistraties = RegistratieDataManagerExtension.GetLocalizedRegistraties(registraties);
+
+            Dictionary<int, List<RegistratieCell>>  list = manager.GetRegistratiesAndPrivates(localizedRegistraties, 
+                    withRegistraties ? RegistratieFilter.Normal : RegistratieFilter.Alles, 
+                    GlobalUser.Werkgever, 
+                    DateTime.Parse(calendar.SelectedDate?.ToString("dd-MM-yyyy") ?? DateTime.MinValue.ToString("dd-MM-yyyy")), 
+                     zoekWerknemerEntry.Text)
+                .OrderBy(x => x.Key).ToDictionary(x => x.Key, x => x.Value);
+        }
+
+        #endregion
+
+        #region STEPPER EVENTS
+
+        private void OnIncreaseStepped(StepInput stepInput)
+        {
+        }
+
+        private void OnDecreaseStepped(StepInput stepInput)
+        {
+        }
+
+        #endregion
+
+        private void OnRegistratieSelected(object sender, SelectedItemChangedEventArgs e)
+        {
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,231 @@
+using FontAwesome;
+using AlviVio.ApiModels;
+using AlviVio.Class;
+using AlviVio.Controllers;
+using System;
+using System.Collections.Generic;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace AlviVio.Pages
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class TijdregistratieWerknemerPage : ContentPage
+    {
+        private Button AddButton;
+        private ListView RegistratieListView;
+
+        private void InitializeComponent()
+        {
+            SetDynamicResource(VisualElement.BackgroundColorProperty, "ListviewBackgroundColor");
+
+            StackLayout layout = new StackLayout
+            {
+                Margin = new Thickness(0, 15, 0, 0)
+            };
+
+            XamForms.Controls.Calendar calendar = new XamForms.Controls.Calendar();
+            calendar.SetDynamicResource(VisualElement.BackgroundColorProperty, "ListviewBackgroundColor");
+            calendar.SetValue(XamForms.Controls.Calendar.SelectedBorderWidthProperty, 2);
+            calendar.SetDynamicResource(XamForms.Controls.Calendar.SelectedBorderColorProperty, "LinkColor");
+            calendar.SetDynamicResource(XamForms.Controls.Calendar.SelectedTextColorProperty, "LinkColor");
+            calendar.SetValue(XamForms.Controls.Calendar.ShowNumberOfWeekProperty, true);
+            calendar.SetDynamicResource(XamForms.Controls.Calendar.DatesBackgroundColorProperty, "ListviewBackgroundColor");
+            calendar.SetValue(XamForms.Controls.Calendar.StartDayProperty, DayOfWeek.Monday);
+            calendar.SetDynamicResource(XamForms.Controls.Calendar.NumberOfWeekTextColorProperty, "LabelColor");
+            calendar.SetValue(XamForms.Controls.Calendar.NumberOfWeekFontAttributesProperty, FontAttributes.Italic);
+            calendar.SetDynamicResource(XamForms.Controls.Calendar.WeekdaysTextColorProperty, "LabelColor");
+            calendar.SetValue(XamForms.Controls.Calendar.WeekdaysFontSizeProperty, 12d);
+            calendar.SetDynamicResource(XamForms.Controls.Calendar.TitleLabelTextColorProperty, "LabelColor");
+            calendar.SetDynamicResource(XamForms.Controls.Calendar.TitleLeftArrowTextColorProperty, "FontAwesomeButtonColor");
+            calendar.SetValue(XamForms.Controls.Calendar.TitleLeftArrowTextProperty, "\uF137");
+            calendar.SetValue(XamForms.Controls.Calendar.TitleLeftArrowFontFamilyProperty, "FAS");
+            calendar.SetValue(XamForms.Controls.Calendar.TitleLeftArrowFontSizeProperty, 30d);
+            calendar.SetDynamicResource(XamForms.Controls.Calendar.TitleRightArrowTextColorProperty, "FontAwesomeButtonColor");
+            calendar.SetValue(XamForms.Controls.Calendar.TitleRightArrowTextProperty, "\uF138");
+            calendar.SetValue(XamForms.Controls.Calendar.TitleRightArrowFontFamilyProperty, "FAS");
+            calendar.SetValue(XamForms.Controls.Calendar.TitleRightArrowFontSizeProperty, 30d);
+            calendar.SetDynamicResource(XamForms.Controls.Calendar.DatesTextColorProperty, "LabelColor");
+            calendar.SetDynamicResource(XamForms.Controls.Calendar.DatesTextColorOutsideMonthProperty, "GegevensHeaderColor");
+            calendar.SetDynamicResource(XamForms.Controls.Calendar.DatesBackgroundColorOutsideMonthProperty, "ListviewBackgroundColor");
+            calendar.RightArrowClicked += NextMonth;
+            calendar.LeftArrowClicked += PreviousMonth;
+            calendar.SetValue(XamForms.Controls.Calendar.DatesFontAttributesProperty, FontAttributes.Bold);
+            calendar.SetDynamicResource(XamForms.Controls.Calendar.BorderColorProperty, "Primary");
+            calendar.SetValue(XamForms.Controls.Calendar.OuterBorderWidthProperty, 0);
+            calendar.SetValue(XamForms.Controls.Calendar.BorderWidthProperty, 0);
+            calendar.SetBinding(XamForms.Controls.Calendar.SelectedDateProperty, new Binding("Date"));
+            calendar.SetBinding(XamForms.Controls.Calendar.SpecialDatesProperty, new Binding("RegistratieDates"));
+            calendar.SetBinding(XamForms.Controls.Calendar.DateCommandProperty, new Binding("DateChosen"));
+            calendar.DateClicked += DatumClicked;
+            calendar.SetValue(XamForms.Controls.Calendar.ShowInBetweenMonthLabelsProperty, false);
+            layout.Children.Add(calendar);
+
+            AddButton = new Button
+            {
+                Margin = new Thickness(0, 0, 0, 0),
+                Padding = new Thickness(3),
+                Text = "Registratie toevoegen",
+                FontSize = 20,
+                HorizontalOptions = LayoutOptions.FillAndExpand,
+                VerticalOptions = LayoutOptions.Fill
+            };
+            AddButton.SetDynamicResource(VisualElement.BackgroundColorProperty, "ListviewBackgroundColor");
+            AddButton.SetDynamicResource(Button.TextColorProperty, "PrimaryColor");
+            AddButton.Pressed += OnNieuweRegistratieToevoegen;
+            layout.Children.Add(AddButton);
+
+            RegistratieListView = new ListView
+            {
+                Margin = new Thickness(0),
+                HeightRequest = 450,
+                HasUnevenRows = true,
+                IsGroupingEnabled = true,
+                IsPullToRefreshEnabled = true,
+                VerticalOptions = LayoutOptions.Fill
+            };
+            RegistratieListView.SetDynamicResource(VisualElement.BackgroundColorProperty, "ListviewBackgroundColor");
+            RegistratieListView.SetDynamicResource(ListView.SeparatorColorProperty, "Primary");
+            RegistratieListView.ItemSelected += OnOpenRegistratie;
+
+            GroupHeaderTemplateLoader groupHeaderLoader = new GroupHeaderTemplateLoader();
+            DataTemplate groupHeaderTemplate = new DataTemplate(groupHeaderLoader.LoadDataTemplate);
+            groupHeaderLoader.parentValues = new object[] { groupHeaderTemplate, RegistratieListView, layout, this };
+            groupHeaderLoader.root = this;
+            RegistratieListView.GroupHeaderTemplate = groupHeaderTemplate;
+
+            ItemTemplateLoader itemLoader = new ItemTemplateLoader();
+            DataTemplate itemTemplate = new DataTemplate(itemLoader.LoadDataTemplate);
+            itemLoader.parentValues = new object[] { itemTemplate, RegistratieListView, layout, this };
+            itemLoader.root = this;
+            RegistratieListView.ItemTemplate = itemTemplate;
+
+            layout.Children.Add(RegistratieListView);
+
+            Content = layout;
+        }
+        async void NextMonth(System.Object s, XamForms.Controls.DateTimeEventArgs e)
+        {
+            int maand = e.DateTime.Month;
+            List<DateTime> list = new List<DateTime>();
+            foreach (Tijdregistratie tijdregistratie in Registraties)
+            {
+                if (tijdregistratie.roosterdatum.Month == maand)
+                {
+                    list.Add(tijdregistratie.roosterdatum);
+                }
+            }
+            RegistratieDates = list;
+        }
+        async void PreviousMonth(System.Object s, XamForms.Controls.DateTimeEventArgs e)
+        {
+            int maand = e.DateTime.Month;
+            List<DateTime> list = new List<DateTime>();
+            foreach (Tijdregistratie tijdregistratie in Registraties)
+            {
+                if (tijdregistratie.roosterdatum.Month == maand)
+                {
+                    list.Add(tijdregistratie.roosterdatum);
+                }
+            }
+            RegistratieDates = list;
+        }
+        List<DateTime> _iPreLoadDates = new List<DateTime>();
+        public List<DateTime> IPreLoadDates
+        {
+            get { return _iPreLoadDates; }
+            set
+            {
+                _iPreLoadDates = value;
+            }
+        }
+        async void DatumClicked(System.Object s, XamForms.Controls.DateTimeEventArgs e)
+        {
+            
+            int indexofregistratie = Registraties.FindIndex(c => c.roosterdatum == e.DateTime);
+
+            if (indexofregistratie != -1)
+            {
+                RegistratieListView.SelectedItem = Registraties[indexofregistratie];
+                await Navigation.PushModalAsync(new TijdregistratieFormulier(Registraties[indexofregistratie], new List<double>(), calendarId: Registraties[indexofregistratie].calendarId));
+            }
+            else 
+            {
+                GetRegistratie();
+            }
+           
+        }
+        List<DateTime> _registratieDates = new List<DateTime>();
+        public List<DateTime> RegistratieDates
+        {
+            get { return _registratieDates; }
+            set
+            {
+                _registratieDates = value;
+                OnPropertyChanged();
+            }
+        }
+        DateTime _dateChosen;
+        public DateTime DateChosen 
+        {
+            set 
+            {
+                _dateChosen = value;
+            }
+            get 
+            {
+                return _dateChosen;
+            }
+        }
+        public TijdregistratieWerknemerPage()
+        {
+            InitializeComponent();
+            GetRegistratie();
+        }
+        bool _loading = false;
+        public bool Loading 
+        {
+            get { return _loading;  }
+            set 
+            {
+                _loading = value;
+                OnPropertyChanged();
+            }
+        }
+        async void GetRegistratie() 
+        {
+            await ActionGetTijdregistratieWerknemer(Globals.Caddress, Globals.loggedInEmp, Date, Date);
+            RegistratieListView.SelectedItem = null;
+            List<DateTime> list = new List<DateTime>();
+            foreach (Tijdregistratie tijdregistratie in Registraties)
+            {
+                list.Add(tijdregistratie.roosterdatum);
+            }
+            RegistratieDates = list;
+            Loading = false;
+            
+        }
+        void OnOpenRegistratie(Object s, EventArgs e)
+        {
+
+            Tijdregistratie registratie = (Tijdregistratie)RegistratieListView.SelectedItem;
+            if (registratie != null)
+            {
+                 Navigation.PushModalAsync(new TijdregistratieFormulier(registratie, new List<double>(), calendarId:registratie.calendarId));
+            }
+            
+        }
+        void OnNieuweRegistratieToevoegen(object s, EventArgs e)
+        {
+            if (_dateChosen != null) 
+            {
+                Navigation.PushModalAsync(new TijdregistratieFormulier(calendarId: "", dateHelper:_dateChosen));
+            }
+            else
+            {
+                Navigation.PushModalAsync(new TijdregistratieFormulier());
+            }
+            
+        }
+    }
+}

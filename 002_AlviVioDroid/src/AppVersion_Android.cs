@@ -1,0 +1,27 @@
+using Android.App;
+using Android.Content.PM;
+using AlviVio;
+using AlviVio.Interfaces;
+
+namespace AlviVio.Droid
+{
+	public class AppVersion_Android : IAppVersion
+	{
+		readonly PackageInfo appInfo;
+
+		public AppVersion_Android()
+		{
+			var context = Android.App.Application.Context;
+			appInfo = context.PackageManager.GetPackageInfo(context.PackageName, 0);
+		}
+		/// <summary>
+		/// Returns the VersionName string from the package manifest.
+		/// </summary>
+		public string GetBuildNumber() => appInfo.VersionName;
+
+		/// <summary>
+		/// LongVersionCode is the numeric version code, formatted as a string.
+		/// </summary>
+		public string GetVersionNumber() => appInfo.LongVersionCode.ToString();
+	}
+}

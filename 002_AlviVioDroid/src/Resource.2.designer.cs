@@ -1,0 +1,17 @@
+#pragma warning disable 1591
+
+namespace AlviVio.Droid {
+	[System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Android.Build.Tasks", "13.2.1.111")]
+	public partial class Resource {
+		
+		public partial class Color {
+			static Color() {
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Color() {
+			}
+		}
+	}
+}
+#pragma warning restore 1591
