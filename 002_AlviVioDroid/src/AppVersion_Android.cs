@@ -3,6 +3,8 @@ using Android.Content.PM;
 using AlviVio;
 using AlviVio.Interfaces;
 
+[assembly: Xamarin.Forms.Dependency(typeof(AlviVio.Droid.AppVersion_Android))]
+
 namespace AlviVio.Droid
 {
 	public class AppVersion_Android : IAppVersion

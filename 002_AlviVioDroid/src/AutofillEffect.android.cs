@@ -10,6 +10,9 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Application = Android.App.Application;
 
+[assembly: ResolutionGroupName("AlviVioAutofill")]
+[assembly: ExportEffect(typeof(AlviVio.Droid.AutofillEffect_Android), "AutofillEffect")]
+
 namespace AlviVio.Droid
 {
     public class AutofillEffect_Android : PlatformEffect
@@ -32,8 +35,8 @@ namespace AlviVio.Droid
                         native.ImportantForAutofill = ImportantForAutofill.Yes;
                         switch (autoFillEffect.Type)
                         {
-                            case Interfaces.AutofillContentType.Generic:
-                                // Generic clears any hints, so the service infers the content type
+                            case Interfaces.AutofillContentType.None:
+                                // None clears any hints, so the service infers the content type
                                 // itself.
                                 native.SetAutofillHints(null);
                                 break;
@@ -43,7 +46,7 @@ namespace AlviVio.Droid
                             case Interfaces.AutofillContentType.Password:
                                 native.SetAutofillHints(new string[] { "password" });
                                 break;
-                            case Interfaces.AutofillContentType.OneTimeCode:
+                            case Interfaces.AutofillContentType.OTP:
                                 // "smsOTPCode" lets services offer one-time codes received by SMS.
                                 native.SetAutofillHints(new string[] { "smsOTPCode" });
                                 break;

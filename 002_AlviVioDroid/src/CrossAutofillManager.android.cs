@@ -4,6 +4,8 @@ using AndroidX.AppCompat.App;
 using AlviVio.Interfaces;
 using Xamarin.Essentials;
 
+[assembly: Xamarin.Forms.Dependency(typeof(AlviVio.Droid.CrossAutofillManager_Android))]
+
 namespace AlviVio.Droid
 {
     public class CrossAutofillManager_Android : ICrossAutofillManager

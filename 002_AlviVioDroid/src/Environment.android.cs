@@ -5,6 +5,8 @@ using Android.Content.Res;
 using Plugin.CurrentActivity;
 using AlviVio.Interfaces;
 
+[assembly: Xamarin.Forms.Dependency(typeof(AlviVio.Droid.Environment_Droid))]
+
 namespace AlviVio.Droid
 {
     public class Environment_Droid : IEnvironment

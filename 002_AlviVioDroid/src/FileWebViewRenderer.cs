@@ -7,6 +7,8 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Xamarin.Forms.Internals;
 
+[assembly: ExportRenderer(typeof(AlviVio.Renderers.FileWebView), typeof(AlviVio.Droid.FileWebViewRenderer))]
+
 
 namespace AlviVio.Droid
 {

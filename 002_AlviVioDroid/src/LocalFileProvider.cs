@@ -3,6 +3,8 @@ using Xamarin.Forms;
 using AlviVio;
 using AlviVio.Interfaces;
 
+[assembly: Dependency(typeof(AlviVio.Droid.LocalFileProvider))]
+
 namespace AlviVio.Droid
 {
 	public class LocalFileProvider : ILocalFileProvider

@@ -2,6 +2,8 @@ using Android.Content;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(AlviVio.Renderers.PdfWebView), typeof(AlviVio.Droid.PdfWebViewRenderer))]
+
 namespace AlviVio.Droid
 {
     public class PdfWebViewRenderer : WebViewRenderer
