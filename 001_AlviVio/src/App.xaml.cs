@@ -4,7 +4,7 @@ using AlviVio.Mobile.Web;
 using AlviVio.Models;
 using AlviVio.Pages;
 using AlviVio.Styles;
-using AlviVio.Utils.Utilities;
+using static AlviVio.Utils.Utilities;
 using AlviVio.ViewModels;
 using LoonPortaal;
 using Plugin.Fingerprint;
@@ -470,7 +470,7 @@ namespace AlviVio
                 // Buttons[0].value and cancelling sends Buttons[1].value.
                 if (cnfrmData.Buttons.Count == 2)
                 {
-                    result = await UserDialogs.Instance.ConfirmAsync(cnfrmData.Message, cnfrmData.Title, confirmText: cnfrmData.Buttons[0].text, cancelText: (cnfrmData.Buttons.Count == 2) ? cnfrmData.Buttons[1].text : "Annuleren") ? cnfrmData.Buttons[0].value : ((cnfrmData.Buttons.Count == 2) ? cnfrmData.Buttons[1].value : -1);
+                    result = await UserDialogs.Instance.ConfirmAsync(cnfrmData.Message, cnfrmData.Title, okText: cnfrmData.Buttons[0].text, cancelText: (cnfrmData.Buttons.Count == 2) ? cnfrmData.Buttons[1].text : "Annuleren") ? cnfrmData.Buttons[0].value : ((cnfrmData.Buttons.Count == 2) ? cnfrmData.Buttons[1].value : -1);
 
                     // process action...
                     await VerwerkQueryNotificatieKeuze(cnfrmData, result);

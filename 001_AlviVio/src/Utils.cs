@@ -7,7 +7,7 @@ public enum PermissionTypes { Notificaties = 1, Camera = 3, Fotobibliotheek = 4 
 public enum AppPageEnum
 {
     Login, Dossier, Werknemers, Werkgevers, Instellingen, Gegevens, 
-    WerknemerTijdregistratie, WerkgeverTijdregistratie, LoonPortaalSettings,
+    WerknemerTijdregistratie, WerkgeverTijdregistratie, LoonPortaalSettings, Afmelden,
     DO_NOT_AUTO_LOGOUT_RIGHT_NOW = 99999
 };
 

@@ -43,7 +43,7 @@ namespace AlviVio.ViewModels
             // Sign-out leads to the login page and always stays last. For example, an employer
             // with access gets six entries: dossier, time registration, employees, details,
             // settings, sign-out.
-            MenuItems.Add(new FlyoutMenuItem { PageID = AppPageEnum.Login, Title = "Afmelden" });
+            MenuItems.Add(new FlyoutMenuItem { PageID = AppPageEnum.Afmelden, Title = "Afmelden" });
         }
 
         public event PropertyChangedEventHandler PropertyChanged;

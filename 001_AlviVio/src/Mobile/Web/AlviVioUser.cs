@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Net;
 using System.IO;
 using Newtonsoft.Json;
-using AlviVio.Mobile.Diagnostics;
 using WebClient = AlviVio.Mobile.Web.WebClient;
 using AlviVio.Mobile.Web.Security;
 using System.Web;

@@ -2,7 +2,6 @@ using System;
 using System.Web; // HttpUtility
 using System.Security.Cryptography;
 using System.Text; // encoding
-using AlviVio.Logic;
 
 namespace AlviVio.Mobile.Web
 {

@@ -1,0 +1,118 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using AlviVio.Mobile.Logging;
+using AlviVio.Mobile.Web;
+using AlviVio.Renderers;
+using AlviVio.Utils;
+using AlviVio.ViewModels;
+using Xamarin.Forms;
+
+namespace AlviVio.Pages
+{
+    /// <summary>
+    /// The files of a dossier, grouped per year. Without arguments it is the signed-in user's own
+    /// dossier; WerkgeversPage and WerknemersPage pass the calls for another dossier.
+    /// </summary>
+    public class DossierPage : ContentPage
+    {
+        readonly Func<bool, Task<List<FileVersionModel>>> laadDossier;
+        readonly Func<FileVersionModel, Task<bool>> haalBestand;
+        readonly int eigenaarID;
+        readonly ListView bestandenListView;
+
+        public DossierPage() : this("Mijn Dossier", refresh => App.CurrentUser.GetDossier(0, refresh), fvm => App.CurrentUser.GetDossierFile(fvm), 0) { }
+
+        public DossierPage(string titel, Func<bool, Task<List<FileVersionModel>>> laad, Func<FileVersionModel, Task<bool>> haal, int ownerID)
+        {
+            Title = titel;
+            laadDossier = laad;
+            haalBestand = haal;
+            eigenaarID = ownerID;
+            bestandenListView = new ListView
+            {
+                IsGroupingEnabled = true,
+                GroupDisplayBinding = new Binding("Header"),
+                HasUnevenRows = true,
+                IsPullToRefreshEnabled = true,
+                ItemTemplate = new DataTemplate(CreateBestandCell)
+            };
+            bestandenListView.ItemTapped += OnBestandTapped;
+            bestandenListView.Refreshing += async (s, e) => { await LaadBestanden(true); bestandenListView.IsRefreshing = false; };
+            Content = bestandenListView;
+            _ = LaadBestanden(false);
+        }
+
+        async Task LaadBestanden(bool refresh)
+        {
+            var bestanden = await laadDossier(refresh);
+            // Own uploads (Jaar 0) first, then the years from new to old.
+            bestandenListView.ItemsSource = bestanden.GroupBy(b => b.Jaar).OrderBy(g => g.Key == 0 ? 0 : 1).ThenByDescending(g => g.Key)
+                .Select(g => { var groep = new BestandenViewModel { Header = g.Key == 0 ? "Eigen bestanden" : g.Key.ToString(), IsExpanded = true }; groep.AddRange(g); return groep; }).ToList();
+        }
+
+        ViewCell CreateBestandCell()
+        {
+            var naam = new Label { FontAttributes = FontAttributes.Bold };
+            naam.SetBinding(Label.TextProperty, nameof(FileVersionModel.Naam));
+            var nieuw = new Label { Text = "Ongelezen" };
+            nieuw.SetBinding(IsVisibleProperty, nameof(FileVersionModel.IsUnread));
+            var omschrijving = new Label();
+            omschrijving.SetBinding(Label.TextProperty, nameof(FileVersionModel.Description));
+            var gedeeld = new Label();
+            gedeeld.SetBinding(Label.TextProperty, nameof(FileVersionModel.GedeeldMet));
+            var cell = new ViewCell { View = new StackLayout { Padding = 5, Children = { naam, nieuw, omschrijving, gedeeld } } };
+            cell.BindingContextChanged += (s, e) =>
+            {
+                cell.ContextActions.Clear();
+                if (!(cell.BindingContext is FileVersionModel fvm)) return;
+                if (fvm.IsVerwijderbaar)
+                    cell.ContextActions.Add(MaakActie("Verwijderen", fvm, () => App.CurrentUser.DeleteFile(fvm)));
+                if (fvm.IsDeelbaar && fvm.OtherShareCount == 0)
+                    cell.ContextActions.Add(MaakActie("Delen", fvm, () => App.CurrentUser.ShareFile(fvm.ID, eigenaarID)));
+                else if (fvm.IsDeelbaar)
+                    cell.ContextActions.Add(MaakActie("Niet meer delen", fvm, () => App.CurrentUser.UnshareFile(fvm.ID, eigenaarID)));
+            };
+            return cell;
+        }
+
+        MenuItem MaakActie(string tekst, FileVersionModel fvm, Func<Task<string>> actie)
+        {
+            var item = new MenuItem { Text = tekst, IsDestructive = tekst == "Verwijderen" };
+            item.Clicked += async (s, e) =>
+            {
+                var resultaat = await actie();
+                // The web layer answers "=..." on success and "*reason" on failure.
+                if (string.IsNullOrEmpty(resultaat) || !resultaat.StartsWith("="))
+                    await DisplayAlert(tekst, "Mislukt: " + resultaat?.TrimStart('*'), "OK");
+                await LaadBestanden(true);
+            };
+            return item;
+        }
+
+        async void OnBestandTapped(object sender, ItemTappedEventArgs e)
+        {
+            bestandenListView.SelectedItem = null;
+            if (!(e.Item is FileVersionModel fvm)) return;
+            if (!Utilities.CanOpenFile(fvm.Naam))
+            {
+                await DisplayAlert(fvm.Naam, "Dit bestand kan niet op de telefoon worden geopend.", "OK");
+                return;
+            }
+            if (!await haalBestand(fvm))
+            {
+                await DisplayAlert(fvm.Naam, "Het bestand kon niet worden opgehaald.", "OK");
+                return;
+            }
+            App.CurrentUser.SetFileAsSeen(fvm);
+            string pad = AlviVioUser.CacheFilePath(fvm);
+            Log.WriteLine("Open bestand", pad);
+            WebView webView = Utilities.GetMimeType(fvm.Naam) == "application/pdf"
+                ? new PdfWebView { Source = pad }
+                : new FileWebView { Uri = pad, Source = pad };
+            await Navigation.PushAsync(new ContentPage { Title = fvm.Naam, Content = webView });
+            await LaadBestanden(false);
+        }
+    }
+}
