@@ -1,22 +1,49 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.Net.Http;
 using System.Threading.Tasks;
 using Acr.UserDialogs;
+using AlviVio.Interfaces;
 using AlviVio.Models;
 using AlviVio.Mobile.Web;
 using AlviVio.Utils;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using Plugin.Fingerprint;
 using Plugin.Fingerprint.Abstractions;
+using Plugin.PushNotification;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using static AlviVio.App;
+using static AlviVio.Utils.Utilities;
 
 namespace AlviVio
 {
+	[XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class LoginPage : ContentPage
     {
+		string username;
+		string password;
+		bool foundmatch;
+
+		private Button LoonPortaalSettingsButton;
+		private Label langeInformatiePinCodeLabel;
+		private StackLayout LayoutLoginWithUsername;
+		private Button SelecteerGebruikerButton;
+		private Entry gebruikersnaam;
+		private Entry wachtwoord;
+		private Xamarin.Forms.Switch isWachtwoordZichtbaarSwitch;
+		private Button aanmeldButton;
+		private StackLayout LayoutLoginWithCode;
+		private ListView loginListView;
+		private FlexLayout DebugAccountsLayout;
+		private Button loginKroket;
+		private Button loginBoef;
+		private Button loginTestWG;
+		private Button loginTestKlant;
+
         List<LocalPincodeModel> Users;
         List<string> LoonPortaalUsers;
 
@@ -128,6 +155,7 @@ namespace AlviVio
         async void OnRemoveUserFromDevice(object sender, EventArgs ea)
         {
             var ImageSource = ((MenuItem)sender).CommandParameter;
+            DeleteLoginAsync(sender, ea);
         }
 
         private async void OnLoginButtonClicked(object sender, EventArgs e)
@@ -511,5 +539,439 @@ namespace AlviVio
             LoonPortaalSettingsButton.IsVisible = (IS_DEBUG_MODE || LoonPortaalUsers.Count > 0) ? true : false;
             LoonPortaalSettingsButton.IsEnabled = (IS_DEBUG_MODE || LoonPortaalUsers.Count > 0) ? true : false;
         }
+
+        // Het bevat het huidige inzicht, de gebruikersnaam/wachtwoord velden of pincode invoer velden.
+        private static LoginViewEnum VisibleView = LoginViewEnum.NogNietBepaald;
+
+        /// <summary>
+        /// Handler for the context-menu delete of a saved login; the menu item's CommandParameter
+        /// carries the username, matched case-sensitively.
+        /// </summary>
+        private async void DeleteLoginAsync(object sender, EventArgs e)
+        {
+            // De gebruikersnaam van de optie, hoofdletter gevoelig.
+            var naam = (sender as MenuItem).CommandParameter as string;
+
+            // The "Andere gebruiker" entry is the switch to type a different user, not a saved
+            // login, so it has nothing to delete.
+            if (naam.Equals("Andere gebruiker"))
+            {
+                // Dit is de switch voor andere gebruiker, geen actie.
+                return;
+            }
+
+            // Zoek de unieke user zodat we kunnen bepalen met wat hij kan inloggen.
+            var inlogType = Users.Find(u => u.Gebruikersnaam.Equals(naam)).LoginType;
+
+            // The login type's enum name is shown as-is in both the confirm dialog and the toast,
+            // so renaming the enum changes the user-visible text.
+            var pincodeTekst = inlogType.ToString();
+
+            var gebruikerAction = await UserDialogs.Instance.ConfirmAsync("Door op OK te drukken, kan " + naam + " niet meer inloggen met " + pincodeTekst + ". Wilt u dat?", naam + " vergeten", "OK, vergeten", "Annuleren");
+
+            // Nothing is deleted unless the user presses the confirm button; Annuleren leaves the
+            // login intact.
+            if (gebruikerAction)
+            {
+                // Verwijder de unieke user naam.
+                LocalPincodeModel.DeleteUser(naam);
+
+                // Geef feedback aan de gebruiker dat het is gelukt.
+                UserDialogs.Instance.Toast(new ToastConfig("De gebruiker " + naam + " kan niet meer inloggen met " + pincodeTekst + ".")
+                {
+                    MessageTextColor = (System.Drawing.Color)Color.White,
+                    BackgroundColor = (System.Drawing.Color)Color.FromHex(HexColors.Gewijzigd),
+                    Position = ToastPosition.Bottom,
+                    Duration = App.TOAST_TIME_IN_SECONDS
+                });
+
+                // Ververs het scherm met de gebruikersnamen en pincode logins.
+                Initialize();
+            }
+        }
+
+        private DataTemplate CreateUserTemplate()
+        {
+            return new DataTemplate(() =>
+            {
+                var cell = new ViewCell();
+
+                var forgetUserItem = new MenuItem
+                {
+                    Text = "Vergeet gebruiker",
+                    IsDestructive = true
+                };
+                forgetUserItem.Clicked += OnRemoveUserFromDevice;
+                // The swipe handler gets the user name as CommandParameter, so it knows which
+                // remembered user to forget; it is not given the row object itself.
+                forgetUserItem.SetBinding(MenuItem.CommandParameterProperty, "Gebruikersnaam");
+                cell.ContextActions.Add(forgetUserItem);
+
+                var rowLayout = new StackLayout
+                {
+                    Orientation = StackOrientation.Horizontal,
+                    Padding = new Thickness(15, 15),
+                    HorizontalOptions = LayoutOptions.FillAndExpand,
+                    VerticalOptions = LayoutOptions.Fill,
+                    BackgroundColor = new Color(1, 1, 1, 0.13333334028720856)
+                };
+                // Rows with login type "0" drop the translucent white background. They also get
+                // the alternate last-login text below, so they read as an entry for logging in as
+                // someone else.
+                rowLayout.Triggers.Add(CreateLoginTypeTrigger(typeof(StackLayout), "0", VisualElement.BackgroundColorProperty, new Color(1, 1, 1, 0)));
+
+                var iconLabel = new Label
+                {
+                    Text = "\uF234",
+                    FontFamily = "FAS",
+                    FontSize = 35,
+                    Padding = new Thickness(0, 0, 5, 0)
+                };
+                iconLabel.SetDynamicResource(Label.TextColorProperty, "TitleColor");
+                // Icon glyphs come from the "FAS" font. Login types 1 to 3 swap the default icon,
+                // and type 0 keeps it.
+                iconLabel.Triggers.Add(CreateLoginTypeTrigger(typeof(Label), "3", Label.TextProperty, "\uF00A"));
+                iconLabel.Triggers.Add(CreateLoginTypeTrigger(typeof(Label), "1", Label.TextProperty, "\uF13E"));
+                iconLabel.Triggers.Add(CreateLoginTypeTrigger(typeof(Label), "2", Label.TextProperty, "\uE595"));
+                rowLayout.Children.Add(iconLabel);
+
+                var textLayout = new StackLayout
+                {
+                    Orientation = StackOrientation.Vertical
+                };
+
+                var userNameLabel = new Label
+                {
+                    FontSize = 17,
+                    HorizontalOptions = LayoutOptions.FillAndExpand,
+                    VerticalOptions = LayoutOptions.Fill,
+                    VerticalTextAlignment = TextAlignment.Center
+                };
+                userNameLabel.SetBinding(Label.TextProperty, "Gebruikersnaam");
+                userNameLabel.SetDynamicResource(Label.TextColorProperty, "TitleColor");
+                userNameLabel.Triggers.Add(CreateLoginTypeTrigger(typeof(Label), "0", Label.FontSizeProperty, 17d));
+                textLayout.Children.Add(userNameLabel);
+
+                var lastLoginLabel = new Label
+                {
+                    FontSize = 13,
+                    HorizontalOptions = LayoutOptions.FillAndExpand,
+                    VerticalOptions = LayoutOptions.Fill,
+                    VerticalTextAlignment = TextAlignment.Center
+                };
+                // The colons in the time are escaped so they print as literal separators. Day and
+                // month names follow the current culture.
+                lastLoginLabel.SetBinding(Label.TextProperty, new Binding("LastLogin", stringFormat: "{0:dddd dd MMM yyyy, HH\\:mm\\:ss}"));
+                lastLoginLabel.SetDynamicResource(Label.TextColorProperty, "TitleColor");
+                // This replaces the formatted LastLogin text for type "0" rows.
+                lastLoginLabel.Triggers.Add(CreateLoginTypeTrigger(typeof(Label), "0", Label.TextProperty, "Log in als een andere gebruiker"));
+                textLayout.Children.Add(lastLoginLabel);
+
+                rowLayout.Children.Add(textLayout);
+                cell.View = rowLayout;
+                return cell;
+            });
+        }
+
+        /// <summary>
+        /// The value is compared with the bound LoginType as the string given, so each call passes
+        /// "0" to "3" as a string. A DataTrigger converts the bound value before comparing, and any
+        /// unmatched type keeps the default set on the element.
+        /// </summary>
+        private static DataTrigger CreateLoginTypeTrigger(Type targetType, string loginType, BindableProperty property, object value)
+        {
+            var trigger = new DataTrigger(targetType)
+            {
+                Binding = new Binding("LoginType"),
+                Value = loginType
+            };
+            trigger.Setters.Add(new Setter { Property = property, Value = value });
+            return trigger;
+        }
+
+        #region InnerClass(es)
+        /// <summary>
+        /// Selects which login view is shown. NogNietBepaald is -1 so it can never equal either
+        /// real view.
+        /// </summary>
+        private enum LoginViewEnum
+        {
+            NogNietBepaald = -1,
+            Gebruikerslijst = 1,
+            UsernameWachtwoord = 2
+        }
+        #endregion
+
+		/// <summary>
+		/// This builds the page in code. An extra top row is 30 units high on iOS and 0 elsewhere,
+		/// followed by seven Auto rows and a Star row. The two login layouts share row 5, and only
+		/// one of them is visible at a time.
+		/// </summary>
+		private void InitializeComponent()
+		{
+			Title = "Mijn AlviVio";
+			this.SetDynamicResource(BackgroundColorProperty, "BackgroundColor");
+
+			Grid grid = new Grid();
+			grid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(Device.RuntimePlatform == Device.iOS ? 30 : 0) });
+			for (int rij = 0; rij < 7; rij++)
+			{
+				grid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+			}
+			grid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Star });
+			grid.ColumnDefinitions.Add(new ColumnDefinition { Width = 5 });
+			grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
+			grid.ColumnDefinitions.Add(new ColumnDefinition { Width = 5 });
+
+			// Bovenbalk met de knoppen voor instellingen en informatie
+			StackLayout bovenbalkLayout = new StackLayout
+			{
+				Orientation = StackOrientation.Horizontal,
+				HorizontalOptions = LayoutOptions.FillAndExpand,
+				VerticalOptions = LayoutOptions.Fill
+			};
+			Grid.SetRow(bovenbalkLayout, 1);
+			Grid.SetColumn(bovenbalkLayout, 1);
+
+			LoonPortaalSettingsButton = new Button
+			{
+				Text = "\uE4E5",
+				FontFamily = "FAS",
+				FontSize = 26,
+				Padding = new Thickness(20, 15),
+				HorizontalOptions = LayoutOptions.StartAndExpand,
+				VerticalOptions = LayoutOptions.Center
+			};
+			LoonPortaalSettingsButton.SetDynamicResource(Button.TextColorProperty, "TitleColor");
+			LoonPortaalSettingsButton.SetDynamicResource(BackgroundColorProperty, "Success");
+			LoonPortaalSettingsButton.Pressed += OnLoonPortaalSettingsPressed;
+			bovenbalkLayout.Children.Add(LoonPortaalSettingsButton);
+
+			Button informatieButton = new Button
+			{
+				Text = "\uF05A",
+				FontFamily = "FAS",
+				FontSize = 26,
+				HorizontalOptions = LayoutOptions.EndAndExpand,
+				VerticalOptions = LayoutOptions.Center
+			};
+			informatieButton.SetDynamicResource(Button.TextColorProperty, "TitleColor");
+			informatieButton.SetDynamicResource(BackgroundColorProperty, "Primary");
+			informatieButton.Pressed += OnInformatieClicked;
+			bovenbalkLayout.Children.Add(informatieButton);
+			grid.Children.Add(bovenbalkLayout);
+
+			langeInformatiePinCodeLabel = new Label
+			{
+				IsVisible = false,
+				HorizontalOptions = LayoutOptions.FillAndExpand,
+				VerticalOptions = LayoutOptions.Fill,
+				Text = "Via 'Instellingen' kunt u aangeven dat u met een pincode of met FaceID of TouchID wilt inloggen. Dan is deze knop ook beschikbaar.",
+				Padding = new Thickness(5)
+			};
+			langeInformatiePinCodeLabel.SetDynamicResource(BackgroundColorProperty, "Info");
+			langeInformatiePinCodeLabel.SetDynamicResource(Label.TextColorProperty, "LabelColor");
+			Grid.SetRow(langeInformatiePinCodeLabel, 2);
+			Grid.SetColumn(langeInformatiePinCodeLabel, 0);
+			Grid.SetColumnSpan(langeInformatiePinCodeLabel, 3);
+			grid.Children.Add(langeInformatiePinCodeLabel);
+
+			Label titelLabel = new Label
+			{
+				HorizontalOptions = LayoutOptions.Center,
+				VerticalOptions = LayoutOptions.Start,
+				FontSize = 50,
+				FontAttributes = FontAttributes.Bold,
+				HorizontalTextAlignment = TextAlignment.Center,
+				FormattedText = new FormattedString
+				{
+					Spans =
+					{
+						new Span { Text = "Mijn\n" },
+						new Span { Text = "Alvivio" }
+					}
+				}
+			};
+			titelLabel.SetDynamicResource(Label.TextColorProperty, "TitleColor");
+			Grid.SetRow(titelLabel, 3);
+			Grid.SetColumn(titelLabel, 1);
+			grid.Children.Add(titelLabel);
+
+			// Inloggen met gebruikersnaam en wachtwoord
+			LayoutLoginWithUsername = new StackLayout();
+			Grid.SetRow(LayoutLoginWithUsername, 5);
+			Grid.SetColumn(LayoutLoginWithUsername, 1);
+
+			SelecteerGebruikerButton = new Button
+			{
+				Text = "Kies een gebruiker",
+				FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Button)),
+				VerticalOptions = LayoutOptions.FillAndExpand,
+				IsVisible = true,
+				Margin = new Thickness(0, 10),
+				HorizontalOptions = LayoutOptions.FillAndExpand
+			};
+			SelecteerGebruikerButton.Pressed += OnKiesGebruikerClicked;
+			SelecteerGebruikerButton.SetDynamicResource(BackgroundColorProperty, "LoginButtonColor");
+			SelecteerGebruikerButton.SetDynamicResource(Button.TextColorProperty, "TitleColor");
+			LayoutLoginWithUsername.Children.Add(SelecteerGebruikerButton);
+
+			StackLayout gebruikersnaamLayout = new StackLayout { Spacing = 10 };
+			Label gebruikersnaamLabel = new Label
+			{
+				Text = "Gebruikersnaam",
+				FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label))
+			};
+			gebruikersnaamLabel.SetDynamicResource(Label.TextColorProperty, "TitleColor");
+			gebruikersnaamLayout.Children.Add(gebruikersnaamLabel);
+
+			gebruikersnaam = new Entry
+			{
+				Keyboard = Keyboard.Email,
+				PlaceholderColor = Device.RuntimePlatform == Device.Android ? Color.White : Color.Default,
+				BackgroundColor = Device.RuntimePlatform == Device.Android ? Color.FromHex("#11ffffff") : Color.Default,
+				TextColor = Device.RuntimePlatform == Device.Android ? Color.White : Color.Default
+			};
+			gebruikersnaam.Completed += OnGebruikersnaamEnterPressed;
+			gebruikersnaam.Effects.Add(new AutofillEffect { Type = AutofillContentType.Username });
+			gebruikersnaamLayout.Children.Add(gebruikersnaam);
+			LayoutLoginWithUsername.Children.Add(gebruikersnaamLayout);
+
+			isWachtwoordZichtbaarSwitch = new Xamarin.Forms.Switch
+			{
+				HorizontalOptions = LayoutOptions.Start,
+				IsToggled = false
+			};
+			isWachtwoordZichtbaarSwitch.SetDynamicResource(Xamarin.Forms.Switch.OnColorProperty, "SwitchIsOnColor");
+
+			StackLayout wachtwoordLayout = new StackLayout { Spacing = 10 };
+			Label wachtwoordLabel = new Label
+			{
+				Text = "Wachtwoord",
+				FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label))
+			};
+			wachtwoordLabel.SetDynamicResource(Label.TextColorProperty, "TitleColor");
+			wachtwoordLayout.Children.Add(wachtwoordLabel);
+
+			wachtwoord = new Entry
+			{
+				Keyboard = Keyboard.Default,
+				IsPassword = true,
+				BackgroundColor = Device.RuntimePlatform == Device.Android ? Color.FromHex("#11ffffff") : Color.Default,
+				TextColor = Device.RuntimePlatform == Device.Android ? Color.White : Color.Default
+			};
+			wachtwoord.Completed += OnWachtwoordEnterPressed;
+			wachtwoord.Effects.Add(new AutofillEffect { Type = AutofillContentType.Password });
+
+			// Het wachtwoord wordt getoond zolang de schakelaar 'Toon wachtwoord' aan staat
+			DataTrigger toonWachtwoordTrigger = new DataTrigger(typeof(Entry))
+			{
+				Binding = new Binding("IsToggled", source: isWachtwoordZichtbaarSwitch),
+				Value = "True"
+			};
+			toonWachtwoordTrigger.Setters.Add(new Setter { Property = Entry.IsPasswordProperty, Value = false });
+			wachtwoord.Triggers.Add(toonWachtwoordTrigger);
+
+			DataTrigger verbergWachtwoordTrigger = new DataTrigger(typeof(Entry))
+			{
+				Binding = new Binding("IsToggled", source: isWachtwoordZichtbaarSwitch),
+				Value = "False"
+			};
+			verbergWachtwoordTrigger.Setters.Add(new Setter { Property = Entry.IsPasswordProperty, Value = true });
+			wachtwoord.Triggers.Add(verbergWachtwoordTrigger);
+
+			wachtwoordLayout.Children.Add(wachtwoord);
+			LayoutLoginWithUsername.Children.Add(wachtwoordLayout);
+
+			StackLayout toonWachtwoordLayout = new StackLayout
+			{
+				Orientation = StackOrientation.Horizontal,
+				IsVisible = false,
+				Spacing = 10
+			};
+			toonWachtwoordLayout.Children.Add(isWachtwoordZichtbaarSwitch);
+			Label toonWachtwoordLabel = new Label
+			{
+				Text = "Toon wachtwoord",
+				VerticalTextAlignment = TextAlignment.Center,
+				FontSize = 15
+			};
+			toonWachtwoordLabel.SetDynamicResource(Label.TextColorProperty, "TitleColor");
+			toonWachtwoordLayout.Children.Add(toonWachtwoordLabel);
+			LayoutLoginWithUsername.Children.Add(toonWachtwoordLayout);
+
+			aanmeldButton = new Button
+			{
+				Margin = new Thickness(0, 20),
+				Text = "Aanmelden",
+				FontSize = 20,
+				HeightRequest = 85
+			};
+			aanmeldButton.SetDynamicResource(Button.TextColorProperty, "TitleColor");
+			aanmeldButton.SetDynamicResource(BackgroundColorProperty, "LoginButtonColor");
+			aanmeldButton.Clicked += OnLoginButtonClicked;
+			LayoutLoginWithUsername.Children.Add(aanmeldButton);
+			grid.Children.Add(LayoutLoginWithUsername);
+
+			// Inloggen als een eerder opgeslagen gebruiker
+			LayoutLoginWithCode = new StackLayout();
+			Grid.SetRow(LayoutLoginWithCode, 5);
+			Grid.SetColumn(LayoutLoginWithCode, 1);
+
+			Label inloggenAlsLabel = new Label
+			{
+				Text = "Inloggen als ...",
+				HorizontalOptions = LayoutOptions.FillAndExpand,
+				FontSize = 21,
+				Margin = new Thickness(5, 15, 5, 5)
+			};
+			inloggenAlsLabel.SetDynamicResource(Label.TextColorProperty, "TitleColor");
+			LayoutLoginWithCode.Children.Add(inloggenAlsLabel);
+
+			loginListView = new ListView
+			{
+				HasUnevenRows = true
+			};
+			loginListView.SetDynamicResource(BackgroundColorProperty, "Primary");
+			loginListView.ItemTemplate = CreateUserTemplate();
+			loginListView.ItemSelected += OnUserSelected;
+			LayoutLoginWithCode.Children.Add(loginListView);
+			grid.Children.Add(LayoutLoginWithCode);
+
+			// Knoppen voor de test-accounts
+			DebugAccountsLayout = new FlexLayout
+			{
+				HorizontalOptions = LayoutOptions.FillAndExpand,
+				VerticalOptions = LayoutOptions.Fill,
+				HeightRequest = 50
+			};
+			Grid.SetColumn(DebugAccountsLayout, 1);
+			Grid.SetRow(DebugAccountsLayout, 7);
+
+			Button maakTestAccountButton(string tekst)
+			{
+				return new Button
+				{
+					Margin = new Thickness(5),
+					Padding = new Thickness(5),
+					HorizontalOptions = LayoutOptions.FillAndExpand,
+					Text = tekst,
+					TextColor = Color.White,
+					BackgroundColor = Color.Red
+				};
+			}
+
+			loginKroket = maakTestAccountButton("F. Kroket");
+			DebugAccountsLayout.Children.Add(loginKroket);
+			loginBoef = maakTestAccountButton("B. Boef");
+			DebugAccountsLayout.Children.Add(loginBoef);
+			loginTestWG = maakTestAccountButton("Test Beheer");
+			DebugAccountsLayout.Children.Add(loginTestWG);
+			loginTestKlant = maakTestAccountButton("123456");
+			DebugAccountsLayout.Children.Add(loginTestKlant);
+			grid.Children.Add(DebugAccountsLayout);
+
+			Content = grid;
+		}
     }
 }
