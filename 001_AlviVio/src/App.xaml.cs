@@ -258,6 +258,7 @@ namespace AlviVio
         private async Task<LoonPortaalLoginSettings> GetLoonPortaalSettings(string username)
         {
             LoonPortaalLoginSettings loginSettings = null;
+            var vorigePagina = CurrentAppPage;
             try
             {
                 var deSettingsJSON = await SecureStorage.GetAsync(LoonPortaalLoginSettings.GetSecureStorageKeyForUser(username));
@@ -281,7 +282,7 @@ namespace AlviVio
 
                         // After a successful biometric check, the stored secret is also checked
                         // with the user name as input.
-                        if (!loginSettings.CheckGeheim(loginSettings.Gebruikersnaam))
+                        if (!loginSettings.CheckGeheim(loginSettings.DeviceToken))
                         {
                             throw new Exception("Not authorized");
                         }
@@ -306,8 +307,8 @@ namespace AlviVio
                     else if (loginSettings.InlogType == UserInlogType.Wachtwoord)
                     {
                         string message = "Geef het wachtwoord op die hoort bij gebruiker " + loginSettings.Gebruikersnaam;
-                        var pinCodeFromUser = await UserDialogs.Instance.PromptAsync(message, @"Pincode instellen", "OK", "Annuleren", "XXXXXX",
-                            InputType.Number);
+                        var pinCodeFromUser = await UserDialogs.Instance.PromptAsync(message, @"Wachtwoord controleren", "OK", "Annuleren", "Wachtwoord",
+                            InputType.Password);
                         if (pinCodeFromUser.Ok)
                         {
                             if (!loginSettings.CheckGeheim(pinCodeFromUser.Text))
@@ -329,6 +330,7 @@ namespace AlviVio
             }
             catch (Exception ex)
             {
+                CurrentAppPage = vorigePagina;
                 Log.WriteLine("Fout bij openen gegevens", ex.Message, ex.StackTrace);
                 return null;
             }
@@ -670,7 +672,7 @@ namespace AlviVio
                         {
                             return; //controle op iOS dat de notificatie niet  2 keer wordt afgehandeld.
                         }
-                        currentNotificationID = nID as string;
+                        currentNotificationID = nID as string ?? "";
 
                         data.TryGetValue("notificationType", out object nType);
 

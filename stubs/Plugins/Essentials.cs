@@ -54,6 +54,7 @@ namespace Xamarin.Essentials
     {
         public static DevicePlatform Platform => DevicePlatform.Android;
         public static DeviceType DeviceType => DeviceType.Physical;
+        public static string Name => Environment.MachineName;
         public static Version Version => new Version(11, 0);
     }
 

@@ -4,7 +4,6 @@ using System.Linq;
 using AlviVio.Interfaces;
 using AlviVio.Mobile.Web;
 using AlviVio.ViewModels;
-using Xamarin.Essentials;
 using Xamarin.Forms;
 
 namespace AlviVio.Pages
@@ -21,7 +20,7 @@ namespace AlviVio.Pages
             Toon("Informatie", new List<InfoViewModel>
             {
                 Info("App", "Mijn AlviVio"),
-                Info("Versie", versie != null ? $"{versie.GetBuildNumber()} ({versie.GetVersionNumber()})" : VersionTracking.CurrentVersion),
+                Info("Versie", versie != null ? $"{versie.GetBuildNumber()} ({versie.GetVersionNumber()})" : "onbekend"),
                 Info("Over de app", "Met deze app bekijkt u uw dossier en uw gegevens, en registreert u uw tijd bij uw salarisadministratie."),
             });
         }
