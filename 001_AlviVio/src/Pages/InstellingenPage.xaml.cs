@@ -44,27 +44,30 @@ namespace AlviVio.Pages
         }
 
         /// <summary>
-        /// The widgets are created in code; the Clicked handler at the bottom is never attached
-        /// here, and the test button starts hidden.
+        /// The widgets are created in code, each wired here to its handler.
         /// </summary>
         private void InitializeComponent()
         {
             this.SetDynamicResource(BackgroundColorProperty, "ListviewBackgroundColor");
 
             loginTypePicker = CreatePicker("Kies een manier om in te loggen");
+            loginTypePicker.SelectedIndexChanged += LoginTypePicker_SelectedIndexChanged;
             autoLogoutSwitch = CreateSwitch();
+            autoLogoutSwitch.Toggled += AutoLogout_OnToggled;
             notificatieSwitch = CreateSwitch();
             notificatieSwitch.IsToggled = false;
+            notificatieSwitch.Toggled += Notificaties_OnToggled;
             themePicker = CreatePicker("Kies een Weergavemodus");
 
             testNotificatieButton = new Button
             {
-                IsVisible = false,
+                IsVisible = true,
                 Text = "Stuur een test-notificatie",
                 Margin = new Thickness(5, 5)
             };
             testNotificatieButton.SetDynamicResource(Button.TextColorProperty, "TitleColor");
             testNotificatieButton.SetDynamicResource(BackgroundColorProperty, "Primary");
+            testNotificatieButton.Clicked += TestNotificatieButton_Clicked;
 
             darkLightThemeLabel = CreateInfoLabel(
                 "Kies hiermee of de app opstart in de donkere weergave, de lichte weergave of met de systeeminstellingen.");
@@ -268,6 +271,8 @@ namespace AlviVio.Pages
         protected override void OnAppearing()
         {
             base.OnAppearing();
+            // The handlers return while IsBusy, so showing the current values below runs none of them.
+            IsBusy = true;
 
             // The items are loaded here rather than in the constructor, so the stored selection is
             // applied again each time the page is shown.
@@ -277,6 +282,8 @@ namespace AlviVio.Pages
             // The picker runs Wachtwoord, Pincode, FaceID; Geen (not remembered) shows Wachtwoord.
             loginTypePicker.SelectedIndex =
                 App.CurrentUser.InlogType == UserInlogType.PINCode ? 1 : App.CurrentUser.InlogType == UserInlogType.FaceID ? 2 : 0;
+            autoLogoutSwitch.IsToggled = App.AutomatischUitloggenOpAchtergrond;
+            testNotificatieButton.IsEnabled = notificatieSwitch.IsToggled = App.CurrentUser.ReceivesNotifications;
 
 
             themePicker.ItemsSource =
@@ -301,6 +308,7 @@ namespace AlviVio.Pages
             // has been filled.
             themePicker.SelectedIndex =
                 (int)App.AppTheme;
+            IsBusy = false;
         }
 
         protected override async void OnDisappearing()
@@ -312,7 +320,7 @@ namespace AlviVio.Pages
 
             Log.WriteLine("INSTELLINGEN",
                 $"Going to change:" +
-                $"EnumHelper.GetDescriptions(typeof(AppTheme))[this.themePicker.SelectedIndex] '{Enum.GetNames(typeof(Interfaces.Theme))[this.themePicker.SelectedIndex]}'");
+                $"Enum.GetNames(typeof(Interfaces.Theme))[this.themePicker.SelectedIndex] '{Enum.GetNames(typeof(Interfaces.Theme))[this.themePicker.SelectedIndex]}'");
 
 
             Log.WriteLine("INSTELLINGEN",
@@ -531,7 +539,11 @@ namespace AlviVio.Pages
             }
             else if (loginTypeIndex == 1) // Pincode
             {
-                UserDialogs.Instance.Alert("Pincode instellen", "Deze optie is nog niet beschikbaar. Neem contact op met het Loon-team voor hulp.");
+                await RegisterForPincodeAsync();
+            }
+            else if (loginTypeIndex == 2) // FaceID
+            {
+                await SetFaceIDFunction();
             }
         }
 
