@@ -90,6 +90,14 @@ namespace AlviVio
 
             MainPage = new LoginPage();
             InitializeComponent();
+            // The menu's dark-mode switch sends its choice; SetTheme's own message comes from "App".
+            MessagingCenter.Subscribe<string, Interfaces.Theme>(this, "ThemeModeChanged", (sender, theme) =>
+            {
+                if (sender == "App") return;
+                AppTheme = theme;
+                SecureStorage.SetAsync(AppKeys.THEME_MODE, theme.ToString().ToUpperInvariant());
+                SetTheme(theme);
+            });
         }
 
         protected override void OnStart()
@@ -126,6 +134,7 @@ namespace AlviVio
                 return;
             }
 
+            CurrentUser?.SaveUserState();
             Current.SavePropertiesAsync();
         }
 
@@ -613,9 +622,11 @@ namespace AlviVio
                     return;
 
                 case Interfaces.Theme.Light:
+                    Application.Current.Resources = new MLDLightTheme();
                     break;
 
                 case Interfaces.Theme.Dark:
+                    Application.Current.Resources = new MLDDarkTheme();
                     break;
                 default:
                     Application.Current.Resources = new MLDLightTheme();

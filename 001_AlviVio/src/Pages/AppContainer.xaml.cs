@@ -26,6 +26,7 @@ namespace AlviVio.Pages
             IsPresented = true;
 
             Detail = new NavigationPage(new DossierPage());
+            App.CurrentAppPage = AppPageEnum.Dossier;
 
             // Fire-and-forget: the constructor returns before user data arrives, so the menu stays
             // uninitialised until then.
@@ -164,6 +165,7 @@ namespace AlviVio.Pages
                 }
 
                 Detail = page;
+                App.CurrentAppPage = pageEnum;
                 // On tablets the menu stays open next to the new page; on phones it closes.
                 IsPresented = (Device.Idiom == TargetIdiom.Tablet);
             }
