@@ -1,5 +1,5 @@
 using AlviVio.Models;
-using AlviVio.Utils.Utilities;
+using static AlviVio.Utils.Utilities;
 using System.Collections.Generic;
 using Xamarin.Forms;
 

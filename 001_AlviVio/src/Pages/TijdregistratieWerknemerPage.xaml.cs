@@ -1,11 +1,12 @@
-using FontAwesome;
-using AlviVio.ApiModels;
-using AlviVio.Class;
-using AlviVio.Controllers;
+using AlviVio.Mobile.Web;
+using AlviVio.Pages.DetailPages;
+using AlviVio.ViewModels;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using Tijdregistratie = AlviVio.Mobile.Web.TijdregistratieModel;
 
 namespace AlviVio.Pages
 {
@@ -88,16 +89,10 @@ namespace AlviVio.Pages
             RegistratieListView.SetDynamicResource(ListView.SeparatorColorProperty, "Primary");
             RegistratieListView.ItemSelected += OnOpenRegistratie;
 
-            GroupHeaderTemplateLoader groupHeaderLoader = new GroupHeaderTemplateLoader();
-            DataTemplate groupHeaderTemplate = new DataTemplate(groupHeaderLoader.LoadDataTemplate);
-            groupHeaderLoader.parentValues = new object[] { groupHeaderTemplate, RegistratieListView, layout, this };
-            groupHeaderLoader.root = this;
+            DataTemplate groupHeaderTemplate = CreateGroupHeaderTemplate();
             RegistratieListView.GroupHeaderTemplate = groupHeaderTemplate;
 
-            ItemTemplateLoader itemLoader = new ItemTemplateLoader();
-            DataTemplate itemTemplate = new DataTemplate(itemLoader.LoadDataTemplate);
-            itemLoader.parentValues = new object[] { itemTemplate, RegistratieListView, layout, this };
-            itemLoader.root = this;
+            DataTemplate itemTemplate = TijdregistratieWerkgeverPage.RegistratieDataTemplate;
             RegistratieListView.ItemTemplate = itemTemplate;
 
             layout.Children.Add(RegistratieListView);
@@ -165,7 +160,7 @@ namespace AlviVio.Pages
                 OnPropertyChanged();
             }
         }
-        DateTime _dateChosen;
+        DateTime _dateChosen = DateTime.Today;
         public DateTime DateChosen 
         {
             set 
@@ -182,6 +177,7 @@ namespace AlviVio.Pages
             InitializeComponent();
             GetRegistratie();
         }
+        List<Tijdregistratie> Registraties = new List<Tijdregistratie>();
         bool _loading = false;
         public bool Loading 
         {
@@ -194,7 +190,9 @@ namespace AlviVio.Pages
         }
         async void GetRegistratie() 
         {
-            await ActionGetTijdregistratieWerknemer(Globals.Caddress, Globals.loggedInEmp, Date, Date);
+            SyncWerkgeverModel maand = await App.CurrentUser.GetSynchronisatieModel(new DateTime(_dateChosen.Year, _dateChosen.Month, 1), new DateTime(_dateChosen.Year, _dateChosen.Month, 1).AddMonths(1).AddDays(-1));
+            Registraties = maand?.AlleRegistraties() ?? new List<Tijdregistratie>();
+            BindingContext = new AlviVioCalendarViewModel(_dateChosen, Registraties, maand?.Werknemers.SelectMany(wn => wn.Dienstverbanden).ToList(), App.CurrentUser.Usertype);
             RegistratieListView.SelectedItem = null;
             List<DateTime> list = new List<DateTime>();
             foreach (Tijdregistratie tijdregistratie in Registraties)
@@ -226,6 +224,30 @@ namespace AlviVio.Pages
                 Navigation.PushModalAsync(new TijdregistratieFormulier());
             }
             
+        }
+        /// <summary>
+        /// Each group in the list gets this header; the template factory runs once per header cell,
+        /// so every group gets its own label instance.
+        /// </summary>
+        private DataTemplate CreateGroupHeaderTemplate()
+        {
+            return new DataTemplate(() =>
+            {
+                var headerLabel = new Label
+                {
+                    Padding = new Thickness(25, 8, 0, 5),
+                    FontSize = 18,
+                    FontAttributes = FontAttributes.Bold
+                };
+                headerLabel.SetBinding(Label.TextProperty, "Header");
+                // Dynamic resources follow theme changes at runtime; a missing key leaves the
+                // default colour.
+                headerLabel.SetDynamicResource(VisualElement.BackgroundColorProperty, "Primary");
+                headerLabel.SetDynamicResource(Label.TextColorProperty, "TitleColor");
+
+                // Header cells must be cells, not bare views.
+                return new ViewCell { View = headerLabel };
+            });
         }
     }
 }

@@ -149,6 +149,12 @@ namespace AlviVio.ViewModels
 
         ObservableCollection<SpecialDate> _registratieDates;
 
+        /// <summary>
+        /// The calendar's selected date, and the date whose registrations are shown.
+        /// </summary>
+        public DateTime? SelectedDate => Date;
+        public DateTimeEventArgs DateCommand { get; set; }
+
         public ICommand OnDateChosen => new Command<object>((obj) => {
         });
     }

@@ -63,6 +63,10 @@ namespace AlviVio.Mobile.Web
 
         [Newtonsoft.Json.JsonIgnore]
         public string IconType => "Tijdregistratie";
+        [Newtonsoft.Json.JsonIgnore]
+        public DateTime roosterdatum => Datum;
+        [Newtonsoft.Json.JsonIgnore]
+        public string calendarId => ID.ToString();
 
         /// <summary>
         /// Timespan.

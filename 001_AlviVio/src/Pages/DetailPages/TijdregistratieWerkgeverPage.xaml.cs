@@ -4,17 +4,17 @@ using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Acr.UserDialogs;
-using FontAwesome;
-using AlviVio.Pages.GlobalPages;
-using AlviVio.ViewModels.Classes;
-using AlviVio.ViewModels.DataServices;
-using AlviVio.ViewModels.Enums;
+using AlviVio.Mobile.Web;
+using AlviVio.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using XamForms.Controls;
 using Button = Xamarin.Forms.Button;
 using TextAlignment = Xamarin.Forms.TextAlignment;
 using TextAlignmentConverter = Xamarin.Forms.TextAlignmentConverter;
+using InlineValidationEntry = Xamarin.Forms.Entry;
+using RegistratieCell = AlviVio.Mobile.Web.TijdregistratieModel;
+using RegistratieDataManagerExtension = AlviVio.Pages.DetailPages.RegistratieDataManager;
 
 namespace AlviVio.Pages.DetailPages
 {
@@ -41,6 +41,7 @@ namespace AlviVio.Pages.DetailPages
         /// </summary>
         private static readonly Regex _cijferPreferredRegEx = new Regex("^[1-9]+(([0]?(\\.|,)(50|49|48|47|46|45|44|43|42|41|40|25|24|23|22|21|20)|(50|25))?)$");
         private static readonly StepInput stepInput;
+        private AlviVioCalendarViewModel calendar = new AlviVioCalendarViewModel(DateTime.Today, new List<TijdregistratieModel>(), new List<DienstverbandModel>(), UserType.Werkgever) { DateCommand = new DateTimeEventArgs(DateTime.Today) };
 
         private bool CanClickRightArrow => (int) ((DateTimeEventArgs) calendar.DateCommand).Date.Month.CompareTo(DateTime.Today.Month) <= 0;
         #endregion
@@ -70,6 +71,7 @@ namespace AlviVio.Pages.DetailPages
         public TijdregistratieWerkgeverPage()
         {
             this.InitializeComponent();
+            BindingContext = calendar;
 
             //dynamic list view heigth
             if (RegistratieListView.HeightRequest == -1)
@@ -164,8 +166,8 @@ namespace AlviVio.Pages.DetailPages
                 HasUnevenRows = true,
                 IsGroupingEnabled = true,
                 VerticalOptions = LayoutOptions.Fill,
-                GroupHeaderTemplate = new DataTemplate(LoadGroupHeaderTemplate),
-                ItemTemplate = new DataTemplate(LoadRegistratieTemplate)
+                GroupHeaderTemplate = CreateGroupHeaderTemplate(),
+                ItemTemplate = RegistratieDataTemplate
             };
             RegistratieListView.SetDynamicResource(VisualElement.BackgroundColorProperty, "ListviewBackgroundColor");
             RegistratieListView.SetDynamicResource(ListView.SeparatorColorProperty, "Primary");
@@ -208,7 +210,7 @@ namespace AlviVio.Pages.DetailPages
 
             // Moves to the first day of the following month, using the year from the event
             // arguments.
-            calendar.DateCommand = (object)new DateTimeEventArgs(new DateTime(e.Date.Year, calendar.DateCommand.Date.Month + 1, 1), false);
+            calendar.DateCommand = new DateTimeEventArgs(new DateTime(e.Date.Year, e.Date.Month, 1));
             dateLabel.Text = ((DateTimeEventArgs)calendar.DateCommand).Date.Day + " " + ((DateTimeEventArgs)calendar.DateCommand).Date.ToString("MMMM") + " " + ((DateTimeEventArgs)calendar.DateCommand).Date.Year;
         }
 
@@ -216,7 +218,7 @@ namespace AlviVio.Pages.DetailPages
         {
             // Moves to the first day of the previous month, using the year from the event
             // arguments.
-            calendar.DateCommand = (object)new DateTimeEventArgs(new DateTime(e.Date.Year, calendar.DateCommand.Date.Month - 1, 1), false);
+            calendar.DateCommand = new DateTimeEventArgs(new DateTime(e.Date.Year, e.Date.Month, 1));
             dateLabel.Text = ((DateTimeEventArgs)calendar.DateCommand).Date.Day + " " + ((DateTimeEventArgs)calendar.DateCommand).Date.ToString("MMMM") + " " + ((DateTimeEventArgs)calendar.DateCommand).Date.Year;
         }
 
@@ -264,7 +266,7 @@ namespace AlviVio.Pages.DetailPages
 
             var manager = new RegistratieDataManager();
 
-            var registraties = manager.GetRegistraties(GlobalUser.Persoon.Id);
+            var registraties = manager.GetRegistraties(App.CurrentUser.ID);
 
             bool withRegistraties = aantalRegistratiesFilterSwitch.On;
 
@@ -276,7 +278,7 @@ namespace AlviVio.Pages.DetailPages
             // The result is ordered by ascending key.
             Dictionary<int, List<RegistratieCell>>  list =  manager.GetRegistratiesAndPrivates(localizedRegistraties, 
                     withRegistraties ? RegistratieFilter.Normal : RegistratieFilter.Alles, 
-                    GlobalUser.Werkgever, 
+                    App.CurrentUser.Me, 
                     DateTime.Parse(calendar.SelectedDate?.ToString("dd-MM-yyyy") ?? DateTime.MinValue.ToString("dd-MM-yyyy")), 
                      e.NewTextValue)
                 .OrderBy(x => x.Key).ToDictionary(x => x.Key, x => x.Value);
@@ -311,7 +313,7 @@ namespace AlviVio.Pages.DetailPages
 
             var manager = new RegistratieDataManager();
 
-            var registraties = manager.GetRegistraties(GlobalUser.Persoon.Id);
+            var registraties = manager.GetRegistraties(App.CurrentUser.ID);
 
             bool withRegistraties = ((SwitchCell)sender).On;
 
@@ -319,7 +321,7 @@ namespace AlviVio.Pages.DetailPages
 
             Dictionary<int, List<RegistratieCell>>  list = manager.GetRegistratiesAndPrivates(localizedRegistraties, 
                     withRegistraties ? RegistratieFilter.Normal : RegistratieFilter.Alles, 
-                    GlobalUser.Werkgever, 
+                    App.CurrentUser.Me, 
                     DateTime.Parse(calendar.SelectedDate?.ToString("dd-MM-yyyy") ?? DateTime.MinValue.ToString("dd-MM-yyyy")), 
                      zoekWerknemerEntry.Text)
                 .OrderBy(x => x.Key).ToDictionary(x => x.Key, x => x.Value);
@@ -344,5 +346,170 @@ namespace AlviVio.Pages.DetailPages
         }
 
         #endregion
+
+        private DataTemplate CreateGroupHeaderTemplate()
+        {
+            return new DataTemplate(() =>
+            {
+                var headerLabel = new Label
+                {
+                    HorizontalOptions = LayoutOptions.FillAndExpand,
+                    Padding = new Thickness(25, 8, 0, 5),
+                    FontSize = 18,
+                    FontAttributes = FontAttributes.Bold
+                };
+                // "Header" is resolved against each group object, so every group type shown here
+                // needs a Header property.
+                headerLabel.SetBinding(Label.TextProperty, "Header");
+                // Dynamic resources follow the theme, so the header colours change when
+                // "TitleColor" or "Primary" is replaced at runtime, without rebuilding the list.
+                headerLabel.SetDynamicResource(Label.TextColorProperty, "TitleColor");
+
+                var headerLayout = new StackLayout
+                {
+                    Orientation = StackOrientation.Horizontal
+                };
+                headerLayout.SetDynamicResource(VisualElement.BackgroundColorProperty, "Primary");
+                headerLayout.Children.Add(headerLabel);
+
+                // The list expects a cell as a header template, so the layout is wrapped in a
+                // ViewCell.
+                return new ViewCell { View = headerLayout };
+            });
+        }
+
+        internal static readonly DataTemplate RegistratieDataTemplate = new DataTemplate(new ListviewItemTemplate().LoadDataTemplate);
+
+        private List<RegistratiesViewModel> GetListViewRegistraties(DateTime datum)
+        {
+            var manager = new RegistratieDataManager();
+            var groepen = new List<RegistratiesViewModel>();
+            foreach (var werknemer in manager.GetRegistratiesAndPrivates(RegistratieDataManagerExtension.GetLocalizedRegistraties(manager.GetRegistraties(App.CurrentUser.ID)), aantalRegistratiesFilterSwitch.On ? RegistratieFilter.Normal : RegistratieFilter.Alles, App.CurrentUser.Me, datum, zoekWerknemerEntry.Text))
+            {
+                var groep = new RegistratiesViewModel { ID = werknemer.Key, Header = RegistratieDataManager.Maand.Werknemers.Find(wn => wn.fkWerknemerID == werknemer.Key).Label };
+                groep.AddRange(werknemer.Value);
+                groepen.Add(groep);
+            }
+            return groepen;
+        }
+
+        private sealed class StepInput
+        {
+            public delegate void OnSteppedDelegate(StepInput stepInput);
+            public OnSteppedDelegate OnIncreaseStepped, OnDecreaseStepped;
+        }
+
+		private sealed class ListviewItemTemplate
+		{
+			internal object LoadDataTemplate()
+			{
+				var iconLabel = new Label
+				{
+					Text = "\uF017",
+					Padding = new Thickness(0, 5, 5, 5),
+					FontFamily = "FAR",
+					VerticalTextAlignment = TextAlignment.Center,
+					FontSize = 26
+				};
+				iconLabel.SetDynamicResource(Label.TextColorProperty, "TitleColor");
+				iconLabel.Triggers.Add(MaakDataTrigger("IconType", "Tijdregistratie", Label.TextProperty, "\uF017"));
+				iconLabel.Triggers.Add(MaakDataTrigger("IconType", "Werkschema", Label.TextProperty, "\uE1D1"));
+				iconLabel.Triggers.Add(MaakDataTrigger("IconType", "Dienstverband", Label.TextProperty, "\uF2BB"));
+				iconLabel.Triggers.Add(MaakKleurTrigger("Gegenereerd", "WerkschemaColor"));
+				iconLabel.Triggers.Add(MaakKleurTrigger("Ingevoerd", "IngevoerdColor"));
+				iconLabel.Triggers.Add(MaakKleurTrigger("Goedgekeurd", "GoedgekeurdColor"));
+				iconLabel.Triggers.Add(MaakKleurTrigger("Afgekeurd", "AfgekeurdColor"));
+				iconLabel.Triggers.Add(MaakKleurTrigger("AfgekeurdAdmin", "AfgekeurdAdminColor"));
+				iconLabel.Triggers.Add(MaakKleurTrigger("Gewijzigd", "GewijzigdColor"));
+				iconLabel.Triggers.Add(MaakKleurTrigger("Verwerkt", "VerwerktColor"));
+				iconLabel.Triggers.Add(MaakKleurTrigger("Verwijdert", "VerwijdertColor"));
+				iconLabel.Triggers.Add(MaakKleurTrigger("Afgevoerd", "VerwijdertColor"));
+				iconLabel.Triggers.Add(MaakKleurTrigger("GewijzigdWerkgever", "GewijzigdWerkgeverColor"));
+				iconLabel.Triggers.Add(MaakDataTrigger("StatusStringWeergave", "", VisualElement.IsVisibleProperty, false));
+
+				var titelLabel = new Label
+				{
+					FontAttributes = FontAttributes.Bold,
+					FontSize = 16
+				};
+				titelLabel.SetBinding(Label.TextProperty, "ListviewTitleString");
+				titelLabel.SetDynamicResource(Label.TextColorProperty, "LabelColor");
+
+				var detailLabel = new Label
+				{
+					HorizontalTextAlignment = TextAlignment.Start
+				};
+				detailLabel.SetBinding(Label.TextProperty, "ListviewDetailString");
+				detailLabel.SetDynamicResource(Label.TextColorProperty, "LighterLabelColor");
+
+				var tekstStackLayout = new StackLayout
+				{
+					Orientation = StackOrientation.Vertical,
+					HorizontalOptions = LayoutOptions.FillAndExpand,
+					Children = { titelLabel, detailLabel }
+				};
+
+				var statusLabel = new Label
+				{
+					TextColor = Color.FromRgb(255, 128, 0),
+					HorizontalTextAlignment = TextAlignment.End,
+					FontAttributes = FontAttributes.Italic,
+					VerticalTextAlignment = TextAlignment.Center
+				};
+				statusLabel.SetBinding(Label.TextProperty, "StatusStringWeergave");
+				statusLabel.Triggers.Add(MaakKleurTrigger("Gegenereerd", "WerkschemaColor"));
+				statusLabel.Triggers.Add(MaakKleurTrigger("Ingevoerd", "IngevoerdColor"));
+				statusLabel.Triggers.Add(MaakKleurTrigger("Goedgekeurd", "GoedgekeurdColor"));
+				statusLabel.Triggers.Add(MaakKleurTrigger("Afgekeurd", "AfgekeurdColor"));
+
+				var afgekeurdAdminTrigger = MaakKleurTrigger("Afgekeurd", "AfgekeurdAdminColor");
+				afgekeurdAdminTrigger.Setters.Add(new Setter { Property = Label.TextProperty, Value = "Afgekeurd" });
+				statusLabel.Triggers.Add(afgekeurdAdminTrigger);
+
+				statusLabel.Triggers.Add(MaakKleurTrigger("Gewijzigd", "GewijzigdColor"));
+
+				var gewijzigdWerkgeverTrigger = MaakKleurTrigger("GewijzigdWerkgever", "GewijzigdWerkgeverColor");
+				gewijzigdWerkgeverTrigger.Setters.Add(new Setter { Property = Label.TextProperty, Value = "Gewijzigd" });
+				statusLabel.Triggers.Add(gewijzigdWerkgeverTrigger);
+
+				statusLabel.Triggers.Add(MaakKleurTrigger("Verwerkt", "VerwerktColor"));
+				statusLabel.Triggers.Add(MaakKleurTrigger("Verwijdert", "VerwijdertColor"));
+				statusLabel.Triggers.Add(MaakKleurTrigger("Afgevoerd", "VerwijdertColor"));
+				statusLabel.Triggers.Add(MaakDataTrigger("StatusStringWeergave", "", VisualElement.IsVisibleProperty, false));
+
+				var rijStackLayout = new StackLayout
+				{
+					Orientation = StackOrientation.Horizontal,
+					HorizontalOptions = LayoutOptions.FillAndExpand,
+					VerticalOptions = LayoutOptions.Fill,
+					Padding = new Thickness(10, 3),
+					Children = { iconLabel, tekstStackLayout, statusLabel }
+				};
+
+				var celStackLayout = new StackLayout
+				{
+					Children = { rijStackLayout }
+				};
+				celStackLayout.SetDynamicResource(VisualElement.BackgroundColorProperty, "ListviewBackgroundColor");
+
+				return new ViewCell { View = celStackLayout };
+			}
+
+			static DataTrigger MaakDataTrigger(string pad, string waarde, BindableProperty eigenschap, object setterWaarde)
+			{
+				var trigger = new DataTrigger(typeof(Label))
+				{
+					Binding = new Binding(pad),
+					Value = waarde
+				};
+				trigger.Setters.Add(new Setter { Property = eigenschap, Value = setterWaarde });
+				return trigger;
+			}
+
+			static DataTrigger MaakKleurTrigger(string status, string kleurResource)
+			{
+				return MaakDataTrigger("StatusStringWeergave", status, Label.TextColorProperty, new Xamarin.Forms.Internals.DynamicResource(kleurResource));
+			}
+		}
     }
 }
