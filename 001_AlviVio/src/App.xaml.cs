@@ -4,7 +4,7 @@ using AlviVio.Mobile.Web;
 using AlviVio.Models;
 using AlviVio.Pages;
 using AlviVio.Styles;
-using AlviVio.Utils.Utilities;
+using static AlviVio.Utils.Utilities;
 using AlviVio.ViewModels;
 using LoonPortaal;
 using Plugin.Fingerprint;
@@ -90,6 +90,14 @@ namespace AlviVio
 
             MainPage = new LoginPage();
             InitializeComponent();
+            // The menu's dark-mode switch sends its choice; SetTheme's own message comes from "App".
+            MessagingCenter.Subscribe<string, Interfaces.Theme>(this, "ThemeModeChanged", (sender, theme) =>
+            {
+                if (sender == "App") return;
+                AppTheme = theme;
+                SecureStorage.SetAsync(AppKeys.THEME_MODE, theme.ToString().ToUpperInvariant());
+                SetTheme(theme);
+            });
         }
 
         protected override void OnStart()
@@ -126,6 +134,7 @@ namespace AlviVio
                 return;
             }
 
+            CurrentUser?.SaveUserState();
             Current.SavePropertiesAsync();
         }
 
@@ -258,6 +267,7 @@ namespace AlviVio
         private async Task<LoonPortaalLoginSettings> GetLoonPortaalSettings(string username)
         {
             LoonPortaalLoginSettings loginSettings = null;
+            var vorigePagina = CurrentAppPage;
             try
             {
                 var deSettingsJSON = await SecureStorage.GetAsync(LoonPortaalLoginSettings.GetSecureStorageKeyForUser(username));
@@ -281,7 +291,7 @@ namespace AlviVio
 
                         // After a successful biometric check, the stored secret is also checked
                         // with the user name as input.
-                        if (!loginSettings.CheckGeheim(loginSettings.Gebruikersnaam))
+                        if (!loginSettings.CheckGeheim(loginSettings.DeviceToken))
                         {
                             throw new Exception("Not authorized");
                         }
@@ -306,8 +316,8 @@ namespace AlviVio
                     else if (loginSettings.InlogType == UserInlogType.Wachtwoord)
                     {
                         string message = "Geef het wachtwoord op die hoort bij gebruiker " + loginSettings.Gebruikersnaam;
-                        var pinCodeFromUser = await UserDialogs.Instance.PromptAsync(message, @"Pincode instellen", "OK", "Annuleren", "XXXXXX",
-                            InputType.Number);
+                        var pinCodeFromUser = await UserDialogs.Instance.PromptAsync(message, @"Wachtwoord controleren", "OK", "Annuleren", "Wachtwoord",
+                            InputType.Password);
                         if (pinCodeFromUser.Ok)
                         {
                             if (!loginSettings.CheckGeheim(pinCodeFromUser.Text))
@@ -329,6 +339,7 @@ namespace AlviVio
             }
             catch (Exception ex)
             {
+                CurrentAppPage = vorigePagina;
                 Log.WriteLine("Fout bij openen gegevens", ex.Message, ex.StackTrace);
                 return null;
             }
@@ -470,7 +481,7 @@ namespace AlviVio
                 // Buttons[0].value and cancelling sends Buttons[1].value.
                 if (cnfrmData.Buttons.Count == 2)
                 {
-                    result = await UserDialogs.Instance.ConfirmAsync(cnfrmData.Message, cnfrmData.Title, confirmText: cnfrmData.Buttons[0].text, cancelText: (cnfrmData.Buttons.Count == 2) ? cnfrmData.Buttons[1].text : "Annuleren") ? cnfrmData.Buttons[0].value : ((cnfrmData.Buttons.Count == 2) ? cnfrmData.Buttons[1].value : -1);
+                    result = await UserDialogs.Instance.ConfirmAsync(cnfrmData.Message, cnfrmData.Title, okText: cnfrmData.Buttons[0].text, cancelText: (cnfrmData.Buttons.Count == 2) ? cnfrmData.Buttons[1].text : "Annuleren") ? cnfrmData.Buttons[0].value : ((cnfrmData.Buttons.Count == 2) ? cnfrmData.Buttons[1].value : -1);
 
                     // process action...
                     await VerwerkQueryNotificatieKeuze(cnfrmData, result);
@@ -611,9 +622,11 @@ namespace AlviVio
                     return;
 
                 case Interfaces.Theme.Light:
+                    Application.Current.Resources = new MLDLightTheme();
                     break;
 
                 case Interfaces.Theme.Dark:
+                    Application.Current.Resources = new MLDDarkTheme();
                     break;
                 default:
                     Application.Current.Resources = new MLDLightTheme();
@@ -670,7 +683,7 @@ namespace AlviVio
                         {
                             return; //controle op iOS dat de notificatie niet  2 keer wordt afgehandeld.
                         }
-                        currentNotificationID = nID as string;
+                        currentNotificationID = nID as string ?? "";
 
                         data.TryGetValue("notificationType", out object nType);
 
