@@ -1,5 +1,4 @@
 using Android.Content;
-using Android.Graphics;
 using Android.OS;
 using Android.Views;
 using Android.Views.Autofill;

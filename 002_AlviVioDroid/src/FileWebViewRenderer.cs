@@ -1,6 +1,5 @@
 using Android.Content;
 using AlviVio.Droid;
-using Java.Net;
 using Android.Runtime;
 using Android.Widget;
 using Xamarin.Forms;
