@@ -234,7 +234,12 @@ namespace AlviVio.Stubs
         {
             var nu = Paginas(out _);
             bool veranderd = false;
-            foreach (var p in getoond.Where(p => !nu.Contains(p)).Reverse().ToList()) { p.SendDisappearing(); veranderd = true; }
+            foreach (var p in getoond.Where(p => !nu.Contains(p)).Reverse().ToList())
+            {
+                p.SendDisappearing();
+                if (p.Parent == null) Ruim(p);
+                veranderd = true;
+            }
             foreach (var p in nu)
             {
                 p.IsPlatformEnabled = true;
@@ -242,6 +247,16 @@ namespace AlviVio.Stubs
             }
             getoond = nu;
             return veranderd;
+        }
+
+        // A page that left the app (replaced or popped) loses its native views: the renderers let go
+        // of their elements and the effects detach.
+        static void Ruim(Element e)
+        {
+            foreach (var k in ((IElementController)e).LogicalChildren) Ruim(k);
+            if (!(e is VisualElement v) || !natief.TryGetValue(v, out var n)) return;
+            natief.Remove(v);
+            if (n is WebViewRenderer r) r.SetElement(null); else v.EffectControlProvider = null;
         }
 
         static string Scherm()
