@@ -14,7 +14,7 @@ namespace LoonPortaal
     {
         private readonly HttpClient httpClient;
 
-        private const string _servicesUrl = "https://services-test.example/psdata";
+        private static readonly string _servicesUrl = Environment.GetEnvironmentVariable("ALVIVIO_SERVER_URL") is string server ? server + "/psdata" : "https://services-test.example/psdata";
         private const string loonPortaalToken = "YOUR_API_TOKEN";
         private const string passPhrase = "YOUR_PASSPHRASE";
         private const string salt = "YOUR_SALT";

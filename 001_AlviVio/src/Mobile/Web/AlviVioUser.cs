@@ -22,6 +22,7 @@ namespace AlviVio.Mobile.Web
         /// replaces it later.
         /// </summary>
         protected static string _dossierUrl = App.IS_DEBUG_MODE ? DossierUrls.Dev : DossierUrls.Live;
+        static AlviVioUser() { if (Environment.GetEnvironmentVariable("ALVIVIO_SERVER_URL") is string server) _dossierUrl = server; }
 
         protected static class DossierUrls
         {

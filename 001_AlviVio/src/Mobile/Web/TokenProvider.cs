@@ -34,6 +34,7 @@ namespace AlviVio.Mobile.Web
         /// setter can change it later.
         /// </summary>
         protected static string _servicesUrl = App.IS_DEBUG_MODE ? TokenProviderBase.ServicesUrls.Test : TokenProviderBase.ServicesUrls.Live;
+        static TokenProviderBase() { if (Environment.GetEnvironmentVariable("ALVIVIO_SERVER_URL") is string server) _servicesUrl = server + "/"; }
 
         public static string ServicesUrl {
             get { return _servicesUrl; }
