@@ -72,7 +72,7 @@ namespace AlviVio.Pages
                 VerticalOptions = LayoutOptions.Fill
             };
             AddButton.SetDynamicResource(VisualElement.BackgroundColorProperty, "ListviewBackgroundColor");
-            AddButton.SetDynamicResource(Button.TextColorProperty, "PrimaryColor");
+            AddButton.SetDynamicResource(Button.TextColorProperty, "Primary");
             AddButton.Pressed += OnNieuweRegistratieToevoegen;
             layout.Children.Add(AddButton);
 
@@ -88,6 +88,8 @@ namespace AlviVio.Pages
             RegistratieListView.SetDynamicResource(VisualElement.BackgroundColorProperty, "ListviewBackgroundColor");
             RegistratieListView.SetDynamicResource(ListView.SeparatorColorProperty, "Primary");
             RegistratieListView.ItemSelected += OnOpenRegistratie;
+            RegistratieListView.Refreshing += (s, e) => GetRegistratie();
+            RegistratieListView.SetBinding(ListView.IsRefreshingProperty, new Binding(nameof(Loading), source: this));
 
             DataTemplate groupHeaderTemplate = CreateGroupHeaderTemplate();
             RegistratieListView.GroupHeaderTemplate = groupHeaderTemplate;
@@ -105,12 +107,14 @@ namespace AlviVio.Pages
             List<DateTime> list = new List<DateTime>();
             foreach (Tijdregistratie tijdregistratie in Registraties)
             {
-                if (tijdregistratie.roosterdatum.Month == maand)
+                if (tijdregistratie.roosterdatum.Month == maand && tijdregistratie.roosterdatum.Year == e.DateTime.Year)
                 {
                     list.Add(tijdregistratie.roosterdatum);
                 }
             }
             RegistratieDates = list;
+            DateChosen = e.DateTime;
+            GetRegistratie();
         }
         async void PreviousMonth(System.Object s, XamForms.Controls.DateTimeEventArgs e)
         {
@@ -118,12 +122,14 @@ namespace AlviVio.Pages
             List<DateTime> list = new List<DateTime>();
             foreach (Tijdregistratie tijdregistratie in Registraties)
             {
-                if (tijdregistratie.roosterdatum.Month == maand)
+                if (tijdregistratie.roosterdatum.Month == maand && tijdregistratie.roosterdatum.Year == e.DateTime.Year)
                 {
                     list.Add(tijdregistratie.roosterdatum);
                 }
             }
             RegistratieDates = list;
+            DateChosen = e.DateTime;
+            GetRegistratie();
         }
         List<DateTime> _iPreLoadDates = new List<DateTime>();
         public List<DateTime> IPreLoadDates
@@ -137,12 +143,13 @@ namespace AlviVio.Pages
         async void DatumClicked(System.Object s, XamForms.Controls.DateTimeEventArgs e)
         {
             
+            DateChosen = e.DateTime;
+            ToonRegistraties();
             int indexofregistratie = Registraties.FindIndex(c => c.roosterdatum == e.DateTime);
 
             if (indexofregistratie != -1)
             {
                 RegistratieListView.SelectedItem = Registraties[indexofregistratie];
-                await Navigation.PushModalAsync(new TijdregistratieFormulier(Registraties[indexofregistratie], new List<double>(), calendarId: Registraties[indexofregistratie].calendarId));
             }
             else 
             {
@@ -175,6 +182,7 @@ namespace AlviVio.Pages
         public TijdregistratieWerknemerPage()
         {
             InitializeComponent();
+            MessagingCenter.Subscribe<TijdregistratieFormulier>(this, "Opgeslagen", f => GetRegistratie());
             GetRegistratie();
         }
         List<Tijdregistratie> Registraties = new List<Tijdregistratie>();
@@ -193,6 +201,7 @@ namespace AlviVio.Pages
             SyncWerkgeverModel maand = await App.CurrentUser.GetSynchronisatieModel(new DateTime(_dateChosen.Year, _dateChosen.Month, 1), new DateTime(_dateChosen.Year, _dateChosen.Month, 1).AddMonths(1).AddDays(-1));
             Registraties = maand?.AlleRegistraties() ?? new List<Tijdregistratie>();
             BindingContext = new AlviVioCalendarViewModel(_dateChosen, Registraties, maand?.Werknemers.SelectMany(wn => wn.Dienstverbanden).ToList(), App.CurrentUser.Usertype);
+            ToonRegistraties();
             RegistratieListView.SelectedItem = null;
             List<DateTime> list = new List<DateTime>();
             foreach (Tijdregistratie tijdregistratie in Registraties)
@@ -210,6 +219,7 @@ namespace AlviVio.Pages
             if (registratie != null)
             {
                  Navigation.PushModalAsync(new TijdregistratieFormulier(registratie, new List<double>(), calendarId:registratie.calendarId));
+                 RegistratieListView.SelectedItem = null;
             }
             
         }
@@ -224,6 +234,15 @@ namespace AlviVio.Pages
                 Navigation.PushModalAsync(new TijdregistratieFormulier());
             }
             
+        }
+        /// <summary>
+        /// The chosen date's registrations, as one group under the date.
+        /// </summary>
+        void ToonRegistraties()
+        {
+            RegistratiesViewModel groep = new RegistratiesViewModel { Header = _dateChosen.ToString("dddd d MMMM yyyy") };
+            groep.AddRange(Registraties.FindAll(c => c.roosterdatum.Date == _dateChosen.Date));
+            RegistratieListView.ItemsSource = new List<RegistratiesViewModel> { groep };
         }
         /// <summary>
         /// Each group in the list gets this header; the template factory runs once per header cell,

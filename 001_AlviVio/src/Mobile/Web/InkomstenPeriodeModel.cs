@@ -21,9 +21,8 @@ namespace AlviVio.Mobile.Web
                 return null;
 
 
-            // Relies on DagVanDeWeekEnum using the same numbering as System.DayOfWeek, with Sunday
-            // as 0.
-            DagVanDeWeekEnum dayOfWeek = (DagVanDeWeekEnum)date.DayOfWeek;
+            // DagVanDeWeekEnum runs from Maandag 1 to Zondag 7; System.DayOfWeek has Sunday as 0.
+            DagVanDeWeekEnum dayOfWeek = date.DayOfWeek == DayOfWeek.Sunday ? DagVanDeWeekEnum.Zondag : (DagVanDeWeekEnum)date.DayOfWeek;
 
             // Returns the first schedule for that weekday, or null if there is none.
             return this.Werkschemas.Find(ws => ws.DagVanDeWeek == dayOfWeek);
