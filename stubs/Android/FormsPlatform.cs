@@ -137,7 +137,7 @@ namespace Xamarin.Forms.Platform.Android
         {
             NamedSize.Micro => 10, NamedSize.Small => 14, NamedSize.Medium => 17, NamedSize.Large => 22,
             NamedSize.Body => 16, NamedSize.Caption => 12, NamedSize.Header => 96, NamedSize.Subtitle => 16, NamedSize.Title => 24,
-            _ => typeof(InputView).IsAssignableFrom(targetElementType) || typeof(SearchBar).IsAssignableFrom(targetElementType) ? 18 : 14,
+            _ => typeof(InputView).IsAssignableFrom(targetElementType) ? 18 : 14,
         };
 
         // Measures text at 8 units a character on 20-unit lines.

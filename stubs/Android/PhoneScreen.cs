@@ -139,10 +139,7 @@ namespace AlviVio.Stubs
                 case MenuItem mi: ((IMenuItemController)mi).Activate(); break;
                 case TabelCel c: ((ITableViewController)c.Tabel).Model.RowSelected(c.Cel); break;
                 case WebView w: ((WebViewRenderer)Natief(w)).DispatchTouchEvent(new MotionEvent()); break;
-                case Switch or CheckBox or TabelCel { Cel: SwitchCell }: Schakel(o); break;
-                case View view when view.GestureRecognizers.OfType<TapGestureRecognizer>().Any():
-                    foreach (var t in view.GestureRecognizers.OfType<TapGestureRecognizer>().ToList()) t.SendTapped(view);
-                    break;
+                case Switch or TabelCel { Cel: SwitchCell }: Schakel(o); break;
                 default: throw new Gebruik("niet aan te tikken");
             }
         }
@@ -153,11 +150,8 @@ namespace AlviVio.Stubs
             switch (o)
             {
                 case Entry e: e.Text = tekst; break;
-                case Editor e: e.Text = tekst; break;
-                case SearchBar s: s.Text = tekst; break;
                 case DatePicker dp: dp.Date = DateTime.Parse(tekst, new CultureInfo("nl-NL")); break;
                 case TimePicker tp: tp.Time = TimeSpan.Parse(tekst, CultureInfo.InvariantCulture); break;
-                case TabelCel { Cel: EntryCell ec }: ec.Text = tekst; break;
                 default: throw new Gebruik("geen invoerveld");
             }
         }
@@ -167,7 +161,6 @@ namespace AlviVio.Stubs
             switch (o)
             {
                 case Switch s: s.IsToggled = !s.IsToggled; break;
-                case CheckBox c: c.IsChecked = !c.IsChecked; break;
                 case TabelCel { Cel: SwitchCell sc }: sc.On = !sc.On; break;
                 default: throw new Gebruik("geen schakelaar");
             }
@@ -223,7 +216,7 @@ namespace AlviVio.Stubs
                 pad.Add(p);
                 voorste = p;
                 if (p is FlyoutPage f && f.Flyout != null) flyouts.Add(f.Flyout);
-                p = p switch { FlyoutPage f2 => f2.Detail, NavigationPage n => n.CurrentPage, MultiPage<Page> m => m.CurrentPage, _ => null };
+                p = p switch { FlyoutPage f2 => f2.Detail, NavigationPage n => n.CurrentPage, _ => null };
             }
             return pad.Concat(flyouts).ToList();
         }
@@ -326,34 +319,36 @@ namespace AlviVio.Stubs
         {
             if (e is VisualElement v && !v.IsVisible) return;
             if (e is VisualElement metEffect && metEffect.Effects.Count > 0) Natief(metEffect);
-            if (e is View t && !(e is Button) && t.GestureRecognizers.OfType<TapGestureRecognizer>().Any())
-            {
-                Nummer(e, "(tik) " + string.Join(" | ", Teksten(e)));
-                return;
-            }
             switch (e)
             {
                 case Label l: var tekst = Tekst(l); if (tekst != "" && !Icoon(tekst)) regels.Add(tekst); break;
                 case Button b: Nummer(b, "[" + Glyf(b.Text) + "]" + (b.IsEnabled ? "" : " (uit)")); break;
-                case ImageButton ib: Nummer(ib, "[afbeelding]"); break;
                 case Entry en: Invoer(en, en.Placeholder, en.IsPassword ? new string('*', (en.Text ?? "").Length) : en.Text); break;
-                case Editor ed: Invoer(ed, ed.Placeholder, ed.Text); break;
-                case SearchBar sb: Invoer(sb, sb.Placeholder, sb.Text); break;
                 case Switch s: Nummer(s, "schakelaar: " + AanUit(s.IsToggled)); break;
-                case CheckBox c: Nummer(c, "vinkje: " + AanUit(c.IsChecked)); break;
                 case Picker p:
                     Nummer(p, $"{p.Title}: {(p.SelectedIndex >= 0 && p.SelectedIndex < p.Items.Count ? p.Items[p.SelectedIndex] : "")}  ("
                         + string.Join(", ", p.Items.Select((x, i) => $"{i} {x}")) + ")");
                     break;
                 case DatePicker dp: Nummer(dp, "datum: " + dp.Date.ToString(dp.Format ?? "d", new CultureInfo("nl-NL"))); break;
                 case TimePicker tp: Nummer(tp, "tijd: " + tp.Time.ToString(@"hh\:mm")); break;
-                case ActivityIndicator ai: if (ai.IsRunning) regels.Add("(bezig...)"); break;
                 case WebView w: Web(w); break;
                 case ListView lv: Lijst(lv); break;
                 case TableView tv: Tabel(tv); break;
-                case Grid g: foreach (var k in g.Children.OrderBy(Grid.GetRow).ThenBy(Grid.GetColumn)) Loop(k); break;
+                case Grid g: foreach (var rij in g.Children.GroupBy(Grid.GetRow).OrderBy(r => r.Key)) Rij(rij.OrderBy(Grid.GetColumn)); break;
+                case StackLayout { Orientation: StackOrientation.Horizontal } sl: Rij(sl.Children); break;
                 default: foreach (var k in ((IElementController)e).LogicalChildren) Loop(k); break;
             }
+        }
+
+        // Views side by side that take a line each share one line.
+        static void Rij(IEnumerable<View> kinderen)
+        {
+            int voor = regels.Count;
+            foreach (var k in kinderen) Loop(k);
+            if (regels.Count - voor < 2 || regels.Count - voor != kinderen.Count(k => k.IsVisible)) return;
+            var samen = string.Join("  ", regels.Skip(voor));
+            regels.RemoveRange(voor, regels.Count - voor);
+            regels.Add(samen);
         }
 
         // An input without placeholder is named by the label just above it.
@@ -383,7 +378,6 @@ namespace AlviVio.Stubs
         {
             TextCell t => t.Text + (string.IsNullOrEmpty(t.Detail) ? "" : " | " + t.Detail),
             SwitchCell s => s.Text + ": " + AanUit(s.On),
-            EntryCell ec => ec.Label + ": " + ec.Text,
             ViewCell vc when vc.View != null => string.Join(" | ", Teksten(vc.View)),
             _ => "",
         };
@@ -444,7 +438,7 @@ namespace AlviVio.Stubs
                 return renderer;
             }
             if (ve is WebView) { natief.Add(ve, null); return null; }
-            var gewoon = new ViewRenderer { Control = ve is InputView || ve is SearchBar ? new EditText() : new Android.Views.View() };
+            var gewoon = new ViewRenderer { Control = ve is InputView ? new EditText() : new Android.Views.View() };
             natief.Add(ve, gewoon);
             ve.EffectControlProvider = gewoon;
             return gewoon;
