@@ -131,7 +131,6 @@ namespace Xamarin.Forms.Platform.Android
         public Assembly[] GetAssemblies() => AppDomain.CurrentDomain.GetAssemblies();
         public string GetHash(string input) => GetMD5Hash(input);
         public string GetMD5Hash(string input) => Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes(input))).ToLowerInvariant();
-        public Color GetNamedColor(string name) => Color.Default;
 
         public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes) => size switch
         {
@@ -139,13 +138,6 @@ namespace Xamarin.Forms.Platform.Android
             NamedSize.Body => 16, NamedSize.Caption => 12, NamedSize.Header => 96, NamedSize.Subtitle => 16, NamedSize.Title => 24,
             _ => typeof(InputView).IsAssignableFrom(targetElementType) ? 18 : 14,
         };
-
-        // Measures text at 8 units a character on 20-unit lines.
-        public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint)
-        {
-            var tekst = (view as Label)?.Text ?? (view as Button)?.Text ?? (view as Entry)?.Text ?? "";
-            return new SizeRequest(new Size(Math.Min(widthConstraint, tekst.Length * 8), 20));
-        }
 
         // Runs the callback on the main thread after each interval until it returns false.
         public void StartTimer(TimeSpan interval, Func<bool> callback)
@@ -160,6 +152,9 @@ namespace Xamarin.Forms.Platform.Android
             timer.Change(interval, Timeout.InfiniteTimeSpan);
         }
 
+        // Nothing is measured, drawn or opened outside the app on the text screen.
+        public Color GetNamedColor(string name) => throw new NotSupportedException();
+        public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) => throw new NotSupportedException();
         public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => throw new NotSupportedException();
         public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException();
         public void OpenUriAction(Uri uri) => throw new NotSupportedException();

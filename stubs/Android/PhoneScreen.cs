@@ -138,8 +138,8 @@ namespace AlviVio.Stubs
                 case IButtonController b: b.SendPressed(); b.SendReleased(); b.SendClicked(); break;
                 case MenuItem mi: ((IMenuItemController)mi).Activate(); break;
                 case TabelCel c: ((ITableViewController)c.Tabel).Model.RowSelected(c.Cel); break;
-                case WebView w: ((WebViewRenderer)Natief(w)).DispatchTouchEvent(new MotionEvent()); break;
-                case Switch or TabelCel { Cel: SwitchCell }: Schakel(o); break;
+                case WebView w when Natief(w) is WebViewRenderer r: r.DispatchTouchEvent(new MotionEvent()); break;
+                case Switch: Schakel(o); break;
                 default: throw new Gebruik("niet aan te tikken");
             }
         }
@@ -202,7 +202,7 @@ namespace AlviVio.Stubs
         }
 
         // The shown pages: from the modal on top (or MainPage) down to the page in front, then the
-        // flyout menus; the page in front comes first.
+        // flyout menus.
         static List<Page> Paginas(out Page voorste)
         {
             var pad = new List<Page>();
