@@ -69,6 +69,7 @@ namespace AlviVio.Stubs
             getoond = new List<Page>();
             toasts = commits = 0;
             fouten = Hoofdthread.Fouten.Count;
+            regels = null;
         }
 
         // Drives the phone from a reader until `quit` or its end, printing the page after each line.
@@ -83,6 +84,12 @@ namespace AlviVio.Stubs
         public static string Execute(string regel)
         {
             string melding = null;
+            if (regels == null)  // the numbers refer to the page as shown; its messages come with this answer
+            {
+                var (t, f, c) = (toasts, fouten, commits);
+                Scherm();
+                (toasts, fouten, commits) = (t, f, c);
+            }
             try { Voer(regel.Trim()); }
             catch (Gebruik g) { melding = "?? " + g.Message + "\n"; }
             catch (Exception e) { lock (Hoofdthread.Fouten) Hoofdthread.Fouten.Add(e); }
