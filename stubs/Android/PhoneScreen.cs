@@ -34,6 +34,7 @@ namespace AlviVio.Stubs
             using (var manifest = app.GetManifestResourceStream("AndroidManifest.xml"))
                 AndroidApp.Application.Installeer(XElement.Load(manifest));
             PhoneDialogs.Reset();
+            Plugin.PushNotification.CrossPushNotification.Phone.Reset();
             PhoneScreen.Leeg();
             Activity = (AndroidApp.Activity)Activator.CreateInstance(type);
             Activity.Create(null);

@@ -63,6 +63,9 @@ namespace Plugin.PushNotification
         public readonly List<IDictionary<string, object>> Shown = new List<IDictionary<string, object>>();
 
         public void RegisterForPushNotifications() => Registered = true;
+
+        // The phone starts the app anew (a new process on a real phone): no handlers of an earlier app.
+        public void Reset() { OnNotificationReceived = null; OnNotificationOpened = null; OnNotificationDeleted = null; OnNotificationAction = null; OnNotificationError = null; OnTokenRefresh = null; lock (Shown) Shown.Clear(); }
         public void ClearAllNotifications() { lock (Shown) Shown.Clear(); }
 
         // The phone / tests: a notification arrives while the app runs.
