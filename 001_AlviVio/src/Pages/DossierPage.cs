@@ -69,9 +69,10 @@ namespace AlviVio.Pages
                 if (!(cell.BindingContext is FileVersionModel fvm)) return;
                 if (fvm.IsVerwijderbaar)
                     cell.ContextActions.Add(MaakActie("Verwijderen", fvm, () => App.CurrentUser.DeleteFile(fvm)));
-                if (fvm.IsDeelbaar && fvm.OtherShareCount == 0)
+                // A klant cannot share and a werknemer cannot unshare (LocalUserModel refuses both).
+                if (fvm.IsDeelbaar && fvm.OtherShareCount == 0 && App.CurrentUser.Usertype != UserType.Klant)
                     cell.ContextActions.Add(MaakActie("Delen", fvm, () => App.CurrentUser.ShareFile(fvm.ID, eigenaarID)));
-                else if (fvm.IsDeelbaar)
+                else if (fvm.IsDeelbaar && fvm.OtherShareCount > 0 && App.CurrentUser.Usertype != UserType.Werknemer)
                     cell.ContextActions.Add(MaakActie("Niet meer delen", fvm, () => App.CurrentUser.UnshareFile(fvm.ID, eigenaarID)));
             };
             return cell;

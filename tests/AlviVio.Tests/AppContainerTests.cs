@@ -1,0 +1,88 @@
+using System.Linq;
+using System.Net.Http;
+using System.Text.RegularExpressions;
+using Xamarin.Forms;
+using Xunit;
+using static AlviVio.Tests.TestTelefoon;
+
+namespace AlviVio.Tests
+{
+    // Job 6: the container's menu pages against the server stand-in.
+    [Collection("PhoneData")]
+    public class AppContainerTests
+    {
+        // The flyout's list comes first on the screen, the shown page's list last.
+        static string Menu(string scherm) => Regex.Match(scherm, @"\[(\d+)\] lijst:").Groups[1].Value;
+        static string Lijst(string scherm) => Regex.Matches(scherm, @"\[(\d+)\] lijst:").Last().Groups[1].Value;
+        static string Rij(string scherm, string tekst) => Regex.Match(scherm, @"(\d+): " + Regex.Escape(tekst)).Groups[1].Value;
+        static string KiesMenu(string scherm, string item) => Doe($"select {Menu(scherm)} {Rij(scherm, item)}");
+
+        [Fact]
+        public void BestandOpenen_ToontHetEnMarkeertGelezen()
+        {
+            Start();
+            var scherm = LogIn("jan");
+            Assert.Contains("Loonstrook 2026-11.pdf | Ongelezen", scherm);
+            scherm = Doe($"select {Lijst(scherm)} {Rij(scherm, "Loonstrook 2026-11.pdf")}");
+            Assert.Contains("== Loonstrook 2026-11.pdf ==", scherm);
+            Assert.Contains("web: ", scherm);
+            Assert.Contains("Loonstrook 2026-11.pdf", Doe("back"));
+
+            Start(nieuweServer: false);
+            scherm = LogIn("jan");
+            Assert.Contains("Loonstrook 2026-11.pdf | Loonstrook", scherm);
+        }
+
+        [Fact]
+        public void EigenUpload_DelenEnVerwijderen()
+        {
+            Start();
+            var scherm = LogIn("werkgever1");
+            Assert.Contains("Rooster.txt | Tekstbestand", scherm);
+            Assert.Contains("{Verwijderen, Delen}", scherm);
+            Assert.DoesNotContain("Loonjournaal 2026-11.pdf | Tekstbestand", scherm);
+            scherm = Doe($"menu {Lijst(scherm)} {Rij(scherm, "Rooster.txt")} Delen");
+            Assert.Contains("Gedeeld met administrateur  {Niet meer delen}", scherm);
+            scherm = Doe($"menu {Lijst(scherm)} {Rij(scherm, "Rooster.txt")} Niet meer delen");
+            scherm = Doe($"menu {Lijst(scherm)} {Rij(scherm, "Rooster.txt")} Verwijderen");
+            Assert.DoesNotContain("Rooster.txt", scherm);
+        }
+
+        [Fact]
+        public void Klant_WerkgeverWerknemersDossier()
+        {
+            Start();
+            var scherm = KiesMenu(LogIn("1001"), "Werkgevers");
+            Assert.Contains("Garage Snel", scherm);
+            Doe($"select {Lijst(scherm)} {Rij(scherm, "Bakkerij De Korenschoof")}");
+            scherm = Doe("answer 1");
+            Assert.Contains("== Werknemers van Bakkerij De Korenschoof ==", scherm);
+            scherm = Doe($"select {Lijst(scherm)} {Rij(scherm, "[001] Jan Jansen")}");
+            Assert.Contains("== Jan Jansen ==", scherm);
+            Assert.Contains("Jaaropgaaf 2025.pdf", scherm);
+        }
+
+        [Fact]
+        public void MijnGegevens_ToontProfiel()
+        {
+            Start();
+            var scherm = KiesMenu(LogIn("jan"), "Mijn Gegevens");
+            Assert.Contains("== Mijn Gegevens ==", scherm);
+            Assert.Contains("Naam | [001] Jan Jansen", scherm);
+            Assert.Contains("Geboortedatum | 12-04-1985", scherm);
+        }
+
+        [Fact]
+        public void Afmelden_VerwijdertTokenEnToontLogin()
+        {
+            Start();
+            var scherm = LogIn("jan");
+            var token = App.CurrentUser.Token;
+            scherm = KiesMenu(scherm, "Afmelden");
+            Assert.IsType<LoginPage>(Application.Current.MainPage);
+            Assert.Null(App.CurrentUser);
+            var antwoord = new HttpClient().GetStringAsync($"{ServerUrl}/Mobile/Werknemer?token={token}").Result;
+            Assert.StartsWith("*", antwoord);
+        }
+    }
+}
