@@ -50,7 +50,7 @@ namespace AlviVio.Stubs
 
     public static class PhoneScreen
     {
-        public const string Hulp = "commando's: tap N | type N tekst | pick N i | toggle N | select N i | menu N i ACTIE | answer N [tekst] | "
+        public const string Hulp = "commando's: tap N | type N tekst | pick N i | toggle N | select N i | refresh N | menu N i ACTIE | answer N [tekst] | "
             + "back | flyout | push TYPE JSON | link URL | sleep | resume | quit";
 
         sealed class Gebruik : Exception { public Gebruik(string m) : base(m) { } }
@@ -107,9 +107,13 @@ namespace AlviVio.Stubs
             {
                 case "tap": Tik(Element(d)); break;
                 case "type": Typ(Element(d), rest); break;
-                case "pick": ((Element(d) as Picker) ?? throw new Gebruik("geen keuzelijst")).SelectedIndex = Getal(rest); break;
-                case "toggle": Schakel(Element(d)); break;
+                case "pick": ((Aan(Element(d)) as Picker) ?? throw new Gebruik("geen keuzelijst")).SelectedIndex = Getal(rest); break;
+                case "toggle": Schakel(Aan(Element(d))); break;
                 case "select": Kies(Element(d), Getal(rest)); break;
+                case "refresh":  // pull to refresh
+                    var lv = (Element(d) as Rijen)?.Lijst ?? throw new Gebruik("geen lijst");
+                    if (lv.IsPullToRefreshEnabled) ((IListViewController)lv).SendRefreshing(); else throw new Gebruik("niet te vernieuwen");
+                    break;
                 case "menu": var m = rest.Split(' ', 2); Menu(Element(d), Getal(m[0]), m.Length > 1 ? m[1] : ""); break;
                 case "answer": Antwoord(Getal(d.Length > 1 ? d[1] : ""), d.Length > 2 ? d[2] : null); break;
                 case "back": Terug(); break;
@@ -138,9 +142,11 @@ namespace AlviVio.Stubs
             return n >= 1 && n <= nummers.Count ? nummers[n - 1] : throw new Gebruik("geen element " + n);
         }
 
+        static object Aan(object o) => o is VisualElement { IsEnabled: false } ? throw new Gebruik("staat uit") : o;
+
         static void Tik(object o)
         {
-            if (o is VisualElement v && !v.IsEnabled) throw new Gebruik("staat uit");
+            Aan(o);
             switch (o)
             {
                 case IButtonController b: b.SendPressed(); b.SendReleased(); b.SendClicked(); break;
@@ -314,7 +320,7 @@ namespace AlviVio.Stubs
         static void Nummer(object o, string tekst)
         {
             nummers.Add(o);
-            regels.Add($"[{nummers.Count}] {tekst}");
+            regels.Add($"[{nummers.Count}] {tekst}" + (o is VisualElement { IsEnabled: false } ? " (uit)" : ""));
         }
 
         // Icon-font glyphs (private use area) are shown by their code.
@@ -330,7 +336,7 @@ namespace AlviVio.Stubs
             switch (e)
             {
                 case Label l: var tekst = Tekst(l); if (tekst != "" && !Icoon(tekst)) regels.Add(tekst); break;
-                case Button b: Nummer(b, "[" + Glyf(b.Text) + "]" + (b.IsEnabled ? "" : " (uit)")); break;
+                case Button b: Nummer(b, "[" + Glyf(b.Text) + "]"); break;
                 case Entry en: Invoer(en, en.Placeholder, en.IsPassword ? new string('*', (en.Text ?? "").Length) : en.Text); break;
                 case Switch s: Nummer(s, "schakelaar: " + AanUit(s.IsToggled)); break;
                 case Picker p:
@@ -394,7 +400,7 @@ namespace AlviVio.Stubs
         {
             var items = ((ITemplatedItemsView<Cell>)lv).TemplatedItems;
             var rijen = new Rijen(lv, new List<(int, int, Cell)>());
-            Nummer(rijen, "lijst:");
+            Nummer(rijen, "lijst:" + (lv.IsRefreshing ? " (vernieuwt)" : ""));
             void Rij(int groep, int index, Cell cel)
             {
                 var acties = cel.HasContextActions ? "  {" + string.Join(", ", cel.ContextActions.Select(a => a.Text)) + "}" : "";
