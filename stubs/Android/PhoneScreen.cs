@@ -36,10 +36,13 @@ namespace AlviVio.Stubs
             PhoneDialogs.Reset();
             Plugin.PushNotification.CrossPushNotification.Phone.Reset();
             PhoneScreen.Leeg();
+            // The phone's Documents folder is in its data folder (.NET reads it from XDG_DOCUMENTS_DIR).
+            Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", Directory.CreateDirectory(Path.Combine(PhoneData.Folder, "Documents")).FullName);
             Activity = (AndroidApp.Activity)Activator.CreateInstance(type);
             Activity.Create(null);
             Activity.Start();
             OpVoorgrond = true;
+            CrossPushNotification.Phone.Start();
             Hoofdthread.Pump();
             return Activity;
         }
@@ -51,7 +54,7 @@ namespace AlviVio.Stubs
     public static class PhoneScreen
     {
         public const string Hulp = "commando's: tap N | type N tekst | pick N i | toggle N | select N i | menu N i ACTIE | answer N [tekst] | "
-            + "back | flyout | push TYPE JSON | link URL | sleep | resume | quit";
+            + "back | flyout | push TYPE JSON | token | link URL | sleep | resume | quit";
 
         sealed class Gebruik : Exception { public Gebruik(string m) : base(m) { } }
         sealed record Rijen(ListView Lijst, List<(int Groep, int Index, Cell Cel)> Cellen);
@@ -121,6 +124,7 @@ namespace AlviVio.Stubs
                     CrossPushNotification.Phone.Receive(new Dictionary<string, object> { ["notificationID"] = Guid.NewGuid().ToString(),
                         ["notificationType"] = d.Length > 1 ? d[1] : "", ["content"] = rest });
                     break;
+                case "token": CrossPushNotification.Phone.SetToken(Guid.NewGuid().ToString("N")); break;
                 case "link": Application.Current.SendOnAppLinkRequestReceived(new Uri(d.Length > 1 ? d[1] : throw new Gebruik("link URL"))); break;
                 case "sleep": Telefoon.Slaap(); break;
                 case "resume": Telefoon.Hervat(); break;

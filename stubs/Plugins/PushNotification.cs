@@ -1,9 +1,12 @@
 // Stand-in for Plugin.PushNotification (not served by any registry): only the members the app
 // calls, plus what the phone (or a test) does as the push service: Receive raises a received
-// notification with its data and keeps it shown until ClearAllNotifications; SetToken gives the
-// device a new token and raises OnTokenRefresh.
+// notification with its data and keeps it shown until ClearAllNotifications; Start hands the
+// started app the device's token (kept in $PHONE_DATA_DIR/pushtoken.txt), SetToken gives the device
+// a new one; both raise OnTokenRefresh.
 using System;
 using System.Collections.Generic;
+using System.IO;
+using AlviVio.Stubs;
 
 namespace Plugin.PushNotification
 {
@@ -75,10 +78,15 @@ namespace Plugin.PushNotification
             OnNotificationReceived?.Invoke(this, new PushNotificationDataEventArgs(data));
         }
 
+        static string Bestand => Path.Combine(PhoneData.Folder, "pushtoken.txt");
+
+        // The phone: the app has started; the push service hands it the device's token (made once).
+        public void Start() => SetToken(File.Exists(Bestand) ? File.ReadAllText(Bestand) : Guid.NewGuid().ToString("N"));
+
         // The phone / tests: the push service hands the device a new token.
         public void SetToken(string token)
         {
-            Token = token;
+            File.WriteAllText(Bestand, Token = token);
             OnTokenRefresh?.Invoke(this, new PushNotificationTokenEventArgs(token));
         }
     }
