@@ -358,6 +358,8 @@ namespace AlviVio
 
             if (lpm == null)
             {
+                // A typed login: the autofill service may now offer to save it.
+                DependencyService.Get<ICrossAutofillManager>().Commit();
                 //Zoek bij de ingevoerde username een eventuele PincodeModel
                 var lPm = Users.Find(u => u.Gebruikersnaam.Equals(validUser.UserName));
 

@@ -10,10 +10,11 @@ namespace AlviVio.Droid
 	public class LocalFileProvider : ILocalFileProvider
 	{
 		/// <summary>
-		/// Returns filePath as passed in.
+		/// Writes the stream to filePath (replacing a file there) and returns filePath.
 		/// </summary>
 		public async System.Threading.Tasks.Task<string> SaveFileToDisk(Stream pdfStream, string filePath)
 		{
+			using (var fs = File.Create(filePath)) await pdfStream.CopyToAsync(fs);
 			return filePath;
 		}
 	}

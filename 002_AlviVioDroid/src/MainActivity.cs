@@ -1,6 +1,7 @@
 using Android.App;
 using Android.OS;
 using Plugin.CurrentActivity;
+using Plugin.PushNotification;
 
 namespace AlviVio.Droid
 {
@@ -14,6 +15,8 @@ namespace AlviVio.Droid
             CrossCurrentActivity.Current.Init(this, savedInstanceState);
             global::Xamarin.Forms.Forms.Init(this, savedInstanceState);
             LoadApplication(new App());
+            // The push service's token (at start and whenever it changes) goes to the app.
+            CrossPushNotification.Current.OnTokenRefresh += (s, e) => App.DevicePushNotificationToken = e.Token;
         }
     }
 }

@@ -295,10 +295,8 @@ namespace AlviVio.Mobile.Web
                 }, timeout: timeout).ConfigureAwait(false);
             // File.Create overwrites any cached file of the same name. CacheFilePath throws
             // ArgumentException for names that would leave the documents folder.
-            using (FileStream fs = File.Create(CacheFilePath(filename)))
-            {
-                return await DownloadResponseToFileAsync(response, fs).ConfigureAwait(false);
-            }
+            var pad = await Xamarin.Forms.DependencyService.Get<Interfaces.ILocalFileProvider>().SaveFileToDisk(response.GetResponseStream(), CacheFilePath(filename)).ConfigureAwait(false);
+            return (int)new FileInfo(pad).Length;
         }
 
         public async Task<FileVersionModel> GetDossierFileInfo(int fileversionid, int timeout = 0, string controllerName = null)
