@@ -43,7 +43,7 @@ namespace AlviVio.Pages.DetailPages
         private static readonly StepInput stepInput;
         private AlviVioCalendarViewModel calendar = new AlviVioCalendarViewModel(DateTime.Today, new List<TijdregistratieModel>(), new List<DienstverbandModel>(), UserType.Werkgever) { DateCommand = new DateTimeEventArgs(DateTime.Today) };
 
-        private bool CanClickRightArrow => (int) ((DateTimeEventArgs) calendar.DateCommand).Date.Month.CompareTo(DateTime.Today.Month) <= 0;
+        private bool CanClickRightArrow => (int) (((DateTimeEventArgs) calendar.DateCommand).Date.Year * 12 + ((DateTimeEventArgs) calendar.DateCommand).Date.Month).CompareTo(DateTime.Today.Year * 12 + DateTime.Today.Month) <= 0;
         #endregion
 
         #region CONTROLS
@@ -81,6 +81,8 @@ namespace AlviVio.Pages.DetailPages
             // constructed page receives step events.
             stepInput.OnDecreaseStepped = new StepInput.OnSteppedDelegate(this.OnDecreaseStepped);
             stepInput.OnIncreaseStepped = new StepInput.OnSteppedDelegate(this.OnIncreaseStepped);
+            MessagingCenter.Subscribe<TijdregistratieFormulier>(this, "Opgeslagen", formulier => LaadMaand());
+            LaadMaand();
         }
 
         #region LAYOUT
@@ -205,21 +207,21 @@ namespace AlviVio.Pages.DetailPages
 
         private void OnNextMonthPressed(object sender, DateTimeEventArgs e)
         {
-            if (this.CanClickRightArrow)
+            if (!this.CanClickRightArrow)
                 return;
 
-            // Moves to the first day of the following month, using the year from the event
-            // arguments.
-            calendar.DateCommand = new DateTimeEventArgs(new DateTime(e.Date.Year, e.Date.Month, 1));
+            // Moves to the first day of the following month.
+            calendar.DateCommand = new DateTimeEventArgs(new DateTime(calendar.DateCommand.Date.Year, calendar.DateCommand.Date.Month, 1).AddMonths(1));
             dateLabel.Text = ((DateTimeEventArgs)calendar.DateCommand).Date.Day + " " + ((DateTimeEventArgs)calendar.DateCommand).Date.ToString("MMMM") + " " + ((DateTimeEventArgs)calendar.DateCommand).Date.Year;
+            LaadMaand();
         }
 
         private void OnPreviousMonthPressed(object sender, DateTimeEventArgs e)
         {
-            // Moves to the first day of the previous month, using the year from the event
-            // arguments.
-            calendar.DateCommand = new DateTimeEventArgs(new DateTime(e.Date.Year, e.Date.Month, 1));
+            // Moves to the first day of the previous month.
+            calendar.DateCommand = new DateTimeEventArgs(new DateTime(calendar.DateCommand.Date.Year, calendar.DateCommand.Date.Month, 1).AddMonths(-1));
             dateLabel.Text = ((DateTimeEventArgs)calendar.DateCommand).Date.Day + " " + ((DateTimeEventArgs)calendar.DateCommand).Date.ToString("MMMM") + " " + ((DateTimeEventArgs)calendar.DateCommand).Date.Year;
+            LaadMaand();
         }
 
         private void OnDatumSelected(object sender, DateTimeEventArgs e)
@@ -272,16 +274,16 @@ namespace AlviVio.Pages.DetailPages
 
             var localizedRegistraties = RegistratieDataManagerExtension.GetLocalizedRegistraties(registraties);
 
-            // The date is written as dd-MM-yyyy and parsed back with the current culture, which
-            // drops the time part. With no selected date, DateTime.MinValue is used. When the
+            // The selected date without its time part; with no selected date, DateTime.MinValue is used. When the
             // switch is on, RegistratieFilter.Normal is used, otherwise RegistratieFilter.Alles.
             // The result is ordered by ascending key.
             Dictionary<int, List<RegistratieCell>>  list =  manager.GetRegistratiesAndPrivates(localizedRegistraties, 
                     withRegistraties ? RegistratieFilter.Normal : RegistratieFilter.Alles, 
                     App.CurrentUser.Me, 
-                    DateTime.Parse(calendar.SelectedDate?.ToString("dd-MM-yyyy") ?? DateTime.MinValue.ToString("dd-MM-yyyy")), 
+                    calendar.SelectedDate?.Date ?? DateTime.MinValue, 
                      e.NewTextValue)
                 .OrderBy(x => x.Key).ToDictionary(x => x.Key, x => x.Value);
+            RegistratieListView.ItemsSource = Groepen(list);
         }
 
         #endregion
@@ -322,9 +324,10 @@ namespace AlviVio.Pages.DetailPages
             Dictionary<int, List<RegistratieCell>>  list = manager.GetRegistratiesAndPrivates(localizedRegistraties, 
                     withRegistraties ? RegistratieFilter.Normal : RegistratieFilter.Alles, 
                     App.CurrentUser.Me, 
-                    DateTime.Parse(calendar.SelectedDate?.ToString("dd-MM-yyyy") ?? DateTime.MinValue.ToString("dd-MM-yyyy")), 
+                    calendar.SelectedDate?.Date ?? DateTime.MinValue, 
                      zoekWerknemerEntry.Text)
                 .OrderBy(x => x.Key).ToDictionary(x => x.Key, x => x.Value);
+            RegistratieListView.ItemsSource = Groepen(list);
         }
 
         #endregion
@@ -343,6 +346,9 @@ namespace AlviVio.Pages.DetailPages
 
         private void OnRegistratieSelected(object sender, SelectedItemChangedEventArgs e)
         {
+            if (e.SelectedItem is TijdregistratieModel registratie)
+                Navigation.PushModalAsync(new TijdregistratieFormulier(registratie, new List<double>(), calendarId: registratie.calendarId));
+            RegistratieListView.SelectedItem = null;
         }
 
         #endregion
@@ -383,14 +389,33 @@ namespace AlviVio.Pages.DetailPages
         private List<RegistratiesViewModel> GetListViewRegistraties(DateTime datum)
         {
             var manager = new RegistratieDataManager();
+            return Groepen(manager.GetRegistratiesAndPrivates(RegistratieDataManagerExtension.GetLocalizedRegistraties(manager.GetRegistraties(App.CurrentUser.ID)), aantalRegistratiesFilterSwitch.On ? RegistratieFilter.Normal : RegistratieFilter.Alles, App.CurrentUser.Me, datum, zoekWerknemerEntry.Text));
+        }
+
+        /// <summary>
+        /// One group per employee, headed by its label.
+        /// </summary>
+        private static List<RegistratiesViewModel> Groepen(Dictionary<int, List<RegistratieCell>> lijst)
+        {
             var groepen = new List<RegistratiesViewModel>();
-            foreach (var werknemer in manager.GetRegistratiesAndPrivates(RegistratieDataManagerExtension.GetLocalizedRegistraties(manager.GetRegistraties(App.CurrentUser.ID)), aantalRegistratiesFilterSwitch.On ? RegistratieFilter.Normal : RegistratieFilter.Alles, App.CurrentUser.Me, datum, zoekWerknemerEntry.Text))
+            foreach (var werknemer in lijst)
             {
                 var groep = new RegistratiesViewModel { ID = werknemer.Key, Header = RegistratieDataManager.Maand.Werknemers.Find(wn => wn.fkWerknemerID == werknemer.Key).Label };
                 groep.AddRange(werknemer.Value);
                 groepen.Add(groep);
             }
             return groepen;
+        }
+
+        /// <summary>
+        /// Loads the registrations of the month of calendar.DateCommand (OneCall), marks their dates and shows that date's.
+        /// </summary>
+        private async void LaadMaand()
+        {
+            DateTime maand = new DateTime(calendar.DateCommand.Date.Year, calendar.DateCommand.Date.Month, 1);
+            RegistratieDataManager.Maand = await App.CurrentUser.GetSynchronisatieModel(maand, maand.AddMonths(1).AddDays(-1));
+            BindingContext = calendar = new AlviVioCalendarViewModel(calendar.DateCommand.Date, RegistratieDataManager.Maand?.AlleRegistraties() ?? new List<TijdregistratieModel>(), new List<DienstverbandModel>(), UserType.Werkgever) { DateCommand = calendar.DateCommand };
+            OnDatumSelected(this, calendar.DateCommand);
         }
 
         private sealed class StepInput
