@@ -1,11 +1,12 @@
 using Android.Content;
 using AlviVio.Droid;
-using Java.Net;
 using Android.Runtime;
 using Android.Widget;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Xamarin.Forms.Internals;
+
+[assembly: ExportRenderer(typeof(AlviVio.Renderers.FileWebView), typeof(AlviVio.Droid.FileWebViewRenderer))]
 
 
 namespace AlviVio.Droid
