@@ -856,9 +856,9 @@ namespace AlviVio.Models
 				{
 					// With a single employment the server's Functie is kept. With more than one,
 					// each registration's function is looked up from the period of its own
-					// employment on its date.
+					// employment on its date (none without an employment).
 					if (wn.Dienstverbanden.Count > 1)
-						wn.Tijdregistraties.ForEach(tr => tr.Functie = wn.Dienstverbanden.Find(dv => dv.ID == tr.fkDienstverbandID).GetInkomstenperiode(tr.Datum).Functie);
+						wn.Tijdregistraties.ForEach(tr => tr.Functie = wn.Dienstverbanden.Find(dv => dv.ID == tr.fkDienstverbandID)?.GetInkomstenperiode(tr.Datum).Functie);
 				});
 				return uum;
 			}
