@@ -290,7 +290,7 @@ namespace AlviVio
                         }
 
                         // After a successful biometric check, the stored secret is also checked
-                        // with the user name as input.
+                        // with the device token it was set with (LoonPortaalLoginSettings.Update).
                         if (!loginSettings.CheckGeheim(loginSettings.DeviceToken))
                         {
                             throw new Exception("Not authorized");

@@ -17,9 +17,9 @@ namespace AlviVio.Pages
 {
     /// <summary>
     /// Settings of a LoonPortaal user on this device: opened from the login page with a stored
-    /// portal username, or from an "open-app?Type=LoonPortaal" app link with its query. A new user
-    /// is validated with the portal and this device registered; the stored settings are then
-    /// locked with a PIN, FaceID or the portal password (LoonPortaalLoginSettings.SetGeheim).
+    /// portal username, or from an "open-app?Type=LoonPortaal" app link with its query. The user is
+    /// validated with the portal and this device registered (also before a stored user's settings
+    /// change); the settings are then locked with a PIN, FaceID or the portal password (SetGeheim).
     /// </summary>
     public class LoonPortaalPage : ContentPage
     {
@@ -65,7 +65,7 @@ namespace AlviVio.Pages
             var json = string.IsNullOrEmpty(username) ? null : await SecureStorage.GetAsync(LoonPortaalLoginSettings.GetSecureStorageKeyForUser(username));
             settings = string.IsNullOrEmpty(json) ? null : JsonConvert.DeserializeObject<LoonPortaalLoginSettings>(json);
             statusLabel.Text = settings == null ? "Controleer uw Loon Portaal gebruiker om dit apparaat te registreren." : "Beveiligd met: " + settings.InlogTypeStr;
-            inlogTypePicker.IsVisible = opslaanButton.IsVisible = settings != null;
+            inlogTypePicker.IsVisible = opslaanButton.IsVisible = gevalideerdWachtwoord != null;
             verwijderButton.IsVisible = !string.IsNullOrEmpty(json);
             if (settings != null) inlogTypePicker.SelectedIndex = settings.InlogType == UserInlogType.FaceID ? 1 : settings.InlogType == UserInlogType.Wachtwoord ? 2 : 0;
             gebruikersLabel.Text = "Loon Portaal gebruikers op dit apparaat: " + string.Join(", ", await GetGebruikers());
@@ -98,7 +98,6 @@ namespace AlviVio.Pages
                 await Laad(username);
                 settings ??= new LoonPortaalLoginSettings(username, DevicePushNotificationToken, DeviceInfo.Name);
                 statusLabel.Text = "Gebruiker gecontroleerd. Kies hoe u deze gebruiker beveiligt en druk op Opslaan.";
-                inlogTypePicker.IsVisible = opslaanButton.IsVisible = true;
             }
             catch (Exception ex)
             {
@@ -113,7 +112,7 @@ namespace AlviVio.Pages
 
         async void OnOpslaanClicked(object sender, EventArgs e)
         {
-            if (settings == null || inlogTypePicker.SelectedIndex < 0) return;
+            if (gevalideerdWachtwoord == null || inlogTypePicker.SelectedIndex < 0) return;
             if (inlogTypePicker.SelectedIndex == 0)
             {
                 var pin1 = await UserDialogs.Instance.PromptAsync($"Kies een pincode van minimaal {LocalPincodeModel.AantalCijfers} cijfers", "Pincode instellen", "OK", "Annuleren", "", InputType.NumericPassword);
@@ -137,11 +136,6 @@ namespace AlviVio.Pages
             }
             else
             {
-                if (gevalideerdWachtwoord == null)
-                {
-                    await DisplayAlert("Wachtwoord", "Controleer eerst uw wachtwoord.", "OK");
-                    return;
-                }
                 settings.InlogType = UserInlogType.Wachtwoord;
                 settings.SetGeheim(gevalideerdWachtwoord);
             }
