@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Threading.Tasks;
 using AlviVio.Droid;
 using AlviVio.Server;
 using AlviVio.Stubs;
@@ -25,8 +26,9 @@ namespace AlviVio.Tests
 
         public static void StartServer()
         {
-            if (server != null) server.StopAsync().Wait();
-            server = AlviVioServer.StartAsync(ServerUrl ?? "http://127.0.0.1:0").Result;
+            // Off the phone's main-thread context, which waits on this thread.
+            if (server != null) Task.Run(() => server.StopAsync()).Wait();
+            server = Task.Run(() => AlviVioServer.StartAsync(ServerUrl ?? "http://127.0.0.1:0")).Result;
             if (ServerUrl == null)
             {
                 ServerUrl = server.Urls.First();
