@@ -545,9 +545,9 @@ namespace AlviVio
             {
                 var authRequestConfig = new AuthenticationRequestConfiguration(title, "bevestig met FaceID of TouchID dat u wilt " + msg);
                 var authResult = await CrossFingerprint.Current.AuthenticateAsync(authRequestConfig);
-                // For biometric users the stored password is read with the device push token as
-                // the key input, not with a PIN.
-                return (authResult.Authenticated) ? await user.GetPassword(DevicePushNotificationToken) : "";
+                // For biometric users the stored password is read with the key LoginPage uses: the
+                // device push token before ModelVersion 2, the device id since.
+                return (authResult.Authenticated) ? await user.GetPassword(user.ModelVersion < 2 ? DevicePushNotificationToken : AppKeys.DUMMY_DEVICE_ID) : "";
             }
             else if (user != null && user.LoginType == UserInlogType.PINCode)
             {

@@ -197,6 +197,7 @@ namespace AlviVio
                 // Cancelling, or pressing OK with no input, does nothing and shows no message.
                 if (!string.IsNullOrEmpty(pr.Text) && pr.Ok)
                 {
+                    if (pr.Text.Length < LocalPincodeModel.AantalCijfers) { InloggenMislukt(InlogfoutEnum.TeKortePincode); return; }
                     // An empty result is taken to mean the PIN did not match the stored value.
                     string password = await lpm.GetPassword(pr.Text);
 

@@ -279,9 +279,9 @@ namespace AlviVio.Pages
             loginTypePicker.ItemsSource =
                 new List<string> { "Wachtwoord", "Pincode", "FaceID / TouchID" };
 
-            // The picker runs Wachtwoord, Pincode, FaceID; Geen (not remembered) shows Wachtwoord.
+            // The picker runs Wachtwoord, Pincode, FaceID; Geen (not remembered) shows the picker's title.
             loginTypePicker.SelectedIndex =
-                App.CurrentUser.InlogType == UserInlogType.PINCode ? 1 : App.CurrentUser.InlogType == UserInlogType.FaceID ? 2 : 0;
+                App.CurrentUser.InlogType == UserInlogType.PINCode ? 1 : App.CurrentUser.InlogType == UserInlogType.FaceID ? 2 : (int)App.CurrentUser.InlogType - 1;
             autoLogoutSwitch.IsToggled = App.AutomatischUitloggenOpAchtergrond;
             testNotificatieButton.IsEnabled = notificatieSwitch.IsToggled = App.CurrentUser.ReceivesNotifications;
 
@@ -336,10 +336,10 @@ namespace AlviVio.Pages
 
             ((App)App.Current).SetTheme(App.AppTheme);
 
-            if (hasToRestartAfterChange)
+            if (hasToRestartAfterChange && App.Current.MainPage is AppContainer)
             {
                 // Replacing the main page rebuilds the UI so pages that are already built pick up
-                // the new theme.
+                // the new theme; after Afmelden the login page stays.
                 App.Current.MainPage = new AppContainer();
 
 
@@ -536,6 +536,9 @@ namespace AlviVio.Pages
                 // Picker positions are zero-based while UserInlogType is compared one-based, so
                 // index 0 maps to Wachtwoord (value 1).
                 App.CurrentUser.InlogType = (this.loginTypePicker.SelectedIndex + 1) == (int)UserInlogType.Wachtwoord ? UserInlogType.Wachtwoord : UserInlogType.Geen;
+                // Remembered as a password user: the login page asks for the password, so none is kept.
+                LocalPincodeModel.DeleteUser(App.CurrentUser.Username);
+                LocalPincodeModel.AddUser(new LocalPincodeModel { Gebruikersnaam = App.CurrentUser.Username, Wachtwoord = "", LastLogin = App.CurrentUser.LoginTimeStamp, LoginType = UserInlogType.Wachtwoord }, App.AppKeys.DUMMY_DEVICE_ID);
             }
             else if (loginTypeIndex == 1) // Pincode
             {
