@@ -11,11 +11,9 @@ namespace AlviVio.Tests
     [Collection("PhoneData")]
     public class AppContainerTests
     {
-        // The flyout's list comes first on the screen, the shown page's list last.
-        static string Menu(string scherm) => Regex.Match(scherm, @"\[(\d+)\] lijst:").Groups[1].Value;
+        // The shown page's list comes last on the screen, after the flyout's.
         static string Lijst(string scherm) => Regex.Matches(scherm, @"\[(\d+)\] lijst:").Last().Groups[1].Value;
         static string Rij(string scherm, string tekst) => Regex.Match(scherm, @"(\d+): " + Regex.Escape(tekst)).Groups[1].Value;
-        static string KiesMenu(string scherm, string item) => Doe($"select {Menu(scherm)} {Rij(scherm, item)}");
 
         [Fact]
         public void BestandOpenen_ToontHetEnMarkeertGelezen()

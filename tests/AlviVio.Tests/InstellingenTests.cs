@@ -17,14 +17,7 @@ namespace AlviVio.Tests
     [Collection("PhoneData")]
     public class InstellingenTests
     {
-        // Chooses a menu item, opening the menu first when it is closed.
-        static string Menu(string scherm, string item)
-        {
-            if (!scherm.Contains("-- menu --")) scherm = Doe("flyout");
-            return Doe($"select {Nummer(scherm, "lijst:")} {Regex.Match(scherm, @"(\d+): " + item).Groups[1].Value}");
-        }
-
-        static string Instellingen() => Menu(LogIn("jan"), "Instellingen");
+        static string Instellingen() => KiesMenu(LogIn("jan"), "Instellingen");
 
         static string KiesInlogmethode(int index, params string[] antwoorden)
         {
@@ -43,7 +36,7 @@ namespace AlviVio.Tests
         {
             Start();
             Assert.Contains("Toast: Voor gebruiker jan is een pincode ingesteld", KiesInlogmethode(1, "123456", "123456"));
-            var scherm = Menu(Doe(""), "Afmelden");
+            var scherm = KiesMenu(Doe(""), "Afmelden");
             Assert.Matches(@"0: jan \|.*\n +1: Andere gebruiker", scherm);
 
             Doe($"select {Nummer(scherm, "lijst:")} 0");
@@ -61,7 +54,7 @@ namespace AlviVio.Tests
             Start();
             KiesInlogmethode(methode);
             if (Dialoog != null) Doe("answer 0");  // the fingerprint that sets FaceID
-            var scherm = Menu(Doe(""), "Afmelden");
+            var scherm = KiesMenu(Doe(""), "Afmelden");
 
             Doe($"select {Nummer(scherm, "lijst:")} 0");
             Assert.Equal(soort, Dialoog.Kind);
@@ -101,7 +94,7 @@ namespace AlviVio.Tests
             Assert.IsType<AppContainer>(Application.Current.MainPage);
 
             // Not logged out, so the restarted app restores the session and shows the switch as stored.
-            Assert.Contains("Automatisch uitloggen  UIT", Menu(Start(nieuweTelefoon: false, nieuweServer: false), "Instellingen"));
+            Assert.Contains("Automatisch uitloggen  UIT", KiesMenu(Start(nieuweTelefoon: false, nieuweServer: false), "Instellingen"));
         }
 
         [Fact]
@@ -138,7 +131,7 @@ namespace AlviVio.Tests
         {
             Start();
             var scherm = Doe($"pick {Nummer(Instellingen(), "Kies een Weergavemodus")} 2");
-            Menu(scherm, "Afmelden");
+            KiesMenu(scherm, "Afmelden");
             Doe("");
             Assert.IsType<LoginPage>(Application.Current.MainPage);
             Assert.Equal("DARK", SecureStorage.GetAsync(App.AppKeys.THEME_MODE).Result);

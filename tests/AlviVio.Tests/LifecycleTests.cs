@@ -19,7 +19,7 @@ namespace AlviVio.Tests
     {
         static readonly HttpClient http = new HttpClient();
 
-        static string Instellingen(string scherm) => Doe($"select {Nummer(scherm, "lijst:")} 3");
+        static string Instellingen(string scherm) => KiesMenu(scherm, "Instellingen");
 
         [Theory]
         [InlineData(true)]

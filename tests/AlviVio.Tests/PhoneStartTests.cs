@@ -1,11 +1,11 @@
 using System;
 using System.IO;
-using System.Text.RegularExpressions;
 using AlviVio.Droid;
 using AlviVio.Interfaces;
 using AlviVio.Stubs;
 using Xamarin.Essentials;
 using Xunit;
+using static AlviVio.Tests.TestTelefoon;
 
 namespace AlviVio.Tests
 {
@@ -13,8 +13,6 @@ namespace AlviVio.Tests
     [Collection("PhoneData")]
     public class PhoneStartTests
     {
-        static string Nummer(string scherm, string tekst) => Regex.Match(scherm, @"\[(\d+)\] " + Regex.Escape(tekst)).Groups[1].Value;
-
         [Fact]
         public void MainActivity_ToontLoginPage_MetOpgeslagenInstellingen()
         {
@@ -33,7 +31,7 @@ namespace AlviVio.Tests
 
             scherm = PhoneScreen.Execute("type " + Nummer(scherm, "Gebruikersnaam:") + " jan");
             Assert.Contains("Gebruikersnaam: jan  (autofill: username)", scherm);
-            scherm = PhoneScreen.Execute("tap " + Nummer(scherm, "[Aanmelden]"));
+            scherm = Tik(scherm, "Aanmelden");
             Assert.Contains("Toast: Inloggen mislukt. [1] Er ontbreken gegevens", scherm);
         }
     }

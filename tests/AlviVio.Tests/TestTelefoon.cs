@@ -66,6 +66,13 @@ namespace AlviVio.Tests
             return Tik(scherm, "Aanmelden");
         }
 
+        /// <summary>Chooses a menu item, opening the menu first when it is closed.</summary>
+        public static string KiesMenu(string scherm, string item)
+        {
+            if (!scherm.Contains("-- menu --")) scherm = Doe("flyout");
+            return Doe($"select {Nummer(scherm, "lijst:")} {Regex.Match(scherm, @"(\d+): " + Regex.Escape(item)).Groups[1].Value}");
+        }
+
         public static PendingDialog Dialoog => PhoneDialogs.Pending.FirstOrDefault();
     }
 }

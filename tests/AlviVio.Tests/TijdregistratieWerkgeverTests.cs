@@ -14,7 +14,7 @@ namespace AlviVio.Tests
         {
             Start();
             var scherm = LogIn("werkgever1");
-            return Doe($"select {Nummer(scherm, "lijst:")} {Regex.Match(scherm, @"(\d+): Tijdregistratie").Groups[1].Value}");
+            return KiesMenu(scherm, "Tijdregistratie");
         }
 
         static string Dag(string scherm, int dag) => Doe("tap " + Regex.Match(scherm, $@"\[(\d+)\] \[+{dag}\*").Groups[1].Value);

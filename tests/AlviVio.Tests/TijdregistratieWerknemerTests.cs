@@ -20,7 +20,7 @@ namespace AlviVio.Tests
         {
             Start();
             var scherm = LogIn("jan");
-            return Doe($"select {Nummer(scherm, "lijst:")} 1");
+            return KiesMenu(scherm, "Tijdregistratie");
         }
 
         // Taps a calendar day by its text: "12*" marked, "15" not (selected or not).
