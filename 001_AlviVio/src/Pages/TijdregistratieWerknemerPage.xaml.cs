@@ -198,7 +198,8 @@ namespace AlviVio.Pages
         }
         async void GetRegistratie() 
         {
-            SyncWerkgeverModel maand = await App.CurrentUser.GetSynchronisatieModel(new DateTime(_dateChosen.Year, _dateChosen.Month, 1), new DateTime(_dateChosen.Year, _dateChosen.Month, 1).AddMonths(1).AddDays(-1));
+            DateTime eerste = new DateTime(_dateChosen.Year, _dateChosen.Month, 1);
+            SyncWerkgeverModel maand = await App.CurrentUser.GetSynchronisatieModel(eerste, eerste.AddMonths(1).AddDays(-1));
             Registraties = maand?.AlleRegistraties() ?? new List<Tijdregistratie>();
             BindingContext = new AlviVioCalendarViewModel(_dateChosen, Registraties, maand?.Werknemers.SelectMany(wn => wn.Dienstverbanden).ToList(), App.CurrentUser.Usertype);
             ToonRegistraties();

@@ -20,13 +20,10 @@ namespace AlviVio.Pages.DetailPages
         public List<SyncWerknemerModel> GetRegistraties(int werkgeverID) => Maand?.Werknemers ?? new List<SyncWerknemerModel>();
 
         /// <summary>
-        /// Gives each registration the function of its employment on its date.
+        /// The registrations as they are: LocalUserModel.GetSynchronisatieModel already gave each its
+        /// employment's function on its date.
         /// </summary>
-        public static List<SyncWerknemerModel> GetLocalizedRegistraties(List<SyncWerknemerModel> werknemers)
-        {
-            werknemers.ForEach(wn => wn.Tijdregistraties.ForEach(tr => tr.Functie = wn.Dienstverbanden.Find(dv => dv.ID == tr.fkDienstverbandID)?.GetInkomstenperiode(tr.Datum)?.Functie ?? tr.Functie));
-            return werknemers;
-        }
+        public static List<SyncWerknemerModel> GetLocalizedRegistraties(List<SyncWerknemerModel> werknemers) => werknemers;
 
         /// <summary>
         /// Per employee (key: werknemer ID) the registrations on the date; a search text keeps the
