@@ -68,6 +68,13 @@ namespace AlviVio.Tests
         }
 
         [Fact]
+        public void Formulier_BiedtAlleenDeDienstverbandenVanDeWerknemer()
+        {
+            var scherm = Dag(Open(), 5);
+            Assert.Contains("Dienstverband: Chauffeur  (0 Chauffeur)\n", Doe($"select {Nummer(scherm, "lijst:")} 0"));
+        }
+
+        [Fact]
         public void Pijlen_OverDeJaargrensEnNietVoorbijVolgendeMaand()
         {
             var scherm = Open();

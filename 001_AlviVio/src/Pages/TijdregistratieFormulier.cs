@@ -83,7 +83,7 @@ namespace AlviVio.Pages
         private async void LaadDienstverbanden(Picker picker)
         {
             SyncWerkgeverModel dag = await App.CurrentUser.GetSynchronisatieModel(registratie.Datum, registratie.Datum);
-            var items = DienstverbandPickerItem.CreatePickerList(dag?.Werknemers.SelectMany(wn => wn.Dienstverbanden).ToList() ?? new List<DienstverbandModel>(), registratie.Datum);
+            var items = DienstverbandPickerItem.CreatePickerList(dag?.Werknemers.Where(wn => wn.fkWerknemerID == registratie.fkWerknemerID).SelectMany(wn => wn.Dienstverbanden).ToList() ?? new List<DienstverbandModel>(), registratie.Datum);
             int gekozen = registratie.fkDienstverbandID;
             picker.ItemsSource = items;
             picker.SelectedIndex = DienstverbandPickerItem.GetItemIndex(items, gekozen);
