@@ -1,7 +1,8 @@
 // Stand-in for the parts of Xamarin.Essentials the shared app calls (the served package throws
 // NotImplementedInReferenceAssemblyException off a phone): SecureStorage keeps its values in
 // $PHONE_DATA_DIR/securestorage.json, VersionTracking remembers the first launch in the same
-// folder, DeviceInfo describes the stand-in Android phone, MainThread uses the Forms main thread.
+// folder, DeviceInfo describes the stand-in Android phone, MainThread uses the Forms main thread,
+// FilePicker asks the phone's screen for the path of a file on this machine.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -77,5 +78,25 @@ namespace Xamarin.Essentials
     public static class MainThread
     {
         public static void BeginInvokeOnMainThread(Action action) => Xamarin.Forms.Device.BeginInvokeOnMainThread(action);
+    }
+
+    // A "filepicker" dialog on the phone's screen: answered with a path (answer 0 /path/to/file);
+    // Annuleren gives null, as a cancelled pick does.
+    public static class FilePicker
+    {
+        public static async Task<FileResult> PickAsync()
+        {
+            var antwoord = await PhoneDialogs.Show(new PendingDialog { Kind = "filepicker", Title = "Kies een bestand",
+                Message = "Pad van het bestand", Choices = new[] { "Kiezen", "Annuleren" } }).Result;
+            return antwoord.Choice == 0 && !string.IsNullOrEmpty(antwoord.Text) ? new FileResult(antwoord.Text) : null;
+        }
+    }
+
+    public class FileResult
+    {
+        readonly string pad;
+        public FileResult(string fullPath) { pad = fullPath; }
+        public string FileName => Path.GetFileName(pad);
+        public Task<Stream> OpenReadAsync() => Task.FromResult<Stream>(File.OpenRead(pad));
     }
 }

@@ -11,7 +11,7 @@ namespace AlviVio.Stubs
     // What the phone's screen (stubs/Android) or a test must show and answer.
     public class PendingDialog
     {
-        public string Kind;            // "alert", "confirm", "prompt", "actionsheet", "fingerprint"
+        public string Kind;            // "alert", "confirm", "prompt", "actionsheet", "fingerprint", "filepicker"
         public string Title;
         public string Message;
         public IList<string> Choices;

@@ -1,6 +1,9 @@
+using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Text.RegularExpressions;
+using AlviVio.Mobile.Logging;
+using AlviVio.Stubs;
 using Xamarin.Forms;
 using Xunit;
 using static AlviVio.Tests.TestTelefoon;
@@ -44,6 +47,68 @@ namespace AlviVio.Tests
             scherm = Doe($"menu {Lijst(scherm)} {Rij(scherm, "Rooster.txt")} Niet meer delen");
             scherm = Doe($"menu {Lijst(scherm)} {Rij(scherm, "Rooster.txt")} Verwijderen");
             Assert.DoesNotContain("Rooster.txt", scherm);
+        }
+
+        [Fact]
+        public void GeopendEigenBestand_EenKeerInDeLijst()
+        {
+            Start();
+            Log.Clear();
+            var scherm = LogIn("jan");
+            // Only the page that is shown loads the dossier.
+            Assert.Single(Regex.Matches(Log.Contents, @"GET request to \S*/Mobile/Werknemer/Dossier\?"));
+            Doe($"select {Lijst(scherm)} {Rij(scherm, "Loonstrook 2026-11.pdf")}");
+            scherm = KiesMenu(Doe("back"), "Mijn Dossier");
+            Assert.Single(Regex.Matches(scherm, "Loonstrook 2026-11.pdf"));
+            Assert.Contains("Loonstrook 2026-11.pdf | Loonstrook", scherm);
+        }
+
+        static string DossierVanJan()
+        {
+            Start();
+            var scherm = KiesMenu(LogIn("werkgever1"), "Werknemers");
+            return Doe($"select {Lijst(scherm)} {Rij(scherm, "[001] Jan Jansen")}");
+        }
+
+        [Fact]
+        public void BestandVanEenWerknemer_GelezenEnNietInHetEigenDossier()
+        {
+            var scherm = DossierVanJan();
+            Doe($"select {Lijst(scherm)} {Rij(scherm, "Loonstrook 2026-11.pdf")}");
+            scherm = Doe("back");
+            Assert.Contains("Loonstrook 2026-11.pdf | Loonstrook", scherm);
+            Assert.DoesNotContain("Loonstrook 2026-11.pdf", KiesMenu(scherm, "Mijn Dossier"));
+        }
+
+        [Fact]
+        public void WerkgeverDeeltBestandVanWerknemer_MetDeKlantEnWeerTerug()
+        {
+            var scherm = DossierVanJan();
+            Assert.Contains("Gedeeld met werknemer  {Delen}", scherm);
+            scherm = Doe($"menu {Lijst(scherm)} {Rij(scherm, "Doktersverklaring.txt")} Delen");
+            Assert.Contains("Gedeeld met werknemer en administrateur  {Niet meer delen}", scherm);
+            scherm = Doe($"menu {Lijst(scherm)} {Rij(scherm, "Doktersverklaring.txt")} Niet meer delen");
+            Assert.Contains("Gedeeld met werknemer  {Delen}", scherm);
+        }
+
+        [Fact]
+        public void Uploaden_EigenBestandOfMelding()
+        {
+            Start();
+            var bestand = Path.Combine(PhoneData.Folder, "Verlof.txt");
+            File.WriteAllText(bestand, "Verlofaanvraag");
+            var scherm = LogIn("jan");
+            Tik(scherm, "{Uploaden}");
+            Assert.DoesNotContain("Verlof.txt", Doe("answer 1"));
+            Assert.Null(Dialoog);
+            Tik(scherm, "{Uploaden}");
+            scherm = Doe("answer 0 " + bestand);
+            Assert.Matches(@"# Eigen bestanden\n +0: Verlof.txt \| Tekstbestand", scherm);
+            Assert.Contains("web: ", Doe($"select {Lijst(scherm)} {Rij(scherm, "Verlof.txt")}"));
+
+            new HttpClient().GetStringAsync($"{ServerUrl}/LoginToken/DeleteToken?username=jan&token={App.CurrentUser.Token}").Wait();
+            Tik(Doe("back"), "{Uploaden}");
+            Assert.Contains("Het uploaden van Verlof.txt is mislukt.", Doe("answer 0 " + bestand));
         }
 
         [Fact]

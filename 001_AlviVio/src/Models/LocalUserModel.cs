@@ -268,10 +268,10 @@ namespace AlviVio.Models
 				// Already-read files return at once, so no repeat server call is made.
 				if (!fvm.IsUnread) return;
 				// Removing and re-adding moves the item to the end of Dossier. Callers relying on
-				// list order see it shift.
-				Dossier.Remove(fvm);
+				// list order see it shift. A file of another dossier is not in Dossier and stays out.
+				bool eigen = Dossier.Remove(fvm);
 				fvm.IsUnread = false;
-				Dossier.Add(fvm);
+				if (eigen) Dossier.Add(fvm);
 				switch (Usertype)
 				{
 					// Fire-and-forget. The server call is not awaited, so its failures never reach

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using AlviVio.Mobile.Logging;
@@ -7,13 +8,15 @@ using AlviVio.Mobile.Web;
 using AlviVio.Renderers;
 using AlviVio.Utils;
 using AlviVio.ViewModels;
+using Xamarin.Essentials;
 using Xamarin.Forms;
 
 namespace AlviVio.Pages
 {
     /// <summary>
     /// The files of a dossier, grouped per year. Without arguments it is the signed-in user's own
-    /// dossier; WerkgeversPage and WerknemersPage pass the calls for another dossier.
+    /// dossier, with an upload; WerkgeversPage and WerknemersPage pass the calls for another dossier.
+    /// The files load when the page first appears, so a page replaced before it is shown loads none.
     /// </summary>
     public class DossierPage : ContentPage
     {
@@ -21,8 +24,12 @@ namespace AlviVio.Pages
         readonly Func<FileVersionModel, Task<bool>> haalBestand;
         readonly int eigenaarID;
         readonly ListView bestandenListView;
+        bool geladen;
 
-        public DossierPage() : this("Mijn Dossier", refresh => App.CurrentUser.GetDossier(0, refresh), fvm => App.CurrentUser.GetDossierFile(fvm), 0) { }
+        public DossierPage() : this("Mijn Dossier", refresh => App.CurrentUser.GetDossier(0, refresh), fvm => App.CurrentUser.GetDossierFile(fvm), 0)
+        {
+            ToolbarItems.Add(new ToolbarItem("Uploaden", null, Uploaden));
+        }
 
         public DossierPage(string titel, Func<bool, Task<List<FileVersionModel>>> laad, Func<FileVersionModel, Task<bool>> haal, int ownerID)
         {
@@ -41,6 +48,13 @@ namespace AlviVio.Pages
             bestandenListView.ItemTapped += OnBestandTapped;
             bestandenListView.Refreshing += async (s, e) => { await LaadBestanden(true); bestandenListView.IsRefreshing = false; };
             Content = bestandenListView;
+        }
+
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+            if (geladen) return;
+            geladen = true;
             _ = LaadBestanden(false);
         }
 
@@ -69,10 +83,12 @@ namespace AlviVio.Pages
                 if (!(cell.BindingContext is FileVersionModel fvm)) return;
                 if (fvm.IsVerwijderbaar)
                     cell.ContextActions.Add(MaakActie("Verwijderen", fvm, () => App.CurrentUser.DeleteFile(fvm)));
-                // A klant cannot share and a werknemer cannot unshare (LocalUserModel refuses both).
-                if (fvm.IsDeelbaar && fvm.OtherShareCount == 0 && App.CurrentUser.Usertype != UserType.Klant)
+                // A klant cannot share and a werknemer cannot unshare (LocalUserModel refuses both). A
+                // werkgever counts the owner of an employee's file as one share, as GedeeldMet does.
+                int gedeeld = fvm.OtherShareCount - (App.CurrentUser.Usertype == UserType.Werkgever && fvm.fkOwnerLoginID != App.CurrentUser.fkLoginID ? 1 : 0);
+                if (fvm.IsDeelbaar && gedeeld == 0 && App.CurrentUser.Usertype != UserType.Klant)
                     cell.ContextActions.Add(MaakActie("Delen", fvm, () => App.CurrentUser.ShareFile(fvm.ID, eigenaarID)));
-                else if (fvm.IsDeelbaar && fvm.OtherShareCount > 0 && App.CurrentUser.Usertype != UserType.Werknemer)
+                else if (fvm.IsDeelbaar && gedeeld > 0 && App.CurrentUser.Usertype != UserType.Werknemer)
                     cell.ContextActions.Add(MaakActie("Niet meer delen", fvm, () => App.CurrentUser.UnshareFile(fvm.ID, eigenaarID)));
             };
             return cell;
@@ -113,7 +129,28 @@ namespace AlviVio.Pages
                 ? new PdfWebView { Source = pad }
                 : new FileWebView { Uri = pad, Source = pad };
             await Navigation.PushAsync(new ContentPage { Title = fvm.Naam, Content = webView });
-            await LaadBestanden(false);
+            // Shown again without a fetch, which could come before the server has the file as read.
+            var groepen = bestandenListView.ItemsSource;
+            bestandenListView.ItemsSource = null;
+            bestandenListView.ItemsSource = groepen;
+        }
+
+        /// <summary>
+        /// Uploads a file picked on the phone to the own dossier; a cancelled pick does nothing.
+        /// </summary>
+        async void Uploaden()
+        {
+            var bestand = await FilePicker.PickAsync();
+            if (bestand == null) return;
+            var inhoud = new MemoryStream();
+            using (var stream = await bestand.OpenReadAsync())
+                await stream.CopyToAsync(inhoud);
+            if (await App.CurrentUser.UploadFile(bestand.FileName, inhoud.ToArray()) == null)
+            {
+                await DisplayAlert("Uploaden", "Het uploaden van " + bestand.FileName + " is mislukt.", "OK");
+                return;
+            }
+            await LaadBestanden(true);
         }
     }
 }
