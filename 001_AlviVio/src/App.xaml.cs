@@ -151,7 +151,7 @@ namespace AlviVio
                 RestoreApp();
             }
 
-            SetTheme(CurrentAppTheme);
+            SetTheme(AppTheme);
         }
 
         /// <summary>
@@ -257,6 +257,19 @@ namespace AlviVio
             {
                 await AlviVioUser.UpdateDeviceIDs(oldDevice, newDevice, deviceOS);
                 await SecureStorage.SetAsync(AppKeys.SERVER_REGISTERED_DEVICE_TOKEN, DevicePushNotificationToken);
+
+                // The portal sends to the token too: it is told once, and each stored portal user's
+                // settings take the new token (a FaceID secret is keyed with it).
+                var portaalGebruikers = Newtonsoft.Json.JsonConvert.DeserializeObject<List<string>>(await SecureStorage.GetAsync(AppKeys.LOON_PORTAAL_USERNAMES_ON_THIS_DEVICE) ?? "[]");
+                if (portaalGebruikers.Count > 0)
+                    await new LoonPortaalWebClient().UpdateToken(oldDevice, newDevice, deviceOS);
+                foreach (var gebruiker in portaalGebruikers)
+                {
+                    var key = LoonPortaalLoginSettings.GetSecureStorageKeyForUser(gebruiker);
+                    var prefs = Newtonsoft.Json.JsonConvert.DeserializeObject<LoonPortaalLoginSettings>(await SecureStorage.GetAsync(key));
+                    LoonPortaalLoginSettings.Update(prefs, newDevice);
+                    await SecureStorage.SetAsync(key, Newtonsoft.Json.JsonConvert.SerializeObject(prefs));
+                }
             }
         }
 
@@ -591,6 +604,9 @@ namespace AlviVio
                         // The saved state is deleted as soon as it has been read, so it can be
                         // used for one restore only.
                         CurrentUser.DeleteUserState();
+                        // As a login sets them (LoginPage.InloggenGeslaagd); the password is not restored.
+                        CurrentUser.InlogType = LocalPincodeModel.GetUsers().Result.Find(u => u.Gebruikersnaam.Equals(CurrentUser.Username))?.LoginType ?? UserInlogType.Geen;
+                        CurrentUser.ReceivesNotifications = !string.IsNullOrEmpty(SecureStorage.GetAsync(CurrentUser.Username + "-PUSH").Result);
                         MainPage = new AppContainer();
                     }
                 }

@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net.Http;
+using AlviVio.Models;
 using AlviVio.Pages;
 using AlviVio.Stubs;
 using AlviVio.Styles;
@@ -46,6 +48,41 @@ namespace AlviVio.Tests
             Assert.IsType<AppContainer>(Application.Current.MainPage);
             Assert.Contains("Jan Jansen", scherm);
             Assert.Contains("Doktersverklaring.txt", scherm);
+        }
+
+        [Fact]
+        public void HerstelVanPincodeGebruiker_InstellingenEnGeenNieuweInlogmethode()
+        {
+            Start();
+            var scherm = Instellingen(LogIn("jan"));
+            Doe($"pick {Nummer(scherm, "Kies een manier")} 1");
+            Doe("answer 0 123456");
+            Doe("answer 0 123456");
+            Doe("toggle " + Nummer(scherm, "schakelaar: uit"));   // notificaties
+            Doe("toggle " + Nummer(scherm, "schakelaar: aan"));   // automatisch uitloggen
+            Doe("sleep");
+
+            scherm = Instellingen(Start(nieuweTelefoon: false, nieuweServer: false));
+            Assert.Contains("Kies een manier om in te loggen: Pincode", scherm);
+            Assert.Contains("Notificaties:  AAN", scherm);
+            Doe($"pick {Nummer(scherm, "Kies een manier")} 2");
+            Assert.Equal("Inlogmethode instellen mislukt", Dialoog?.Title);
+            Assert.False(InstellingenPage.SetFaceIDAsLoginMethod);
+            Assert.Equal(UserInlogType.PINCode, LocalPincodeModel.GetUsers().Result.Single(u => u.Gebruikersnaam == "jan").LoginType);
+        }
+
+        [Fact]
+        public void SysteemWeergave_VolgtDeTelefoonBijHervatten()
+        {
+            Start();
+            Doe("sleep");
+            Environment.SetEnvironmentVariable("PHONE_NIGHT_MODE", "1");
+            try
+            {
+                Doe("resume");
+                Assert.IsType<MLDDarkTheme>(Application.Current.Resources);
+            }
+            finally { Environment.SetEnvironmentVariable("PHONE_NIGHT_MODE", null); }
         }
 
         [Theory]

@@ -88,6 +88,22 @@ namespace AlviVio.Tests
             Assert.Equal("*invalid LO-user", LoginCodeBevestigen());
         }
 
+        [Theory]
+        [InlineData(0, "135790")]
+        [InlineData(1, "")]
+        [InlineData(2, "geheim")]
+        public void NieuwPushToken_NaarHetPortaal_MfaBlijftWerken(int keuze, string geheim)
+        {
+            PortaalGebruiker(keuze);
+            Doe("token");
+            var nieuw = CrossPushNotification.Phone.Token;
+            Assert.Contains("1 apparaat", Post("/psdata", ("Script", "UpdateDeviceToken"), ("Token", "YOUR_API_TOKEN"), ("Arguments", $"{{\"OldToken\":\"'{nieuw}'\",\"NewToken\":\"'{nieuw}'\"}}")));
+            Assert.Contains(nieuw, SecureStorage.GetAsync(LoonPortaalLoginSettings.GetSecureStorageKeyForUser("portaal1")).Result);
+            Doe("push MFA " + Mfa);
+            Doe("answer 0");
+            Assert.Contains("Toast: Loon Portaal aanmeldpoging voor portaal1 bevestigd.", Doe("answer 0 " + geheim));
+        }
+
         [Fact]
         public void Mfa_FoutePin_NietsBevestigd()
         {

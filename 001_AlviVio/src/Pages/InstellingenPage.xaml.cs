@@ -524,6 +524,12 @@ namespace AlviVio.Pages
             if(IsBusy) return;
 
             int loginTypeIndex = loginTypePicker.SelectedIndex;
+            // A restored session has no password in memory to store encrypted for PIN or FaceID.
+            if (loginTypeIndex > 0 && App.CurrentUser.Password == null)
+            {
+                UserDialogs.Instance.Alert("Log opnieuw in om deze manier van inloggen in te stellen.", "Inlogmethode instellen mislukt", "OK");
+                return;
+            }
             // When biometric login is active and the user picks anything other than the PIN
             // option, any locally stored PIN entry for this user is deleted.
             if (App.canUseBiometricAuthentication && App.CurrentUser.InlogType == UserInlogType.FaceID && loginTypeIndex != 1) // Verwijder opgeslagen pincode en wachtwoord 
