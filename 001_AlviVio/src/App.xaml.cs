@@ -260,7 +260,7 @@ namespace AlviVio
 
                 // The portal sends to the token too: it is told once, and each stored portal user's
                 // settings take the new token (a FaceID secret is keyed with it).
-                var portaalGebruikers = Newtonsoft.Json.JsonConvert.DeserializeObject<List<string>>(await SecureStorage.GetAsync(AppKeys.LOON_PORTAAL_USERNAMES_ON_THIS_DEVICE) ?? "[]");
+                var portaalGebruikers = await LoonPortaalPage.GetGebruikers();
                 if (portaalGebruikers.Count > 0)
                     await new LoonPortaalWebClient().UpdateToken(oldDevice, newDevice, deviceOS);
                 foreach (var gebruiker in portaalGebruikers)

@@ -54,7 +54,7 @@ namespace AlviVio.Pages
             wachtwoordEntry.Text = query.Get("Password");
         }
 
-        static async Task<List<string>> GetGebruikers()
+        internal static async Task<List<string>> GetGebruikers()
         {
             var json = await SecureStorage.GetAsync(AppKeys.LOON_PORTAAL_USERNAMES_ON_THIS_DEVICE);
             return string.IsNullOrEmpty(json) ? new List<string>() : JsonConvert.DeserializeObject<List<string>>(json);
