@@ -158,7 +158,7 @@ namespace AlviVio.Pages.DetailPages
                                 int totaalDefinitieveDagen = tijdregistratiesAll.Where(w => w.IsTbvLoonverwerking && w.DatumRegistratie.Date <= ret.TotenmetDatum.Date && w.DatumRegistratie.Year == jaar.Jaar).Count();
                                 totaalDefinitieveDagenTotalen = totaalDefinitieveDagenTotalen + totaalDefinitieveDagen;
 
-                                if (totaalDefinitieveDagen == DateTime.Now.DayOfYear && DateTime.Now.Year != jaar.Jaar)
+                                if (totaalDefinitieveDagen == new DateTime(jaar.Jaar, 12, 31).DayOfYear && DateTime.Now.Year != jaar.Jaar)
                                 {
 #if DEBUG
                                     await APIConnection.APIConnection.SavePushNotification(new PushNotificationOut()
@@ -200,7 +200,7 @@ namespace AlviVio.Pages.DetailPages
 		{
 			base.OnAppearing();
 
-			if (StackLayoutTijdregistraties.Children.Count == 0)
+			if (WeekOpties.Count == 0)
 			{
 				WeekOpties.Add(AppResources.HuidigeWeekString);
 				WeekOpties.Add($"{AppResources.HuidigeWeekString} + 1");
@@ -429,6 +429,7 @@ namespace AlviVio.Pages.DetailPages
             List<Tijdregistratie> tijdregistratieList = await TijdregistratieDataStore.GetItemsAsync(false, value, null);
             WeeknummerDGSelector = value;
 			_events = new Dictionary<int, CalendarioEvent>();
+			StackLayoutTijdregistraties.Children.Clear();
 
 			var beginSelectedDate = GetBeginDatumVanWeek();
 			for (int i = 0; i < 7; i++)
@@ -460,6 +461,7 @@ namespace AlviVio.Pages.DetailPages
 
                             var tijdregistratieDetail = new TijdregistratieDetail(item, getToBeshowsValues());
 							tijdregistratieDetail.Header = AppResources.UrenregistratieString;
+							MessagingCenter.Unsubscribe<TijdregistratieDetail, int[]>(this, "UpdateTijdregistratieList");
 							MessagingCenter.Subscribe<TijdregistratieDetail, int[]>(this, "UpdateTijdregistratieList", async (send, weeknummers) =>
 							{
 								var result = await GetTijdregistratieEvents(weeknummers[0]);
@@ -482,7 +484,7 @@ namespace AlviVio.Pages.DetailPages
 						}
 					};
 				
-				var parent = new WrapPanel { Orientation = StackOrientation.Horizontal, BackgroundColor = Color.Transparent, Children = { new Label { WidthRequest = 30, TextColor = Color.Transparent, Text = $"{((int)item.DatumRegistratie.Date.DayOfWeek == 0 ? 6 : (int)item.DatumRegistratie.Date.DayOfWeek - 1)}", Margin = new Thickness(0, 0, 27, 0) }, new Label { WidthRequest = 30, Text = $" {item.DatumRegistratie.Date.DayOfWeek.ToString().Substring(0, 3)}", VerticalOptions = LayoutOptions.Center }, new Label { WidthRequest = 30, Text = $" {item.DatumRegistratie.Date.Hour.ToString().PadLeft(2, '0')}:{item.DatumRegistratie.Date.Minute.ToString().PadLeft(2, '0')}", Margin = new Thickness(0, 0, 10, 0), VerticalOptions = LayoutOptions.Center } } };
+				var parent = new WrapPanel { Orientation = StackOrientation.Horizontal, BackgroundColor = Color.Transparent, Children = { new Label { WidthRequest = 30, TextColor = Color.Transparent, Text = $"{((int)item.DatumRegistratie.Date.DayOfWeek == 0 ? 6 : (int)item.DatumRegistratie.Date.DayOfWeek - 1)}", Margin = new Thickness(0, 0, 27, 0) }, new Label { WidthRequest = 30, Text = $" {item.DatumRegistratie.Date.DayOfWeek.ToString().Substring(0, 3)}", VerticalOptions = LayoutOptions.Center }, new Label { WidthRequest = 30, Text = $" {item.DatumRegistratie.Hour.ToString().PadLeft(2, '0')}:{item.DatumRegistratie.Minute.ToString().PadLeft(2, '0')}", Margin = new Thickness(0, 0, 10, 0), VerticalOptions = LayoutOptions.Center } } };
 
                 if (item.IsVolledigVerwerkt && (!item.HasEigenWerkschemaFile || item.IsWerkschemaVerwerkt))
                 {
@@ -804,6 +806,7 @@ namespace AlviVio.Pages.DetailPages
                                         };
 
                                         await downloadableDataStore.AddItemAsync(downloadableData);
+                                        UserDialogs.Instance.HideLoading();
                                     }
                                 }
 
@@ -895,7 +898,7 @@ namespace AlviVio.Pages.DetailPages
 
 		private async void TijdregistratieFrame_AreaNaamChanged(object sender, AreaNaamEventArg e)
 		{
-			if ((Medewerker)e.Source == null)
+			if (e.Source is Tijdregistratie)
 			{
 				var answer = await DisplayAlert(AppResources.DefinitieveTijdregistratieString, AppResources.DefinitieveTijdregistratieMessageString, AppResources.OKString, AppResources.AnnulerenString);
 				if (answer)
@@ -1088,7 +1091,7 @@ private void ListViewLooncomponentenAanpassenClicked(object sender, EventArgs e)
         var calendarPageUpdate = await TijdregistratieDataStore.UpdateItemAsync(tijdregistratieDetail);
 
         var beginSelectedDateItem = GetBeginDatumVanWeek();
-        var crrentDayItem = (int)tijdregistratie.DatumRegistratie.DayOfWeek;
+        var crrentDayItem = (int)tijdregistratie.DatumRegistratie.DayOfWeek == 0 ? 6 : (int)tijdregistratie.DatumRegistratie.DayOfWeek - 1;
         var selectedDateItem = beginSelectedDateItem.AddDays(crrentDayItem);
 
         var calDayItem = _events[crrentDayItem];
@@ -1310,7 +1313,7 @@ break;
 break;
         }
 
-tutorialStappenIndex = TutorialPageDetail.TutorialStappen[tutorialStappenIndex + 1];
+tutorialStappenIndex++;
 
 DownHideSuiteButton.Command.Execute(null);
     }
@@ -1351,7 +1354,7 @@ private void ListViewDagenClicked(object sender, EventArgs e)
     Tijdregistratie tijdregistratie = ((Tijdregistratie)((Button)sender).BindingContext);
     var beginSelectedDate = GetBeginDatumVanWeek();
 
-    var crrentDay = (int)tijdregistratie.DatumRegistratie.DayOfWeek;
+    var crrentDay = (int)tijdregistratie.DatumRegistratie.DayOfWeek == 0 ? 6 : (int)tijdregistratie.DatumRegistratie.DayOfWeek - 1;
     var selectedDate = beginSelectedDate.AddDays(crrentDay);
 
     var calDay = _events[crrentDay];
@@ -1402,7 +1405,7 @@ private void ActionUpTapped(object sender, EventArgs e)
     }
 }
 
-private void StackLayoutLooncomponentTouch_Touch(object sender, TouchEventArgsEx args)
+private async void StackLayoutLooncomponentTouch_Touch(object sender, TouchEventArgsEx args)
 {
     if (args.Type == TouchActionType.Pressed)
     {
@@ -1423,7 +1426,7 @@ private void StackLayoutLooncomponentTouch_Touch(object sender, TouchEventArgsEx
             {
                 string result = await _webClient.UploadStringTaskAsync(uriTimoUpload, tijdregistratieSerialized);
 
-                if (String.IsNullOrEmpty(result))
+                if (!String.IsNullOrEmpty(result))
                 {
                     PartialView.HideFullSheet();
                     PartialView.HidePartial();
@@ -1448,7 +1451,7 @@ private void StackLayoutLooncomponentTouch_Touch(object sender, TouchEventArgsEx
             }
         }));
 
-        wait.WaitOne();
+        await t;
     }
 }
 
@@ -1458,6 +1461,7 @@ private void StackLayoutLooncomponentTouch_TouchAsync(object sender, TouchEventA
 
 WebClient _webClient;
 Error error;
+JsonSerializerSettings foutSettings = new JsonSerializerSettings { Error = (s, a) => a.ErrorContext.Handled = true }; //Een melding die geen JSON is geeft null in plaats van een exceptie
 DetailUitstappenHandThreadPreformance DetailUitstappenHandThreadPreformance;
 
 private async void StackLayoutLooncomponentKlokkenCorrectieTouch_Touch(object sender, TouchEventArgsEx args)
@@ -1501,18 +1505,19 @@ private async void StackLayoutLooncomponentKlokkenCorrectieTouch_Touch(object se
                 }
             }));
 
-            wait.WaitOne();
+            await t;
+            if (exc != null) throw exc;
         }
     }
     catch (System.Net.WebException ex)
     {
-        error = JsonConvert.DeserializeObject<Error>(ex.Message);
+        error = JsonConvert.DeserializeObject<Error>(ex.Message, foutSettings);
 
         var answer = await DisplayAlert(AppResources.ErrorMessageString, error == null ? ex.Message : error.Message, AppResources.OKString);
     }
     catch (Exception ex)
     {
-        error = JsonConvert.DeserializeObject<Error>(ex.Message);
+        error = JsonConvert.DeserializeObject<Error>(ex.Message, foutSettings);
         var bla = error == null ? ex.Message : error.Message;
         if (bla == $"{AppResources.IncorrectWerkschemaString} (Catcode=2)")
         {
@@ -1561,18 +1566,19 @@ private async void StackLayoutLooncomponentReistijdenWSNTouch_TouchAsync(object 
                 }
             }));
 
-            wait.WaitOne();
+            await t;
+            if (exc != null) throw exc;
         }
     }
     catch (System.Net.WebException ex)
     {
-        error = JsonConvert.DeserializeObject<Error>(ex.Message);
+        error = JsonConvert.DeserializeObject<Error>(ex.Message, foutSettings);
 
         var answer = await DisplayAlert(AppResources.ErrorMessageString, error == null ? ex.Message : error.Message, AppResources.OKString);
     }
     catch (Exception ex)
     {
-        error = JsonConvert.DeserializeObject<Error>(ex.Message);
+        error = JsonConvert.DeserializeObject<Error>(ex.Message, foutSettings);
         var bla = error == null ? ex.Message : error.Message;
         if (bla == $"{AppResources.IncorrectWerkschemaString} (Catcode=2)")
         {
@@ -1671,19 +1677,20 @@ private async void StackLayoutLooncomponentURENTouch_TouchAsync(object sender, T
             wait.WaitOne();
 
             UserDialogs.Instance.HideLoading();
+            if (exc != null) throw exc;
         }
 
 
     }
     catch (System.Net.WebException ex)
     {
-        error = JsonConvert.DeserializeObject<Error>(ex.Message);
+        error = JsonConvert.DeserializeObject<Error>(ex.Message, foutSettings);
 
         var answer = await DisplayAlert(AppResources.ErrorMessageString, error == null ? ex.Message : error.Message, AppResources.OKString);
     }
     catch (Exception ex)
     {
-        error = JsonConvert.DeserializeObject<Error>(ex.Message);
+        error = JsonConvert.DeserializeObject<Error>(ex.Message, foutSettings);
         var bla = error == null ? ex.Message : error.Message;
         if (bla == $"{AppResources.IncorrectWerkschemaString} (Catcode=2)")
         {
@@ -1723,9 +1730,9 @@ string oldTaal = "";
     KeyValuePair<int, string> managementrapport = (KeyValuePair<int, string>)(sender as Picker).SelectedItem;
 
     managementrapportageTypeList = new Dictionary<int, int>        {
-        { Convert.ToInt32(managementrapport.Key - 11), 12 },
-        { Convert.ToInt32(managementrapport.Key - 12), 13 },
-        { Convert.ToInt32(managementrapport.Key - 13), 14 }
+        { 14, 12 },
+        { 11, 13 },
+        { 12, 14 }
 
     };
 
