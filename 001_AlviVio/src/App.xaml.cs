@@ -267,8 +267,8 @@ namespace AlviVio
                 {
                     var key = LoonPortaalLoginSettings.GetSecureStorageKeyForUser(gebruiker);
                     var prefs = Newtonsoft.Json.JsonConvert.DeserializeObject<LoonPortaalLoginSettings>(await SecureStorage.GetAsync(key));
-                    LoonPortaalLoginSettings.Update(prefs, newDevice);
-                    await SecureStorage.SetAsync(key, Newtonsoft.Json.JsonConvert.SerializeObject(prefs));
+                    if (LoonPortaalLoginSettings.Update(prefs, newDevice))
+                        await SecureStorage.SetAsync(key, Newtonsoft.Json.JsonConvert.SerializeObject(prefs));
                 }
             }
         }

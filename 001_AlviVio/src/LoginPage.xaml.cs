@@ -280,8 +280,7 @@ namespace AlviVio
 
                 var validUser = await AlviVioUser.GetAsync(gebruikersnaam, wachtwoord, UserType.Auto, null);
 
-                // A null user returns false without calling StopLoadingData, so the loading dialog
-                // and disabled button stay as they were set by StartLoadingData.
+                // A null user returns false after StopLoadingData, like the failed logins below.
                 if (validUser != null)
                 {
                     // Two-factor is asked for only on a manual login (lpm is null). Logins through
@@ -307,6 +306,7 @@ namespace AlviVio
                 }
                 else
                 {
+                    StopLoadingData();
                     return false;
                 }
             }

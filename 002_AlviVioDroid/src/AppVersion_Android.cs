@@ -1,5 +1,6 @@
 using Android.App;
 using Android.Content.PM;
+using Android.OS;
 using AlviVio;
 using AlviVio.Interfaces;
 
@@ -22,8 +23,8 @@ namespace AlviVio.Droid
 		public string GetBuildNumber() => appInfo.VersionName;
 
 		/// <summary>
-		/// LongVersionCode is the numeric version code, formatted as a string.
+		/// The numeric version code, formatted as a string: LongVersionCode from API 28 (P), VersionCode before.
 		/// </summary>
-		public string GetVersionNumber() => appInfo.LongVersionCode.ToString();
+		public string GetVersionNumber() => (int)Build.VERSION.SdkInt >= 28 ? appInfo.LongVersionCode.ToString() : appInfo.VersionCode.ToString();
 	}
 }

@@ -109,6 +109,12 @@ namespace AlviVio.Tests
             Assert.Contains("Toast: Het afmelden voor notificaties is gelukt.", Doe(schakelaar));
             Assert.Equal("=0", Registraties());
             Assert.Null(SecureStorage.GetAsync("jan-PUSH").Result);
+
+            // A registration the server refuses leaves the switch, the choice and the stored flag off.
+            new HttpClient().GetStringAsync($"{ServerUrl}/LoginToken/DeleteToken?username=jan&token={App.CurrentUser.Token}").Wait();
+            Assert.Contains("Notificaties:  UIT", Doe(schakelaar));
+            Assert.False(App.CurrentUser.ReceivesNotifications);
+            Assert.Null(SecureStorage.GetAsync("jan-PUSH").Result);
         }
 
         [Fact]

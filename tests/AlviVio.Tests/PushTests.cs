@@ -82,6 +82,7 @@ namespace AlviVio.Tests
             Doe("push MFA " + Mfa);
             Doe("answer 0");
             Assert.Equal(keuze == 1 ? "fingerprint" : "prompt", Dialoog.Kind);
+            if (keuze == 2) Assert.Equal("Password", Dialoog.InputType);
             var scherm = Doe("answer 0 " + geheim);
             Assert.Contains("Toast: Loon Portaal aanmeldpoging voor portaal1 bevestigd.", scherm);
             Assert.Empty(CrossPushNotification.Phone.Shown);

@@ -149,5 +149,14 @@ namespace AlviVio.Tests
             foreach (DagVanDeWeekEnum d in Enum.GetValues(typeof(DagVanDeWeekEnum))) ip.Werkschemas.Add(new WerkschemaModel { DagVanDeWeek = d });
             Assert.Equal(schema, ip.GetWerkschema(new DateTime(2026, 12, 6).AddDays((int)dag)).DagVanDeWeek);   // 6 December 2026 is a Sunday
         }
+
+        [Fact]
+        public void Inkomstenperiode_VoorAllePeriodesDeVroegste_ZonderPeriodesGeen()
+        {
+            var voorjaar = new InkomstenPeriodeModel { Functie = "Filiaalleider", Begindatum = new DateTime(2026, 3, 1), Einddatum = new DateTime(2026, 6, 30) };
+            var jaar = new InkomstenPeriodeModel { Functie = "Bakker", Begindatum = new DateTime(2026, 1, 1), Einddatum = new DateTime(2026, 12, 31) };
+            Assert.Equal("Bakker", new DienstverbandModel { Inkomstenperiodes = new List<InkomstenPeriodeModel> { voorjaar, jaar } }.GetInkomstenperiode(new DateTime(2025, 6, 1)).Functie);
+            Assert.Null(new DienstverbandModel { Inkomstenperiodes = new List<InkomstenPeriodeModel>() }.GetInkomstenperiode(new DateTime(2026, 6, 1)));
+        }
     }
 }

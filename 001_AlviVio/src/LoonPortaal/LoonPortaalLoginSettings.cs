@@ -55,6 +55,7 @@ namespace LoonPortaal
             if (!deviceToken.Equals(prefs.DeviceToken))
             {
                 prefs.DeviceToken = deviceToken;
+                changes = true;
                 if (prefs.InlogType == UserInlogType.FaceID)
                 {
                     prefs.SetGeheim(deviceToken);

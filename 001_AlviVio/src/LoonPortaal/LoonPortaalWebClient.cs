@@ -6,6 +6,7 @@ using Newtonsoft.Json;
 using AlviVio.Mobile.Logging;
 using System.Net.Http;
 using System.Net.Http.Headers;
+using System.Threading;
 using AlviVio.Models;
 
 namespace LoonPortaal
@@ -144,9 +145,9 @@ namespace LoonPortaal
                 };
 
                 FormUrlEncodedContent content = new FormUrlEncodedContent(values);
-                httpClient.Timeout = defaultTimeout;
+                using var timeout = new CancellationTokenSource(defaultTimeout);   // per request: the client's Timeout can't change after its first request
                 string result = await (await httpClient.
-                    PostAsync(TokenProviderBase.ServicesUrl + "LoonOnlineLogin", content))
+                    PostAsync(TokenProviderBase.ServicesUrl + "LoonOnlineLogin", content, timeout.Token))
                     .Content.ReadAsStringAsync();
 
                 return result;

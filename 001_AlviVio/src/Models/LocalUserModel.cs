@@ -31,9 +31,10 @@ namespace AlviVio.Models
 		private AlviVioWerknemer werknemerModel;
 		/// <summary>
 		/// Cache for GetDossier. While it holds items, they are returned without a server call
-		/// unless a refresh is requested.
+		/// for the same year unless a refresh is requested.
 		/// </summary>
 		public List<FileVersionModel> Dossier = new List<FileVersionModel>();
+		int dossierJaar;	// the year Dossier was fetched for
 
 		//If user has passwordmanager installed and store login with that password, we need this field as well
 		public string Password { get; set; }
@@ -201,9 +202,10 @@ namespace AlviVio.Models
 		{
 			try
 			{
-				// The cached list is returned as is, unsorted. Only a fresh fetch goes through the
-				// ordering below.
-				if (Dossier.Count > 0 && !isRefresh) return Dossier;
+				// The cached list of the same year is returned as is, unsorted. Only a fresh fetch
+				// goes through the ordering below.
+				if (Dossier.Count > 0 && !isRefresh && jaar == dossierJaar) return Dossier;
+				dossierJaar = jaar;
 				// Administrator, Auto and Geen get an empty list. An empty list also makes the
 				// next call fetch again, because the cache check needs Count > 0.
 				Dossier = Usertype switch
@@ -568,8 +570,7 @@ namespace AlviVio.Models
 			catch (Exception e)
 			{
 				Log.WriteLine(e.Message, e.StackTrace);
-				// Unlike the refusal strings above, this message carries no "*" prefix.
-				return e.Message;
+				return "*" + e.Message;
 			}
 		}
 
@@ -594,7 +595,7 @@ namespace AlviVio.Models
 			catch (Exception e)
 			{
 				Log.WriteLine(e.Message, e.StackTrace);
-				return e.Message;
+				return "*" + e.Message;
 			}
 		}
 
@@ -858,7 +859,7 @@ namespace AlviVio.Models
 					// each registration's function is looked up from the period of its own
 					// employment on its date (none without an employment).
 					if (wn.Dienstverbanden.Count > 1)
-						wn.Tijdregistraties.ForEach(tr => tr.Functie = wn.Dienstverbanden.Find(dv => dv.ID == tr.fkDienstverbandID)?.GetInkomstenperiode(tr.Datum).Functie);
+						wn.Tijdregistraties.ForEach(tr => tr.Functie = wn.Dienstverbanden.Find(dv => dv.ID == tr.fkDienstverbandID)?.GetInkomstenperiode(tr.Datum)?.Functie);
 				});
 				return uum;
 			}

@@ -354,8 +354,8 @@ namespace AlviVio.Pages
             try
             {
                 IPushRegistration registration = null;
-                // The user's choice is stored before any check, so it stays set to the switch
-                // value even when the simulator check or registration below throws.
+                // The user's choice is stored before any check; when the simulator check or
+                // registration below throws, the catch turns it off with the switch.
                 App.CurrentUser.ReceivesNotifications = tea.Value;
                 // Push registration is not attempted on a virtual device; the exception lands in
                 // the catch below, which turns the switch back off.
@@ -426,7 +426,10 @@ namespace AlviVio.Pages
                     Duration = App.TOAST_TIME_IN_SECONDS
                 });
                 // Setting IsToggled here raises Toggled again; the IsBusy guard at the top only
-                // stops that re-entry while loading is still active.
+                // stops that re-entry while loading is still active, so the choice and the stored
+                // flag are turned off here.
+                App.CurrentUser.ReceivesNotifications = false;
+                SecureStorage.Remove(App.CurrentUser.Username + "-PUSH");
                 this.notificatieSwitch.IsToggled = false;
                 this.testNotificatieButton.IsEnabled = false;
             }

@@ -8,13 +8,10 @@ namespace AlviVio.Renderers
     /// </summary>
     public class FileWebView : WebView
     {
-        /// <summary>
-        /// The declaring type is registered as PdfWebView, not this class.
-        /// </summary>
         public static readonly BindableProperty UriProperty = BindableProperty.Create(
             propertyName: "Uri",
             returnType: typeof(string),
-            declaringType: typeof(PdfWebView),
+            declaringType: typeof(FileWebView),
             defaultValue: default(string));
 
         public string Uri

@@ -18,7 +18,7 @@ namespace AlviVio.ViewModels
         {
             var inkper = dv.GetInkomstenperiode(date);
             fkDienstverbandID = dv.ID;
-            Functie = inkper.Functie;
+            Functie = inkper?.Functie;
         }
 
         /// <summary>

@@ -21,9 +21,8 @@ namespace AlviVio.Mobile.Web
 					// "3", Naam "<Geen>" gives "[3] Alle afdelingen". Throws if Naam is null.
 					return "[" + Nummer + "] " + this.Naam.Replace("<Geen>", "<geen>").Replace("<geen>", "Alle afdelingen");
 				}
-				// Lowercases the whole name before replacing, so any other name is shown in lower
-				// case too.
-				return this.Naam.ToLowerInvariant().Replace("<geen>", "Alle Afdelingen");
+				// Both spellings of the placeholder become "Alle Afdelingen"; any other name is shown as it is.
+				return this.Naam.Replace("<Geen>", "<geen>").Replace("<geen>", "Alle Afdelingen");
 			}
 		}
 	}

@@ -121,12 +121,10 @@ namespace AlviVio.Mobile.Web
         {
             //sorteer ip op start datum
             this.Inkomstenperiodes.Sort((InkomstenPeriodeModel ipm1, InkomstenPeriodeModel ipm2) => {
-                // This comparer is not a consistent ordering (two overlapping periods both compare
-                // as -1 against each other), so the resulting order is not guaranteed to be by
-                // start date. The list is sorted in place on every call.
-                if (ipm1.Begindatum <= ipm2.Einddatum)
+                // The list is sorted in place on every call.
+                if (ipm1.Begindatum < ipm2.Begindatum)
                     return -1;
-                else if (ipm1.Einddatum >= ipm2.Begindatum)
+                else if (ipm1.Begindatum > ipm2.Begindatum)
                     return 1;
                 else
                     return 0;
@@ -141,8 +139,8 @@ namespace AlviVio.Mobile.Web
             else
             {
                 // When no period contains the date, an open-ended employment falls back to the
-                // first or last period in list order; a date inside a gap between periods gives
-                // null. A fixed-term employment throws instead.
+                // first or last period by start date; a date inside a gap between periods, or an
+                // empty list, gives null. A fixed-term employment throws instead.
                 if (!IsEindig)
                 {
                     DateTime minDate = DateTime.MaxValue;
@@ -152,12 +150,10 @@ namespace AlviVio.Mobile.Web
                         minDate = (minDate > ip.Begindatum) ? ip.Begindatum : minDate;
                         maxDate = (maxDate < ip.Einddatum) ? ip.Einddatum : maxDate;
                     }
-                    // On an empty list minDate stays MaxValue, so this indexes element 0 and
-                    // throws.
                     if (minDate > date)
-                        return this.Inkomstenperiodes[0];
+                        return this.Inkomstenperiodes.FirstOrDefault();
                     if (maxDate < date)
-                        return this.Inkomstenperiodes.Last();
+                        return this.Inkomstenperiodes.LastOrDefault();
                     return null;
                 }
                 else

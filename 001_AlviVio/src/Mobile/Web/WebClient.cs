@@ -43,6 +43,8 @@ namespace AlviVio.Mobile.Web
 				await Task.WhenAny (requestTask, Task.Delay (timeout)).ConfigureAwait (false);
 				if (requestTask.IsCompleted)
 					return requestTask.Result;
+				// A response that arrives after the timeout is disposed, so its connection is released.
+				_ = requestTask.ContinueWith (t => t.Result.Dispose (), TaskContinuationOptions.OnlyOnRanToCompletion);
 			} catch (AggregateException ex) {
 				throw ex.InnerException;
 			}
@@ -63,7 +65,7 @@ namespace AlviVio.Mobile.Web
 					var builder = new StringBuilder ();
 					foreach (var key in parameters.Keys)
 						builder.Append (HttpUtility.UrlEncode (key) + "=" + HttpUtility.UrlEncode (parameters [key]) + "&");
-					paramString = builder.ToString (0, builder.Length - 1);
+					paramString = builder.ToString ().TrimEnd ('&');
 
 					if (method == "GET" || method == "DELETE") {
 						if (url.Contains ("?"))
@@ -96,7 +98,8 @@ namespace AlviVio.Mobile.Web
 
 				if (expectedStatusCode != HttpStatusCode.Unused && expectedStatusCode != response.StatusCode) {
 					Log.WriteLine (string.Format ("Throwing exception because status code is not expected value {0}", expectedStatusCode));
-					throw new HttpRequestException (response.StatusCode, response.StatusDescription, null);
+					using (response)
+						throw new HttpRequestException (response.StatusCode, response.StatusDescription, null);
 				}
 				return response;
 			} catch (WebException ex) {
@@ -104,7 +107,8 @@ namespace AlviVio.Mobile.Web
 				if (errorResponse == null)
 					throw;
 				Log.WriteLine (string.Format ("Request FAILED with status code {0} - {1}: {2}", (int)errorResponse.StatusCode, errorResponse.StatusCode, errorResponse.StatusDescription));
-				throw new HttpRequestException (errorResponse.StatusCode, errorResponse.StatusDescription, ex);
+				using (errorResponse)
+					throw new HttpRequestException (errorResponse.StatusCode, errorResponse.StatusDescription, ex);
 			}
 		}
 
@@ -136,7 +140,9 @@ namespace AlviVio.Mobile.Web
 		public async Task<byte[]> ReadResponseBytesAsync (HttpWebResponse response, int count)
 		{
 			var buffer = new byte[count];
-			var read = await response.GetResponseStream ().ReadAsync (buffer, 0, buffer.Length).ConfigureAwait (false);
+			int read = 0, n;
+			while (read < buffer.Length && (n = await response.GetResponseStream ().ReadAsync (buffer, read, buffer.Length - read).ConfigureAwait (false)) > 0)
+				read += n;
 			Array.Resize (ref buffer, read);
 			return buffer;
 		}
