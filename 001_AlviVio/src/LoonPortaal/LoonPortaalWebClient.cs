@@ -145,7 +145,8 @@ namespace LoonPortaal
                 };
 
                 FormUrlEncodedContent content = new FormUrlEncodedContent(values);
-                using var timeout = new CancellationTokenSource(defaultTimeout);   // per request: the client's Timeout can't change after its first request
+                // The timeout is given per request: the client's Timeout can't change after its first request.
+                using var timeout = new CancellationTokenSource(defaultTimeout);
                 string result = await (await httpClient.
                     PostAsync(TokenProviderBase.ServicesUrl + "LoonOnlineLogin", content, timeout.Token))
                     .Content.ReadAsStringAsync();

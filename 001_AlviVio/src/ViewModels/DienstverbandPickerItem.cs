@@ -11,8 +11,8 @@ namespace AlviVio.ViewModels
         public int fkDienstverbandID { get; set; }
 
         /// <summary>
-        /// The date must fall in an income period of dv, because Functie is read from the period
-        /// returned for that date.
+        /// Functie is read from the period returned for that date; it stays null when dv has no
+        /// income periods.
         /// </summary>
         public DienstverbandPickerItem(DienstverbandModel dv, DateTime date)
         {
