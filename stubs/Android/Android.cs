@@ -1,5 +1,5 @@
 // Stand-in for the phone's Android (Mono.Android, AndroidX.AppCompat): only the members the head
-// (002_AlviVioDroid) calls. The installed app's manifest gives its package and version; the phone's
+// (AlviVio.Droid) calls. The installed app's manifest gives its package and version; the phone's
 // night mode comes from the PHONE_NIGHT_MODE setting (1 = night).
 using System;
 using System.Collections.Generic;
