@@ -64,7 +64,7 @@ namespace LoonPortaal
 
             if (prefs.Versienummer < CURRENT_VERSION_NUMBER)
             {
-                prefs.Versienummer = 1;
+                prefs.Versienummer = CURRENT_VERSION_NUMBER;
                 changes = true;
             }
 

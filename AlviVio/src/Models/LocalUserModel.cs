@@ -842,18 +842,18 @@ namespace AlviVio.Models
 			{
 				// Stays null for Geen, Administrator and Auto. The ForEach below then throws and
 				// the method returns null.
-				SyncWerkgeverModel uum = null;
+				SyncWerkgeverModel syncModel = null;
 				switch (Usertype)
 				{
 					case UserType.Geen: break;
 					// 10000 is passed straight through to the model call.
-					case UserType.Werknemer: uum = await Task.Run(() => werknemerModel.GetSynchronisatieModel(start, eind, ID, 10000)); break;
-					case UserType.Werkgever: uum = await Task.Run(() => werkgeverModel.GetSynchronisatieModel(start, eind, ID, 10000)); break;
+					case UserType.Werknemer: syncModel = await Task.Run(() => werknemerModel.GetSynchronisatieModel(start, eind, ID, 10000)); break;
+					case UserType.Werkgever: syncModel = await Task.Run(() => werkgeverModel.GetSynchronisatieModel(start, eind, ID, 10000)); break;
 					case UserType.Klant: throw new NotImplementedException("Voor gebruikerstype Klant wordt dit niet ondersteund.");
 					case UserType.Administrator: break;
 					case UserType.Auto: break;
 				}
-				uum.Werknemers.ForEach(wn =>
+				syncModel.Werknemers.ForEach(wn =>
 				{
 					// With a single employment the server's Functie is kept. With more than one,
 					// each registration's function is looked up from the period of its own
@@ -861,7 +861,7 @@ namespace AlviVio.Models
 					if (wn.Dienstverbanden.Count > 1)
 						wn.Tijdregistraties.ForEach(tr => tr.Functie = wn.Dienstverbanden.Find(dv => dv.ID == tr.fkDienstverbandID)?.GetInkomstenperiode(tr.Datum)?.Functie);
 				});
-				return uum;
+				return syncModel;
 			}
 			catch (Exception e)
 			{

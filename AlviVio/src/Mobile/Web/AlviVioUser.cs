@@ -237,7 +237,7 @@ namespace AlviVio.Mobile.Web
             return Deserialize<IosPushregistrationModel>(contents);
         }
 
-        public string UnregistratAllNotifications()
+        public string UnregisterAllNotifications()
         {
             // Same endpoint as RemoveAllUserNotifications, but sent as DELETE, and it returns the
             // raw reply text instead of a bool.
@@ -506,10 +506,9 @@ namespace AlviVio.Mobile.Web
 
             // request hashtoken using sha(PasswordSalt + sha(ServerSalt + sha(plaintextpwd + PwdSalt))) 
             byte[] clientHash = HashedPassword.CreateSaltedHash(pwdSalt, password);
-            string clientIp = HashedPassword.HashToString(HashedPassword.CreateSaltedHash(serverSalt, clientHash));
-            WebClient wc2 = wc; // again for async compatibility
-            response = await wc.PerformRequestAsync("GET", tokenProvider.BuildRequestTokenUrl(username, seed, clientIp)).ConfigureAwait(false);
-            result = await wc2.ReadResponseAsync(response).ConfigureAwait(false);
+            string clientData = HashedPassword.HashToString(HashedPassword.CreateSaltedHash(serverSalt, clientHash));
+            response = await wc.PerformRequestAsync("GET", tokenProvider.BuildRequestTokenUrl(username, seed, clientData)).ConfigureAwait(false);
+            result = await wc.ReadResponseAsync(response).ConfigureAwait(false);
             string token = wc.ParseResponse(result, "Failed to get token: {0}");
             Log.WriteLine("Token received");
 
@@ -517,14 +516,14 @@ namespace AlviVio.Mobile.Web
             WebClient wc3 = new WebClient(_dossierUrl);
             
             response = await wc3.PerformRequestAsync("GET", "~/Mobile/User?token=" + token + "&username=" + HttpUtility.UrlEncode(username)).ConfigureAwait(false);
-            string response1 = wc3.ReadResponse(response);
+            string accountJson = wc3.ReadResponse(response);
             
-            AlviVioUser result1 = null;
+            AlviVioUser user = null;
             try
             {
                 // Type arrives as a plain int and is cast without validation. An undefined value
                 // reaches the default branch and throws.
-                TempAlviVioAccount account = JsonConvert.DeserializeObject<TempAlviVioAccount>(response1);
+                TempAlviVioAccount account = JsonConvert.DeserializeObject<TempAlviVioAccount>(accountJson);
                 UserType type = (UserType)account.Type;
                 int id = account.ID;
                 int loginid = account.LoginId;
@@ -542,37 +541,37 @@ namespace AlviVio.Mobile.Web
                 switch (type)
                 {
                     case UserType.Werknemer:
-                        result1 = new AlviVioWerknemer(loginid, id, naam, username, token, tokenProvider, account.OTP);
+                        user = new AlviVioWerknemer(loginid, id, naam, username, token, tokenProvider, account.OTP);
                         break;
                     case UserType.Werkgever:
-                        result1 = new AlviVioWerkgever(loginid, id, naam, username, token, tokenProvider, account.OTP);
+                        user = new AlviVioWerkgever(loginid, id, naam, username, token, tokenProvider, account.OTP);
                         break;
                     case UserType.Klant:
-                        result1 = new AlviVioKlant(loginid, id, naam, username, token, tokenProvider, account.OTP);
+                        user = new AlviVioKlant(loginid, id, naam, username, token, tokenProvider, account.OTP);
                         break;
                     case UserType.Administrator:
-                        result1 = new AlviVioAdministrator(loginid, id, naam, username, token, tokenProvider, account.OTP);
+                        user = new AlviVioAdministrator(loginid, id, naam, username, token, tokenProvider, account.OTP);
                         break;
                     default:
                         throw new ApplicationException($"Unknown user type: {type}");
                 }
                 // Guards against a subclass whose UserType differs from the type it was built for.
-                // Because result1 is already set, the catch disposes it.
-                if (result1.UserType != type)
+                // Because user is already set, the catch disposes it.
+                if (user.UserType != type)
                 {
-                    throw new ApplicationException($"Internal error: user type should be {result1.UserType}, is {type}");
+                    throw new ApplicationException($"Internal error: user type should be {user.UserType}, is {type}");
                 }
-                return result1;
+                return user;
             }
             catch (Exception e)
             {
                 // If a user object exists, its Dispose deletes the token. Otherwise the raw token
                 // is deleted directly. Either way a token issued for a failed login is not left
                 // active. "throw;" keeps the original exception and stack.
-                if (result1 != null)
+                if (user != null)
                 {
                     Log.WriteLine("Disposing user because user creation failed: " + e.Message);
-                    result1.Dispose(); // => it cleans up the token
+                    user.Dispose(); // => it cleans up the token
                 }
                 else
                 {

@@ -4,6 +4,7 @@ namespace AlviVio.Mobile.Web
     using System.Collections.Generic;
     using System.Net;
     using System.Threading.Tasks;
+    using AlviVio.Models;
 
     /// <summary>
     /// Employer session: fetches its own profile and staff, and reaches a staff member's dossier
@@ -92,16 +93,15 @@ namespace AlviVio.Mobile.Web
 
         /// <summary>
         /// Get synchronised model from the portal for the specified werkgever.
-        /// If the user is a werknemer, then pass null.
         /// </summary>
-        public async Task<SyncWerkgeverModel> GetSynchronisatieModel(DateTime start, DateTime eind, int werknemerID, int timeout = 0, string controllerName = null)
+        public async Task<SyncWerkgeverModel> GetSynchronisatieModel(DateTime start, DateTime eind, int werkgeverID, int timeout = 0, string controllerName = null)
         {
             var response = await PerformRequestAsync("GET", "~/Mobile/" + (controllerName ?? this.GetControllerName()) + "/OneCall", new Dictionary<string, string>()
             {
                 { "token", this._token },
-                { "werkgeverID", Convert.ToString(werknemerID) },
-                { "begin", Convert.ToString(start.ToString("yyyy-MM-dd")) },
-                { "einde", Convert.ToString(eind.ToString("yyyy-MM-dd")) },
+                { "werkgeverID", Convert.ToString(werkgeverID) },
+                { "begin", start.ToString("yyyy-MM-dd") },
+                { "einde", eind.ToString("yyyy-MM-dd") },
                 { "content", "true" }
             }, HttpStatusCode.OK, timeout).ConfigureAwait(false);
 
@@ -112,7 +112,7 @@ namespace AlviVio.Mobile.Web
         }
 
         /// <summary>
-        /// Unlike the Werknemer version, no Versienummer is sent. Status is fixed to 1 whatever the
+        /// Unlike the Werknemer version, no Versienummer is sent. Status is fixed to Ingevoerd whatever the
         /// model holds.
         /// </summary>
         public async Task<string> MaakTijdregistratie(TijdregistratieModel registratie, int timeout = 0, string controllerName = null)
@@ -129,7 +129,7 @@ namespace AlviVio.Mobile.Web
                 { "dagen", "0" },
                 { "uren", "0" },
                 { "tijdregistratieTypeID", Convert.ToString((int)registratie.fkTijdregistratieTypeID) },
-                { "status", Convert.ToString(1) },
+                { "status", Convert.ToString((int)TijdregistratieStatusEnum.Ingevoerd) },
                 { "opmerking", registratie.Opmerking },
                 { "isHeleDag", registratie.isHeleDag.ToString() },
                 { "werknemerID", registratie.fkWerknemerID.ToString() },

@@ -5,6 +5,7 @@ namespace AlviVio.Mobile.Web
     using System.Net;
     using System.Threading.Tasks;
     using Xamarin.Forms;
+    using AlviVio.Models;
 
     /// <summary>
     /// Employee session: works only on its own data through the Werknemer controller.
@@ -74,8 +75,8 @@ namespace AlviVio.Mobile.Web
 			{
 				{ "token", this._token },
 				{ "werknemerID", Convert.ToString(werknemerID) },
-				{ "begin", Convert.ToString(start.ToString("yyyy-MM-dd")) },
-				{ "einde", Convert.ToString(eind.ToString("yyyy-MM-dd")) },
+				{ "begin", start.ToString("yyyy-MM-dd") },
+				{ "einde", eind.ToString("yyyy-MM-dd") },
 				{ "content", "true" }
 			}, HttpStatusCode.OK, timeout).ConfigureAwait(false);
 
@@ -97,7 +98,7 @@ namespace AlviVio.Mobile.Web
                 { "dagen", "0" },
                 { "uren", "0" },
                 { "tijdregistratieTypeID", Convert.ToString((int)registratie.fkTijdregistratieTypeID) },
-                { "status", Convert.ToString(1) },
+                { "status", Convert.ToString((int)TijdregistratieStatusEnum.Ingevoerd) },
                 { "opmerking", registratie.Opmerking },
                 { "isHeleDag", registratie.isHeleDag.ToString() },
                 { "werknemerID", registratie.fkWerknemerID.ToString() },

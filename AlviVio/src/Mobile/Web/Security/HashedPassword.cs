@@ -62,7 +62,6 @@ namespace AlviVio.Mobile.Web.Security
 
 		public static byte[] GetSaltFromSaltedHash (byte[] saltedHash)
 		{
-            const int saltLength = 4;
 			var salt = new byte[saltLength];
 			int offset = saltedHash.Length - saltLength;
 
