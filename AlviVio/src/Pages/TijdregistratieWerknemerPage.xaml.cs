@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Tijdregistratie = AlviVio.Mobile.Web.TijdregistratieModel;
 
 namespace AlviVio.Pages
 {
@@ -105,7 +104,7 @@ namespace AlviVio.Pages
         {
             int maand = e.DateTime.Month;
             List<DateTime> list = new List<DateTime>();
-            foreach (Tijdregistratie tijdregistratie in Registraties)
+            foreach (TijdregistratieModel tijdregistratie in Registraties)
             {
                 if (tijdregistratie.roosterdatum.Month == maand && tijdregistratie.roosterdatum.Year == e.DateTime.Year)
                 {
@@ -120,7 +119,7 @@ namespace AlviVio.Pages
         {
             int maand = e.DateTime.Month;
             List<DateTime> list = new List<DateTime>();
-            foreach (Tijdregistratie tijdregistratie in Registraties)
+            foreach (TijdregistratieModel tijdregistratie in Registraties)
             {
                 if (tijdregistratie.roosterdatum.Month == maand && tijdregistratie.roosterdatum.Year == e.DateTime.Year)
                 {
@@ -185,7 +184,7 @@ namespace AlviVio.Pages
             MessagingCenter.Subscribe<TijdregistratieFormulier>(this, "Opgeslagen", f => GetRegistratie());
             GetRegistratie();
         }
-        List<Tijdregistratie> Registraties = new List<Tijdregistratie>();
+        List<TijdregistratieModel> Registraties = new List<TijdregistratieModel>();
         bool _loading = false;
         public bool Loading 
         {
@@ -200,12 +199,12 @@ namespace AlviVio.Pages
         {
             DateTime eerste = new DateTime(_dateChosen.Year, _dateChosen.Month, 1);
             SyncWerkgeverModel maand = await App.CurrentUser.GetSynchronisatieModel(eerste, eerste.AddMonths(1).AddDays(-1));
-            Registraties = maand?.AlleRegistraties() ?? new List<Tijdregistratie>();
+            Registraties = maand?.AlleRegistraties() ?? new List<TijdregistratieModel>();
             BindingContext = new AlviVioCalendarViewModel(_dateChosen, Registraties, maand?.Werknemers.SelectMany(wn => wn.Dienstverbanden).ToList(), App.CurrentUser.Usertype);
             ToonRegistraties();
             RegistratieListView.SelectedItem = null;
             List<DateTime> list = new List<DateTime>();
-            foreach (Tijdregistratie tijdregistratie in Registraties)
+            foreach (TijdregistratieModel tijdregistratie in Registraties)
             {
                 list.Add(tijdregistratie.roosterdatum);
             }
@@ -216,7 +215,7 @@ namespace AlviVio.Pages
         void OnOpenRegistratie(Object s, EventArgs e)
         {
 
-            Tijdregistratie registratie = (Tijdregistratie)RegistratieListView.SelectedItem;
+            TijdregistratieModel registratie = (TijdregistratieModel)RegistratieListView.SelectedItem;
             if (registratie != null)
             {
                  Navigation.PushModalAsync(new TijdregistratieFormulier(registratie, new List<double>(), calendarId:registratie.calendarId));

@@ -52,9 +52,8 @@ namespace AlviVio.ViewModels
         /// </summary>
         public AlviVioCalendarViewModel(DateTime d, List<TijdregistratieModel> regs, List<DienstverbandModel> dvs, UserType usertype = UserType.Werknemer)
         {
-            ObservableCollection<SpecialDate> temp_dates1 = new ObservableCollection<SpecialDate>();
-            ObservableCollection<SpecialDate> temp_dates2 = new ObservableCollection<SpecialDate>();
-            List<DateTime> temp_dtlist = new List<DateTime>();
+            ObservableCollection<SpecialDate> alternateDates = new ObservableCollection<SpecialDate>();
+            ObservableCollection<SpecialDate> otherDates = new ObservableCollection<SpecialDate>();
 
             Date = d;
             foreach (var item in regs)
@@ -77,25 +76,25 @@ namespace AlviVio.ViewModels
                     case TijdregistratieStatusEnum.Ingevoerd:
                         {
                             sd.BackgroundColor = Color.FromHex(HexColors.Ingevoerd);
-                            is_alternate = (usertype == UserType.Werkgever) ? true : false;
+                            is_alternate = usertype == UserType.Werkgever;
                             break;
                         }
                     case TijdregistratieStatusEnum.Goedgekeurd:
                         {
                             sd.BackgroundColor = Color.FromHex(HexColors.Goedgekeurd);
-                            is_alternate = (usertype == UserType.Klant) ? true : false;
+                            is_alternate = usertype == UserType.Klant;
                             break;
                         }
                     case TijdregistratieStatusEnum.Afgekeurd:
                         {
                             sd.BackgroundColor = Color.FromHex(HexColors.Afgekeurd);
-                            is_alternate = (usertype == UserType.Werknemer) ? true : false;
+                            is_alternate = usertype == UserType.Werknemer;
                             break;
                         }
                     case TijdregistratieStatusEnum.Gewijzigd:
                         {
                             sd.BackgroundColor = Color.FromHex(HexColors.Gewijzigd);
-                            is_alternate = (usertype == UserType.Werkgever) ? true : false;
+                            is_alternate = usertype == UserType.Werkgever;
                             break;
                         }
                     case TijdregistratieStatusEnum.Verwerkt:
@@ -131,18 +130,16 @@ namespace AlviVio.ViewModels
                 // Alternate dates and the rest are collected separately so that the alternate ones
                 // can come first.
                 if (is_alternate)
-                    temp_dates1.Add(sd);
+                    alternateDates.Add(sd);
                 else
-                    temp_dates2.Add(sd);
-
-                temp_dtlist.Add(sd.Date);
+                    otherDates.Add(sd);
             }
 
             // This sets the backing field directly, so no change notification fires for the first
             // batch. The remaining dates are then appended behind the alternate ones, skipping any
             // the collection already reports as contained.
-            _registratieDates = temp_dates1;
-            foreach (var item in temp_dates2)
+            _registratieDates = alternateDates;
+            foreach (var item in otherDates)
                 if (!_registratieDates.Contains(item))
                     RegistratieDates.Add(item);
         }

@@ -12,9 +12,6 @@ using XamForms.Controls;
 using Button = Xamarin.Forms.Button;
 using TextAlignment = Xamarin.Forms.TextAlignment;
 using TextAlignmentConverter = Xamarin.Forms.TextAlignmentConverter;
-using InlineValidationEntry = Xamarin.Forms.Entry;
-using RegistratieCell = AlviVio.Mobile.Web.TijdregistratieModel;
-using RegistratieDataManagerExtension = AlviVio.Pages.DetailPages.RegistratieDataManager;
 
 namespace AlviVio.Pages.DetailPages
 {
@@ -28,8 +25,8 @@ namespace AlviVio.Pages.DetailPages
         /// one pending change.
         /// </summary>
         private bool _tekstChangedFlag;
-        private InlineValidationEntry _lastEditedEntry;
-        private (InlineValidationEntry, string)? _lastEditedOldEntryBinding;
+        private Entry _lastEditedEntry;
+        private (Entry, string)? _lastEditedOldEntryBinding;
         private Action _doubleTapResult;
 
         private static readonly Regex _numericRegEx = new Regex(@"^[0-9+\.]+$");
@@ -43,7 +40,7 @@ namespace AlviVio.Pages.DetailPages
         private static readonly StepInput stepInput;
         private AlviVioCalendarViewModel calendar = new AlviVioCalendarViewModel(DateTime.Today, new List<TijdregistratieModel>(), new List<DienstverbandModel>(), UserType.Werkgever) { DateCommand = new DateTimeEventArgs(DateTime.Today) };
 
-        private bool CanClickRightArrow => (int) (((DateTimeEventArgs) calendar.DateCommand).Date.Year * 12 + ((DateTimeEventArgs) calendar.DateCommand).Date.Month).CompareTo(DateTime.Today.Year * 12 + DateTime.Today.Month) <= 0;
+        private bool CanClickRightArrow => (calendar.DateCommand.Date.Year * 12 + calendar.DateCommand.Date.Month).CompareTo(DateTime.Today.Year * 12 + DateTime.Today.Month) <= 0;
         #endregion
 
         #region CONTROLS
@@ -75,8 +72,8 @@ namespace AlviVio.Pages.DetailPages
 
             //dynamic list view heigth
             if (RegistratieListView.HeightRequest == -1)
-                for (int index = 0; index < ((IEnumerable<object>)RegistratieListView.ItemsSource).Count<object>(); ++index)
-                    this.RegistratieListView.HeightRequest += (double)45;
+                for (int index = 0; index < ((IEnumerable<object>)RegistratieListView.ItemsSource).Count(); ++index)
+                    this.RegistratieListView.HeightRequest += 45;
             // Each new page overwrites both handlers on the shared StepInput, so only the last
             // constructed page receives step events.
             stepInput.OnDecreaseStepped = new StepInput.OnSteppedDelegate(this.OnDecreaseStepped);
@@ -212,7 +209,7 @@ namespace AlviVio.Pages.DetailPages
 
             // Moves to the first day of the following month.
             calendar.DateCommand = new DateTimeEventArgs(new DateTime(calendar.DateCommand.Date.Year, calendar.DateCommand.Date.Month, 1).AddMonths(1));
-            dateLabel.Text = ((DateTimeEventArgs)calendar.DateCommand).Date.Day + " " + ((DateTimeEventArgs)calendar.DateCommand).Date.ToString("MMMM") + " " + ((DateTimeEventArgs)calendar.DateCommand).Date.Year;
+            dateLabel.Text = calendar.DateCommand.Date.Day + " " + calendar.DateCommand.Date.ToString("MMMM") + " " + calendar.DateCommand.Date.Year;
             LaadMaand();
         }
 
@@ -220,7 +217,7 @@ namespace AlviVio.Pages.DetailPages
         {
             // Moves to the first day of the previous month.
             calendar.DateCommand = new DateTimeEventArgs(new DateTime(calendar.DateCommand.Date.Year, calendar.DateCommand.Date.Month, 1).AddMonths(-1));
-            dateLabel.Text = ((DateTimeEventArgs)calendar.DateCommand).Date.Day + " " + ((DateTimeEventArgs)calendar.DateCommand).Date.ToString("MMMM") + " " + ((DateTimeEventArgs)calendar.DateCommand).Date.Year;
+            dateLabel.Text = calendar.DateCommand.Date.Day + " " + calendar.DateCommand.Date.ToString("MMMM") + " " + calendar.DateCommand.Date.Year;
             LaadMaand();
         }
 
@@ -264,20 +261,18 @@ namespace AlviVio.Pages.DetailPages
 
         public void ZoekWerknemer(object sender, TextChangedEventArgs e)
         {
-            object selectedCalendarDate = calendar.SelectedDate;
-
             var manager = new RegistratieDataManager();
 
             var registraties = manager.GetRegistraties(App.CurrentUser.ID);
 
             bool withRegistraties = aantalRegistratiesFilterSwitch.On;
 
-            var localizedRegistraties = RegistratieDataManagerExtension.GetLocalizedRegistraties(registraties);
+            var localizedRegistraties = RegistratieDataManager.GetLocalizedRegistraties(registraties);
 
             // The selected date without its time part; with no selected date, DateTime.MinValue is used. When the
             // switch is on, RegistratieFilter.Normal is used, otherwise RegistratieFilter.Alles.
             // The result is ordered by ascending key.
-            Dictionary<int, List<RegistratieCell>>  list =  manager.GetRegistratiesAndPrivates(localizedRegistraties, 
+            Dictionary<int, List<TijdregistratieModel>>  list =  manager.GetRegistratiesAndPrivates(localizedRegistraties, 
                     withRegistraties ? RegistratieFilter.Normal : RegistratieFilter.Alles, 
                     App.CurrentUser.Me, 
                     calendar.SelectedDate?.Date ?? DateTime.MinValue, 
@@ -295,8 +290,6 @@ namespace AlviVio.Pages.DetailPages
             if (!this._tekstChangedFlag)
                 return;
 
-            InlineValidationEntry inlineValidationEntry = (InlineValidationEntry)sender;
-
             this._tekstChangedFlag = false;
             
         }
@@ -311,17 +304,15 @@ namespace AlviVio.Pages.DetailPages
         /// </summary>
         private void OnRegistratieCounterFilterChanged(object sender, ToggledEventArgs toggledEventArgs)
         {
-            object selectedCalendarDate = calendar.SelectedDate;
-
             var manager = new RegistratieDataManager();
 
             var registraties = manager.GetRegistraties(App.CurrentUser.ID);
 
             bool withRegistraties = ((SwitchCell)sender).On;
 
-            var localizedRegistraties = RegistratieDataManagerExtension.GetLocalizedRegistraties(registraties);
+            var localizedRegistraties = RegistratieDataManager.GetLocalizedRegistraties(registraties);
 
-            Dictionary<int, List<RegistratieCell>>  list = manager.GetRegistratiesAndPrivates(localizedRegistraties, 
+            Dictionary<int, List<TijdregistratieModel>>  list = manager.GetRegistratiesAndPrivates(localizedRegistraties, 
                     withRegistraties ? RegistratieFilter.Normal : RegistratieFilter.Alles, 
                     App.CurrentUser.Me, 
                     calendar.SelectedDate?.Date ?? DateTime.MinValue, 
@@ -389,13 +380,13 @@ namespace AlviVio.Pages.DetailPages
         private List<RegistratiesViewModel> GetListViewRegistraties(DateTime datum)
         {
             var manager = new RegistratieDataManager();
-            return Groepen(manager.GetRegistratiesAndPrivates(RegistratieDataManagerExtension.GetLocalizedRegistraties(manager.GetRegistraties(App.CurrentUser.ID)), aantalRegistratiesFilterSwitch.On ? RegistratieFilter.Normal : RegistratieFilter.Alles, App.CurrentUser.Me, datum, zoekWerknemerEntry.Text));
+            return Groepen(manager.GetRegistratiesAndPrivates(RegistratieDataManager.GetLocalizedRegistraties(manager.GetRegistraties(App.CurrentUser.ID)), aantalRegistratiesFilterSwitch.On ? RegistratieFilter.Normal : RegistratieFilter.Alles, App.CurrentUser.Me, datum, zoekWerknemerEntry.Text));
         }
 
         /// <summary>
         /// One group per employee, headed by its label.
         /// </summary>
-        private static List<RegistratiesViewModel> Groepen(Dictionary<int, List<RegistratieCell>> lijst)
+        private static List<RegistratiesViewModel> Groepen(Dictionary<int, List<TijdregistratieModel>> lijst)
         {
             var groepen = new List<RegistratiesViewModel>();
             foreach (var werknemer in lijst)
