@@ -329,11 +329,11 @@ namespace AlviVio
                     else if (loginSettings.InlogType == UserInlogType.Wachtwoord)
                     {
                         string message = "Geef het wachtwoord op die hoort bij gebruiker " + loginSettings.Gebruikersnaam;
-                        var pinCodeFromUser = await UserDialogs.Instance.PromptAsync(message, @"Wachtwoord controleren", "OK", "Annuleren", "Wachtwoord",
+                        var wachtwoordFromUser = await UserDialogs.Instance.PromptAsync(message, @"Wachtwoord controleren", "OK", "Annuleren", "Wachtwoord",
                             InputType.Password);
-                        if (pinCodeFromUser.Ok)
+                        if (wachtwoordFromUser.Ok)
                         {
-                            if (!loginSettings.CheckGeheim(pinCodeFromUser.Text))
+                            if (!loginSettings.CheckGeheim(wachtwoordFromUser.Text))
                             {
                                 throw new Exception("Not authorized");
                             }
@@ -419,13 +419,13 @@ namespace AlviVio
                 if (!String.IsNullOrEmpty(pw))
                 {
                     StartLoadingData("Bevestigen Loon Portaal");
-                    var woord1 = await AlviVioUser.GetAsync<AlviVioKlant>(mfaModel.Klantnummer, pw, UserType.Auto);
+                    var klant = await AlviVioUser.GetAsync<AlviVioKlant>(mfaModel.Klantnummer, pw, UserType.Auto);
                     string responseString = "";
                     // If the AlviVioUser lookup gives null, responseString stays empty and the
                     // "geannuleerd" toast is shown.
-                    if (woord1 != null)
+                    if (klant != null)
                     {
-                        responseString = woord1.BevestigLoonPortaalInlogpoging(mfaModel);
+                        responseString = klant.BevestigLoonPortaalInlogpoging(mfaModel);
                     }
 
                     if (responseString.Equals("=OK"))
@@ -494,7 +494,7 @@ namespace AlviVio
                 // Buttons[0].value and cancelling sends Buttons[1].value.
                 if (cnfrmData.Buttons.Count == 2)
                 {
-                    result = await UserDialogs.Instance.ConfirmAsync(cnfrmData.Message, cnfrmData.Title, okText: cnfrmData.Buttons[0].text, cancelText: (cnfrmData.Buttons.Count == 2) ? cnfrmData.Buttons[1].text : "Annuleren") ? cnfrmData.Buttons[0].value : ((cnfrmData.Buttons.Count == 2) ? cnfrmData.Buttons[1].value : -1);
+                    result = await UserDialogs.Instance.ConfirmAsync(cnfrmData.Message, cnfrmData.Title, okText: cnfrmData.Buttons[0].text, cancelText: cnfrmData.Buttons[1].text) ? cnfrmData.Buttons[0].value : cnfrmData.Buttons[1].value;
 
                     // process action...
                     await VerwerkQueryNotificatieKeuze(cnfrmData, result);
@@ -543,7 +543,7 @@ namespace AlviVio
         private async Task VerwerkQueryNotificatieKeuze(LoonBevestigingsNotification notificatie, int resultaat)
         {
             var webClient = new LoonPortaalWebClient();
-            var sendResponse = await webClient.PostQueryResult(notificatie.Username, notificatie.Code, resultaat);
+            await webClient.PostQueryResult(notificatie.Username, notificatie.Code, resultaat);
         }
 
 

@@ -69,18 +69,18 @@ namespace AlviVio
             Users.Sort((u1, u2) => u2.LastLogin.CompareTo(u1.LastLogin));
 
             //LoAdding the Loon Portaal pages if the user has a Loon Portaal account
-            var loonPortAalUsersString = await SecureStorage.GetAsync(AppKeys.LOON_PORTAAL_USERNAMES_ON_THIS_DEVICE);
-            if (!string.IsNullOrEmpty(loonPortAalUsersString))
+            var loonPortaalUsersString = await SecureStorage.GetAsync(AppKeys.LOON_PORTAAL_USERNAMES_ON_THIS_DEVICE);
+            if (!string.IsNullOrEmpty(loonPortaalUsersString))
             {
-                LoonPortaalUsers = JsonConvert.DeserializeObject<List<string>>(loonPortAalUsersString);
+                LoonPortaalUsers = JsonConvert.DeserializeObject<List<string>>(loonPortaalUsersString);
             }
             else
             {
                 LoonPortaalUsers = new List<string>();
             }
 
-            LoonPortaalSettingsButton.IsVisible = (IS_DEBUG_MODE || LoonPortaalUsers.Count > 0) ? true : false;
-            LoonPortaalSettingsButton.IsEnabled = (IS_DEBUG_MODE || LoonPortaalUsers.Count > 0) ? true : false;
+            LoonPortaalSettingsButton.IsVisible = IS_DEBUG_MODE || LoonPortaalUsers.Count > 0;
+            LoonPortaalSettingsButton.IsEnabled = IS_DEBUG_MODE || LoonPortaalUsers.Count > 0;
 
             // The list view is shown only when at least one remembered account exists; otherwise
             // the page opens straight on username and password.
@@ -154,7 +154,6 @@ namespace AlviVio
 
         async void OnRemoveUserFromDevice(object sender, EventArgs ea)
         {
-            var ImageSource = ((MenuItem)sender).CommandParameter;
             DeleteLoginAsync(sender, ea);
         }
 
@@ -300,9 +299,7 @@ namespace AlviVio
                     }
 
                     //Inloggen was geslaagd
-                    var inlogResult = await InloggenGeslaagd(validUser, wachtwoord, lpm);
-
-                    return inlogResult;
+                    return await InloggenGeslaagd(validUser, wachtwoord, lpm);
                 }
                 else
                 {
@@ -362,12 +359,12 @@ namespace AlviVio
                 // A typed login: the autofill service may now offer to save it.
                 DependencyService.Get<ICrossAutofillManager>().Commit();
                 //Zoek bij de ingevoerde username een eventuele PincodeModel
-                var lPm = Users.Find(u => u.Gebruikersnaam.Equals(validUser.UserName));
+                var bekendeGebruiker = Users.Find(u => u.Gebruikersnaam.Equals(validUser.UserName));
 
-                if (lPm != null)
+                if (bekendeGebruiker != null)
                 {
                     //Als de gebruiker bij jezelf bekend is, voer deze mee in het UserModel voor later hergebruik
-                    lpm = lPm;
+                    lpm = bekendeGebruiker;
                 }
             }
 
@@ -403,14 +400,14 @@ namespace AlviVio
             // The default case has no code prefix.
             msg += foutCode switch
             {
-                InlogfoutEnum.GeenVerbinding => string.Format($"[{(int)foutCode}] Er is geen verbinding met de server mogelijk."),
-                InlogfoutEnum.GeenGegevens => string.Format($"[{(int)foutCode}] Er ontbreken gegevens om in te kunnen loggen. Gebruikersnaam en wachtwoord zijn verplichte velden."),
-                InlogfoutEnum.VerkeerdeGegevens => string.Format($"[{(int)foutCode}] Er zijn verkeerde gegevens ingevuld. Controleer of u de juiste gebruikersnaam en het bijhorende wachtwoord heeft ingevuld."),
-                InlogfoutEnum.TweeFactorAuthenticatie => string.Format($"[{(int)foutCode}] U heeft niet de juiste authenticatiecode ingevuld. Het kan zijn dat deze net verlopen is."),
-                InlogfoutEnum.VerkeerdePincode => string.Format($"[{(int)foutCode}] Er is een verkeerde pincode ingevuld. Controleer of u de juiste gebruiker heeft geselecteerd."),
-                InlogfoutEnum.TeKortePincode => string.Format($"[{(int)foutCode}] Er is een te korte pincode opgegeven. De minimale lengte is {LocalPincodeModel.AantalCijfers} cijfers."),
-                InlogfoutEnum.TijdelijkGeblokkeerd => string.Format($"[{(int)foutCode}] Door meerdere mislukte inlogpogingen is de toegang vanuit de app tijdelijk geblokkeerd."),
-                InlogfoutEnum.GeenFaceIDMatch => string.Format($"[{(int)foutCode}] Inloggen met FaceID of TouchID is helaas niet gelukt. Probeer het nogmaals of log in met uw gebruikersnaam en wachtwoord."),
+                InlogfoutEnum.GeenVerbinding => $"[{(int)foutCode}] Er is geen verbinding met de server mogelijk.",
+                InlogfoutEnum.GeenGegevens => $"[{(int)foutCode}] Er ontbreken gegevens om in te kunnen loggen. Gebruikersnaam en wachtwoord zijn verplichte velden.",
+                InlogfoutEnum.VerkeerdeGegevens => $"[{(int)foutCode}] Er zijn verkeerde gegevens ingevuld. Controleer of u de juiste gebruikersnaam en het bijhorende wachtwoord heeft ingevuld.",
+                InlogfoutEnum.TweeFactorAuthenticatie => $"[{(int)foutCode}] U heeft niet de juiste authenticatiecode ingevuld. Het kan zijn dat deze net verlopen is.",
+                InlogfoutEnum.VerkeerdePincode => $"[{(int)foutCode}] Er is een verkeerde pincode ingevuld. Controleer of u de juiste gebruiker heeft geselecteerd.",
+                InlogfoutEnum.TeKortePincode => $"[{(int)foutCode}] Er is een te korte pincode opgegeven. De minimale lengte is {LocalPincodeModel.AantalCijfers} cijfers.",
+                InlogfoutEnum.TijdelijkGeblokkeerd => $"[{(int)foutCode}] Door meerdere mislukte inlogpogingen is de toegang vanuit de app tijdelijk geblokkeerd.",
+                InlogfoutEnum.GeenFaceIDMatch => $"[{(int)foutCode}] Inloggen met FaceID of TouchID is helaas niet gelukt. Probeer het nogmaals of log in met uw gebruikersnaam en wachtwoord.",
                 _ => "Er heeft zich een onbekende fout voorgedaan. Probeer het (later) nog eens.",
             };
 
@@ -530,17 +527,17 @@ namespace AlviVio
             // Read again each time the page appears, so accounts added on the portal page show the
             // settings button on return. Invalid JSON here would throw inside an async void
             // method.
-            var loonPortAalUsersString = await SecureStorage.GetAsync(AppKeys.LOON_PORTAAL_USERNAMES_ON_THIS_DEVICE);
-            if (!string.IsNullOrEmpty(loonPortAalUsersString))
+            var loonPortaalUsersString = await SecureStorage.GetAsync(AppKeys.LOON_PORTAAL_USERNAMES_ON_THIS_DEVICE);
+            if (!string.IsNullOrEmpty(loonPortaalUsersString))
             {
-                LoonPortaalUsers = JsonConvert.DeserializeObject<List<string>>(loonPortAalUsersString);
+                LoonPortaalUsers = JsonConvert.DeserializeObject<List<string>>(loonPortaalUsersString);
             }
             else
             {
                 LoonPortaalUsers = new List<string>();
             }
-            LoonPortaalSettingsButton.IsVisible = (IS_DEBUG_MODE || LoonPortaalUsers.Count > 0) ? true : false;
-            LoonPortaalSettingsButton.IsEnabled = (IS_DEBUG_MODE || LoonPortaalUsers.Count > 0) ? true : false;
+            LoonPortaalSettingsButton.IsVisible = IS_DEBUG_MODE || LoonPortaalUsers.Count > 0;
+            LoonPortaalSettingsButton.IsEnabled = IS_DEBUG_MODE || LoonPortaalUsers.Count > 0;
         }
 
         // Het bevat het huidige inzicht, de gebruikersnaam/wachtwoord velden of pincode invoer velden.
@@ -582,8 +579,8 @@ namespace AlviVio
                 // Geef feedback aan de gebruiker dat het is gelukt.
                 UserDialogs.Instance.Toast(new ToastConfig("De gebruiker " + naam + " kan niet meer inloggen met " + pincodeTekst + ".")
                 {
-                    MessageTextColor = (System.Drawing.Color)Color.White,
-                    BackgroundColor = (System.Drawing.Color)Color.FromHex(HexColors.Gewijzigd),
+                    MessageTextColor = Color.White,
+                    BackgroundColor = Color.FromHex(HexColors.Gewijzigd),
                     Position = ToastPosition.Bottom,
                     Duration = App.TOAST_TIME_IN_SECONDS
                 });

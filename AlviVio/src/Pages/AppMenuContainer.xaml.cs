@@ -31,7 +31,7 @@ namespace AlviVio.Pages
 
 			// The switch and its label start hidden and appear only from iOS 13, or from major
 			// version 8 elsewhere.
-			if (DeviceInfo.Version.Major >= (Device.RuntimePlatform == "iOS" ? 13 : 8))
+			if (DeviceInfo.Version.Major >= (Device.RuntimePlatform == Device.iOS ? 13 : 8))
 			{
 				darkModeLabel.IsVisible = true;
 				darkmodeToggle.IsVisible = true;
@@ -40,7 +40,7 @@ namespace AlviVio.Pages
 
 		void OnDarkModeSwitchToggled(object sender, ToggledEventArgs e)
 		{
-			if (DeviceInfo.Version.Major >= (Device.RuntimePlatform == "iOS" ? 13 : 8))
+			if (DeviceInfo.Version.Major >= (Device.RuntimePlatform == Device.iOS ? 13 : 8))
 			{
 				App.CurrentAppTheme = App.CurrentAppTheme == Theme.Light ? Theme.Dark : Theme.Light;
 				MessagingCenter.Send("AlviVioMenu", "ThemeModeChanged", App.CurrentAppTheme);

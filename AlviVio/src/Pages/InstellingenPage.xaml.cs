@@ -324,7 +324,7 @@ namespace AlviVio.Pages
 
 
             Log.WriteLine("INSTELLINGEN",
-                $"hasToRestartAfterChange '{hasToRestartAfterChange.ToString()}'");
+                $"hasToRestartAfterChange '{hasToRestartAfterChange}'");
 
             App.AppTheme = (Interfaces.Theme)this.themePicker.SelectedIndex;
             await SecureStorage.SetAsync(App.AppKeys.THEME_MODE, App.AppTheme.ToString().ToUpperInvariant());
@@ -515,7 +515,7 @@ namespace AlviVio.Pages
                     await App.CurrentUser.UnregisterForNotifications(Device.RuntimePlatform, App.DevicePushNotificationToken);
                     await App.CurrentUser.RegisterForNotifications(Device.RuntimePlatform, App.DevicePushNotificationToken);
 
-                    await SecureStorage.SetAsync("MLD-last-requested-notification", App.LastRequestedNotification.ToString("yyyy-MM-dd HH:mm:ss"));
+                    await SecureStorage.SetAsync(App.AppKeys.LAST_TEST_NOTIFICATION_TIMESTAMP, App.LastRequestedNotification.ToString("yyyy-MM-dd HH:mm:ss"));
 
                     StopLoadingData();
                 }
@@ -579,7 +579,7 @@ namespace AlviVio.Pages
 
             if (!promptResult.Ok || string.IsNullOrEmpty(promptResult.Text)) return -1;
             // Only the length is checked; InputType.Number limits the keyboard, not the content.
-            if(promptResult.Text.Length < 6)
+            if(promptResult.Text.Length < LocalPincodeModel.AantalCijfers)
             {
                 UserDialogs.Instance.Alert("Een pincode moet uit minimaal 6 cijfers bestaan.", "Pincode instellen mislukt", "OK");
                 return -1;
@@ -652,9 +652,6 @@ namespace AlviVio.Pages
                 return -1;
             }
 
-            // The device id comes from the app keys, not from this device.
-            string DUMMY_DEVICE_ID;
-
             // Copies the current user's credentials and last login so the replaced record keeps
             // them, with only the login type changed.
             var user = new LocalPincodeModel();
@@ -663,13 +660,11 @@ namespace AlviVio.Pages
             user.LastLogin = App.CurrentUser.LoginTimeStamp;
             user.LoginType = UserInlogType.FaceID;
 
-            DUMMY_DEVICE_ID = App.AppKeys.DUMMY_DEVICE_ID;
-
             //Als we het nog hebben staan, eerst verwijderen
             LocalPincodeModel.DeleteUser(App.CurrentUser.Username);
 
             //Opnieuw een login maken
-            LocalPincodeModel.AddUser(user, DUMMY_DEVICE_ID);
+            LocalPincodeModel.AddUser(user, App.AppKeys.DUMMY_DEVICE_ID);
 
             // Updates the in-memory user to match the stored record.
             App.CurrentUser.InlogType = UserInlogType.FaceID;
