@@ -1,5 +1,5 @@
 // The phone itself (no package stands behind it): the launcher that installs an Android head and
-// starts its main-launcher activity, and the plain text screen (PLAN §1) that prints the shown page
+// starts its main-launcher activity, and the plain text screen that prints the shown page
 // after each input and hands the app taps, typing, dialog answers and device events.
 using System;
 using System.Collections.Generic;
@@ -103,22 +103,22 @@ namespace AlviVio.Stubs
 
         static void Voer(string regel)
         {
-            var d = regel.Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
-            if (d.Length == 0) return;
-            string rest = d.Length > 2 ? d[2] : "";
-            switch (d[0])
+            var woorden = regel.Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+            if (woorden.Length == 0) return;
+            string rest = woorden.Length > 2 ? woorden[2] : "";
+            switch (woorden[0])
             {
-                case "tap": Tik(Element(d)); break;
-                case "type": Typ(Element(d), rest); break;
-                case "pick": ((Aan(Element(d)) as Picker) ?? throw new Gebruik("geen keuzelijst")).SelectedIndex = Getal(rest); break;
-                case "toggle": Schakel(Aan(Element(d))); break;
-                case "select": Kies(Element(d), Getal(rest)); break;
+                case "tap": Tik(Element(woorden)); break;
+                case "type": Typ(Element(woorden), rest); break;
+                case "pick": ((Aan(Element(woorden)) as Picker) ?? throw new Gebruik("geen keuzelijst")).SelectedIndex = Getal(rest); break;
+                case "toggle": Schakel(Aan(Element(woorden))); break;
+                case "select": Kies(Element(woorden), Getal(rest)); break;
                 case "refresh":  // pull to refresh
-                    var lv = (Element(d) as Rijen)?.Lijst ?? throw new Gebruik("geen lijst");
+                    var lv = (Element(woorden) as Rijen)?.Lijst ?? throw new Gebruik("geen lijst");
                     if (lv.IsPullToRefreshEnabled) ((IListViewController)lv).SendRefreshing(); else throw new Gebruik("niet te vernieuwen");
                     break;
-                case "menu": var m = rest.Split(' ', 2); Menu(Element(d), Getal(m[0]), m.Length > 1 ? m[1] : ""); break;
-                case "answer": Antwoord(Getal(d.Length > 1 ? d[1] : ""), d.Length > 2 ? d[2] : null); break;
+                case "menu": var m = rest.Split(' ', 2); Menu(Element(woorden), Getal(m[0]), m.Length > 1 ? m[1] : ""); break;
+                case "answer": Antwoord(Getal(woorden.Length > 1 ? woorden[1] : ""), woorden.Length > 2 ? woorden[2] : null); break;
                 case "back": Terug(); break;
                 case "flyout":
                     var f = getoond.OfType<FlyoutPage>().FirstOrDefault() ?? throw new Gebruik("geen menu");
@@ -126,23 +126,23 @@ namespace AlviVio.Stubs
                     break;
                 case "push":
                     CrossPushNotification.Phone.Receive(new Dictionary<string, object> { ["notificationID"] = Guid.NewGuid().ToString(),
-                        ["notificationType"] = d.Length > 1 ? d[1] : "", ["content"] = rest });
+                        ["notificationType"] = woorden.Length > 1 ? woorden[1] : "", ["content"] = rest });
                     break;
                 case "token": CrossPushNotification.Phone.SetToken(Guid.NewGuid().ToString("N")); break;
-                case "link": Application.Current.SendOnAppLinkRequestReceived(new Uri(d.Length > 1 ? d[1] : throw new Gebruik("link URL"))); break;
+                case "link": Application.Current.SendOnAppLinkRequestReceived(new Uri(woorden.Length > 1 ? woorden[1] : throw new Gebruik("link URL"))); break;
                 case "sleep": Telefoon.Slaap(); break;
                 case "resume": Telefoon.Hervat(); break;
                 default:
-                    if (int.TryParse(d[0], out _) && PhoneDialogs.Pending.Count > 0) { Voer("answer " + regel); break; }
+                    if (int.TryParse(woorden[0], out _) && PhoneDialogs.Pending.Count > 0) { Voer("answer " + regel); break; }
                     throw new Gebruik(Hulp);
             }
         }
 
         static int Getal(string s) => int.TryParse(s, out var n) ? n : throw new Gebruik("getal verwacht: " + s);
 
-        static object Element(string[] d)
+        static object Element(string[] woorden)
         {
-            int n = Getal(d.Length > 1 ? d[1] : "");
+            int n = Getal(woorden.Length > 1 ? woorden[1] : "");
             return n >= 1 && n <= nummers.Count ? nummers[n - 1] : throw new Gebruik("geen element " + n);
         }
 

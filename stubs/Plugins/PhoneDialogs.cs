@@ -1,5 +1,4 @@
-// Stand-in for the phone's screen where plug-in dialogs appear (no package): the answering API of
-// DIALOGS_API.md. The UserDialogs and Fingerprint stand-ins show their dialogs here; the phone's
+// Stand-in for the phone's screen where plug-in dialogs appear (no package). The UserDialogs and Fingerprint stand-ins show their dialogs here; the phone's
 // text screen (stubs/Android) or a test prints and answers them.
 using System;
 using System.Collections.Generic;

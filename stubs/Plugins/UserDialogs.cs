@@ -113,7 +113,7 @@ namespace Acr.UserDialogs
         {
             var opties = config.Options.Concat(new[] { config.Destructive, config.Cancel }.Where(o => o != null)).ToList();
             var keuze = (await PhoneDialogs.Show(new PendingDialog { Kind = "actionsheet", Title = config.Title, Message = config.Message,
-                Choices = opties.Select(o => o.Text).ToList(), Destructive = config.Destructive == null ? (int?)null : config.Options.Count }).Result).Choice;
+                Choices = opties.Select(o => o.Text).ToList(), Destructive = config.Destructive == null ? null : config.Options.Count }).Result).Choice;
             opties[keuze].Action?.Invoke();
         }
 
@@ -122,7 +122,7 @@ namespace Acr.UserDialogs
         {
             var keuzes = buttons.Concat(new[] { destructive, cancel }.Where(t => t != null)).ToList();
             var keuze = (await PhoneDialogs.Show(new PendingDialog { Kind = "actionsheet", Title = title, Choices = keuzes,
-                Destructive = destructive == null ? (int?)null : buttons.Length }).Result).Choice;
+                Destructive = destructive == null ? null : buttons.Length }).Result).Choice;
             return keuzes[keuze];
         }
     }

@@ -1,6 +1,6 @@
 // Stand-in for the app's web servers: the login-token services server (TokenProviderBase.ServicesUrl),
 // the dossier server (AlviVioUser.DossierUrl) and the payroll-portal script endpoint
-// (LoonPortaalWebClient, here at /psdata). It serves every call of shared/PROTOCOL.md from the state in
+// (LoonPortaalWebClient, here at /psdata). It serves every call the app makes from the state in
 // data.json (State.cs): HTTP 200 always, "=value" / "*reason" text or JSON, as the app expects.
 // Start: dotnet run --project stubs/Server -- --urls http://127.0.0.1:5080
 using System.Globalization;

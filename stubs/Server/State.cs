@@ -36,7 +36,7 @@ namespace AlviVio.Server
             int maanden = (DateTime.Today.Year - referentie.Year) * 12 + DateTime.Today.Month - referentie.Month;
             short jaren = (short)(DateTime.Today.Year - referentie.Year);
             // Whole months later; a month's last day stays the last day.
-            DateTime V(DateTime d)
+            DateTime Verschuif(DateTime d)
             {
                 var n = d.AddMonths(maanden);
                 return d.AddDays(1).Day == 1 ? n.AddDays(DateTime.DaysInMonth(n.Year, n.Month) - n.Day) : n;
@@ -44,22 +44,22 @@ namespace AlviVio.Server
             foreach (var p in s.Werknemers.Concat(s.Werkgevers)) p.Jaar += jaren;
             foreach (var ip in s.Dienstverbanden.SelectMany(d => d.Inkomstenperiodes))
             {
-                ip.Jaar += V(ip.Begindatum).Year - ip.Begindatum.Year;
-                ip.Begindatum = V(ip.Begindatum);
-                ip.Einddatum = V(ip.Einddatum);
+                ip.Jaar += Verschuif(ip.Begindatum).Year - ip.Begindatum.Year;
+                ip.Begindatum = Verschuif(ip.Begindatum);
+                ip.Einddatum = Verschuif(ip.Einddatum);
             }
-            foreach (var r in s.Tijdregistraties) { r.Datum = V(r.Datum); r.EindDatum = V(r.EindDatum); }
+            foreach (var r in s.Tijdregistraties) { r.Datum = Verschuif(r.Datum); r.EindDatum = Verschuif(r.EindDatum); }
             foreach (var f in s.Bestanden)
             {
                 var eerste = f.Versies[0].DatumTijd;
-                foreach (var v in f.Versies) v.DatumTijd = V(v.DatumTijd);
+                foreach (var v in f.Versies) v.DatumTijd = Verschuif(v.DatumTijd);
                 // A period's file is dated in its period; another year's file keeps the distance to its date.
                 if (f.PeriodeNummer != null) { f.Jaar = (short)f.Versies[0].DatumTijd.Year; f.PeriodeNummer = (short)f.Versies[0].DatumTijd.Month; }
                 else if (f.Jaar != 0) f.Jaar += (short)(f.Versies[0].DatumTijd.Year - eerste.Year);
                 foreach (var v in f.Versies) v.Naam = v.Naam.Replace("{periode}", f.PeriodeNummer == null ? $"{f.Jaar}" : $"{f.Jaar}-{f.PeriodeNummer:00}");
             }
-            foreach (var b in s.Backups) { b.Jaar += V(b.DatumTijd).Year - b.DatumTijd.Year; b.DatumTijd = V(b.DatumTijd); }
-            foreach (var e in s.LoginEvents) e.TimeStampUTC = V(e.TimeStampUTC);
+            foreach (var b in s.Backups) { b.Jaar += Verschuif(b.DatumTijd).Year - b.DatumTijd.Year; b.DatumTijd = Verschuif(b.DatumTijd); }
+            foreach (var e in s.LoginEvents) e.TimeStampUTC = Verschuif(e.TimeStampUTC);
             return s;
         }
 

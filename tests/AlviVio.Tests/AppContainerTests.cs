@@ -10,7 +10,7 @@ using static AlviVio.Tests.TestTelefoon;
 
 namespace AlviVio.Tests
 {
-    // Job 6: the container's menu pages against the server stand-in.
+    // The container's menu pages against the server stand-in.
     [Collection("PhoneData")]
     public class AppContainerTests
     {
@@ -141,7 +141,7 @@ namespace AlviVio.Tests
             Start();
             var scherm = LogIn("jan");
             var token = App.CurrentUser.Token;
-            scherm = KiesMenu(scherm, "Afmelden");
+            KiesMenu(scherm, "Afmelden");
             Assert.IsType<LoginPage>(Application.Current.MainPage);
             Assert.Null(App.CurrentUser);
             var antwoord = new HttpClient().GetStringAsync($"{ServerUrl}/Mobile/Werknemer?token={token}").Result;

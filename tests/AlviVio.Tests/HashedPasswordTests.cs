@@ -4,7 +4,7 @@ using Xunit;
 namespace AlviVio.Tests
 {
     /// <summary>
-    /// The login handshake's test vector (shared/PROTOCOL.md) through the app's HashedPassword, the
+    /// The login handshake's test vector through the app's HashedPassword, the
     /// way AlviVioUser.GetAsync computes it.
     /// </summary>
     public class HashedPasswordTests

@@ -12,7 +12,7 @@ using static AlviVio.Tests.TestTelefoon;
 
 namespace AlviVio.Tests
 {
-    // Job 4 and 7: InstellingenPage on the phone (login method, auto-logout, notifications, theme) and
+    // InstellingenPage on the phone (login method, auto-logout, notifications, theme) and
     // the remembered users on the LoginPage.
     [Collection("PhoneData")]
     public class InstellingenTests

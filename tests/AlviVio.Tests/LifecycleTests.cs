@@ -15,7 +15,7 @@ using static AlviVio.Tests.TestTelefoon;
 
 namespace AlviVio.Tests
 {
-    // Jobs 12 and 13: sleep, resume and restart, the theme, the push token and the head's classes.
+    // Sleep, resume and restart, the theme, the push token and the head's classes.
     [Collection("PhoneData")]
     public class LifecycleTests
     {

@@ -6,7 +6,7 @@ using static AlviVio.Tests.TestTelefoon;
 
 namespace AlviVio.Tests
 {
-    // Job 2, 3 and 5: logging in on the real LoginPage against the server stand-in.
+    // Logging in on the real LoginPage against the server stand-in.
     [Collection("PhoneData")]
     public class LoginTests
     {

@@ -9,7 +9,7 @@ using static AlviVio.Tests.TestTelefoon;
 
 namespace AlviVio.Tests
 {
-    // Job 1: the phone starts the head's MainActivity, App loads its settings, the login page shows.
+    // The phone starts the head's MainActivity, App loads its settings, the login page shows.
     [Collection("PhoneData")]
     public class PhoneStartTests
     {

@@ -11,7 +11,7 @@ using static AlviVio.Tests.TestTelefoon;
 
 namespace AlviVio.Tests
 {
-    // Jobs 10 and 11: LoonPortaalPage, push messages and app links against the server stand-in.
+    // LoonPortaalPage, push messages and app links against the server stand-in.
     [Collection("PhoneData")]
     public class PushTests
     {
@@ -48,11 +48,11 @@ namespace AlviVio.Tests
             Assert.DoesNotContain("Opslaan", scherm);   // changing the lock needs the portal password again
 
             SecureStorage.SetAsync(App.AppKeys.LOON_PORTAAL_USERNAMES_ON_THIS_DEVICE, "[\"portaal1\",\"portaal2\"]").Wait();
-            scherm = Tik(Start(nieuweTelefoon: false, nieuweServer: false), "<E4E5>");
+            Tik(Start(nieuweTelefoon: false, nieuweServer: false), "<E4E5>");
             Assert.Equal(new[] { "portaal1", "portaal2", "Annuleren" }, Dialoog.Choices);
             scherm = Doe("answer 0");
             scherm = Tik(scherm, "Verwijder gebruiker");
-            scherm = Doe("answer 0");
+            Doe("answer 0");
             Assert.IsType<LoginPage>(Application.Current.MainPage);
             Assert.Equal("[\"portaal2\"]", SecureStorage.GetAsync(App.AppKeys.LOON_PORTAAL_USERNAMES_ON_THIS_DEVICE).Result);
             Assert.Null(SecureStorage.GetAsync(LoonPortaalLoginSettings.GetSecureStorageKeyForUser("portaal1")).Result);

@@ -6,7 +6,7 @@ using static AlviVio.Tests.TestTelefoon;
 
 namespace AlviVio.Tests
 {
-    // Job 9: the werkgever's Tijdregistratie page against the server stand-in (this month: jan on 2 Goedgekeurd, 3 Ingevoerd, ...).
+    // The werkgever's Tijdregistratie page against the server stand-in (this month: jan on 2 Goedgekeurd, 3 Ingevoerd, ...).
     [Collection("PhoneData")]
     public class TijdregistratieWerkgeverTests
     {

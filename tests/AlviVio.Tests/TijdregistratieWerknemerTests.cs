@@ -9,7 +9,7 @@ using static AlviVio.Tests.TestTelefoon;
 
 namespace AlviVio.Tests
 {
-    // Job 8: jan's Tijdregistratie page and TijdregistratieFormulier against the server stand-in
+    // Jan's Tijdregistratie page and TijdregistratieFormulier against the server stand-in
     // (its data lies in the current month: marked days 2, 3, 4, 8, 10 Verwerkt, 12, 14, 20).
     [Collection("PhoneData")]
     public class TijdregistratieWerknemerTests
