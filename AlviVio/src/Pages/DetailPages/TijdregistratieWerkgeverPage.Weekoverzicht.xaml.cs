@@ -194,7 +194,7 @@ namespace AlviVio.Pages.DetailPages
 			});
 		}
 
-        string gebruiktVandaag = "    ";
+        string dagnaamVandaag = "    ";
 
 		protected override async void OnAppearing()
 		{
@@ -260,7 +260,7 @@ namespace AlviVio.Pages.DetailPages
 
 
 
-			if ((Tijdregistratie)BindingContext != null)
+			if (BindingContext != null)
 			{
 				_geselecteerdetijdregistratie = (Tijdregistratie)BindingContext;
 			}
@@ -439,7 +439,7 @@ namespace AlviVio.Pages.DetailPages
 				{
 					Events = new List<EventInfo> { new EventInfo { DefinitiefStatus = "#FFFFFF", IsRener = false, OvertredingStatus = "", Title = "" } },
 					Date = currentSelectedDate,
-					BackgroundColor = (Color)Color.White
+					BackgroundColor = Color.White
 				});
 			}
 
@@ -475,9 +475,9 @@ namespace AlviVio.Pages.DetailPages
                                     manipulated.HasWijzigingen = true;
                                     await APIConnection.APIConnection.UpdateTijdregistratie(manipulated, weeknummers[0]);
 
-                                    gebruiktVandaag = DateTime.Now.ToString("ddd");
+                                    dagnaamVandaag = DateTime.Now.ToString("ddd");
 
-                                    DisplayAlert(AppResources.DefinitieveUrenString, AppResources.DefinitieveUrenMessageString(gebruiktVandaag, DateTime.Now.ToString("dd-MM-yyyy"), manipulated.DatumRegistratie.Date.ToString("dd-MM-yyyy")), AppResources.OKString);
+                                    DisplayAlert(AppResources.DefinitieveUrenString, AppResources.DefinitieveUrenMessageString(dagnaamVandaag, DateTime.Now.ToString("dd-MM-yyyy"), manipulated.DatumRegistratie.Date.ToString("dd-MM-yyyy")), AppResources.OKString);
                                 }
                             });
 							Navigation.PushAsync(tijdregistratieDetail);
@@ -641,11 +641,11 @@ namespace AlviVio.Pages.DetailPages
 
             foreach (var item in looncomponentList.Where(w => !string.IsNullOrEmpty(w.ToelichtingTijdregistratieWerkgever)).ToList())
             {
-                TijdregistratieEditEigenWerkschemaStatusBronHistorieOmschrijvingfout lcViewCellModel = JsonConvert.DeserializeObject<TijdregistratieEditEigenWerkschemaStatusBronHistorieOmschrijvingfout>(item.ToelichtingTijdregistratieWerkgever);
+                TijdregistratieEditEigenWerkschemaStatusBronHistorieOmschrijvingfout foutToelichting = JsonConvert.DeserializeObject<TijdregistratieEditEigenWerkschemaStatusBronHistorieOmschrijvingfout>(item.ToelichtingTijdregistratieWerkgever);
 
-                if (lcViewCellModel.IsError && !(lcViewCellModel.Tijdregistratie.Medewerker.Persoon.PersoonId == TijdregistratieMedewerker.MedewerkerId))
+                if (foutToelichting.IsError && !(foutToelichting.Tijdregistratie.Medewerker.Persoon.PersoonId == TijdregistratieMedewerker.MedewerkerId))
 				{
-					toelichting.Add(lcViewCellModel);
+					toelichting.Add(foutToelichting);
 				}
 			}
 
@@ -681,9 +681,9 @@ namespace AlviVio.Pages.DetailPages
                                         item.Tijdregistratie.IsFinal = false;
                                         item.Tijdregistratie.HasWijzigingen = true;
 
-                                        var s1 = (await TijdregistratieDataStore.UpdateItemAsync(item.Tijdregistratie));
+                                        var opgeslagen = (await TijdregistratieDataStore.UpdateItemAsync(item.Tijdregistratie));
 
-                                        MessagingCenter.Send(this, "UpdateTijdregistratieList", new int[] { s1.Weeknummer });
+                                        MessagingCenter.Send(this, "UpdateTijdregistratieList", new int[] { opgeslagen.Weeknummer });
 
                                         var tijdregistratieMedewerker1 = (await MedewerkerDataStore.GetItemsAsync(true)).Where(w => w.Persoon.PersoonId == TijdregistratieMedewerker.MedewerkerId).FirstOrDefault();
 
@@ -703,9 +703,9 @@ namespace AlviVio.Pages.DetailPages
                                                 item.Tijdregistratie.IsFinal = false;
                                                 item.Tijdregistratie.HasWijzigingen = true;
 
-                                                var s2 = (await TijdregistratieDataStore.UpdateItemAsync(item.Tijdregistratie));
+                                                var opnieuwOpgeslagen = (await TijdregistratieDataStore.UpdateItemAsync(item.Tijdregistratie));
 
-                                                MessagingCenter.Send(this, "UpdateTijdregistratieList", s2.Weeknummer);
+                                                MessagingCenter.Send(this, "UpdateTijdregistratieList", opnieuwOpgeslagen.Weeknummer);
 
                                                 var tijdregistratieMedewerker2 = (await MedewerkerDataStore.GetItemsAsync(true)).Where(w => w.Persoon.PersoonId == TijdregistratieMedewerker.MedewerkerId).FirstOrDefault();
 
@@ -773,7 +773,7 @@ namespace AlviVio.Pages.DetailPages
                         TapGestureRecognizer LabelFinalImageTap = new TapGestureRecognizer();
                         async void tapHandlerLooncomponent(object s, EventArgs args)
                         {
-                            var looncomponent = (TijdregistratieEditEigenWerkschemaStatusBronHistorieOmschrijvingfout)((FrameTijdregistratie)scheduleFrame).BindingContext;
+                            var looncomponent = (TijdregistratieEditEigenWerkschemaStatusBronHistorieOmschrijvingfout)scheduleFrame.BindingContext;
 
                             if (looncomponent.Looncomponent.FileManager != null && looncomponent.Looncomponent.FileManager.Length > 0)
                             {
@@ -871,7 +871,7 @@ namespace AlviVio.Pages.DetailPages
                 LabelFinalImage.WidthRequest = 21;
                 LabelFinalImage.HeightRequest = 21;
                 LabelFinalImage.Opacity = 100;
-                var parent = new WrapPanel { Orientation = StackOrientation.Horizontal, BackgroundColor = Color.Transparent, Children = { new Label { WidthRequest = 30, TextColor = Color.Transparent, Text = $"-1", Margin = new Thickness(0, 0, 27, 0) }, new Label { WidthRequest = 30, Text = $" {AppResources.AlleslijkString}", VerticalOptions = LayoutOptions.Center } } };
+                var parent = new WrapPanel { Orientation = StackOrientation.Horizontal, BackgroundColor = Color.Transparent, Children = { new Label { WidthRequest = 30, TextColor = Color.Transparent, Text = "-1", Margin = new Thickness(0, 0, 27, 0) }, new Label { WidthRequest = 30, Text = $" {AppResources.AlleslijkString}", VerticalOptions = LayoutOptions.Center } } };
 
                 parent.Children.Add(LabelFinalImage);
 
@@ -887,7 +887,7 @@ namespace AlviVio.Pages.DetailPages
         {
             var frame = (FrameTijdregistratie)sender;
 
-            if (ToestemmingData.Current.PersoonId != ((Tijdregistratie)((FrameTijdregistratie)frame).BindingContext).Medewerker.Persoon.PersoonId)
+            if (ToestemmingData.Current.PersoonId != ((Tijdregistratie)frame.BindingContext).Medewerker.Persoon.PersoonId)
             {
                 MessagingCenter.Send(this, "SwipedLeft", "Definitief");
 
@@ -1091,10 +1091,10 @@ private void ListViewLooncomponentenAanpassenClicked(object sender, EventArgs e)
         var calendarPageUpdate = await TijdregistratieDataStore.UpdateItemAsync(tijdregistratieDetail);
 
         var beginSelectedDateItem = GetBeginDatumVanWeek();
-        var crrentDayItem = (int)tijdregistratie.DatumRegistratie.DayOfWeek == 0 ? 6 : (int)tijdregistratie.DatumRegistratie.DayOfWeek - 1;
-        var selectedDateItem = beginSelectedDateItem.AddDays(crrentDayItem);
+        var dagIndex = (int)tijdregistratie.DatumRegistratie.DayOfWeek == 0 ? 6 : (int)tijdregistratie.DatumRegistratie.DayOfWeek - 1;
+        var selectedDateItem = beginSelectedDateItem.AddDays(dagIndex);
 
-        var calDayItem = _events[crrentDayItem];
+        var calDayItem = _events[dagIndex];
 
         Tijdregistratie model = calDayItem.SelectedItem == null ? null : (Tijdregistratie)calDayItem.SelectedItem;
 
@@ -1103,19 +1103,19 @@ private void ListViewLooncomponentenAanpassenClicked(object sender, EventArgs e)
             calendarPageUpdate.Looncomponenten = new ObservableCollection<Looncomponent>(tijdregistratieDetail.Looncomponenten.OrderBy(o => o.BeginDatum));
         }
 
-        _events[crrentDayItem] = new CalendarioEvent
+        _events[dagIndex] = new CalendarioEvent
         {
             Events = calDayItem.Events,
             SelectedItem = calendarPageUpdate,
             Date = selectedDateItem,
-            BackgroundColor = StatusDefinitiefToekennenOfRener(calendarPageUpdate) == "#FFFFFF" ? (Color)Resources["PrimaryColorBackground"] : (Color)Color.FromHex(StatusDefinitiefToekennenOfRener(calendarPageUpdate))
+            BackgroundColor = StatusDefinitiefToekennenOfRener(calendarPageUpdate) == "#FFFFFF" ? (Color)Resources["PrimaryColorBackground"] : Color.FromHex(StatusDefinitiefToekennenOfRener(calendarPageUpdate))
         };
 
         await loadCalendarioEvents(Calendar.BindingContext);
 
         _lccalendaritemselected = false;
 
-        Calendar.BindingContext = _events[crrentDayItem];
+        Calendar.BindingContext = _events[dagIndex];
         Calendar.CommandParameter = model;
 
         await Navigation.PushAsync(new TijdregistratieDetail(calendarPageUpdate));
@@ -1138,10 +1138,10 @@ private async Task loadCalendarioEvents(object bindingContext)
     var calButtonDay = (Button)calendarPage.FindByName("ButtonEvent");
     if (calButtonDay != null)
     {
-        var date1 = ((CalendarioEvent)Calendar.BindingContext).Date;
-        var day = date1.Day.ToString().PadLeft(2, '0');
-        var month = date1.Month.ToString().PadLeft(2, '0');
-        var year = date1.Year.ToString();
+        var datum = ((CalendarioEvent)Calendar.BindingContext).Date;
+        var day = datum.Day.ToString().PadLeft(2, '0');
+        var month = datum.Month.ToString().PadLeft(2, '0');
+        var year = datum.Year.ToString();
 
         var buttonAndImageStyleEvent = new Style(typeof(Button))
         {
@@ -1170,35 +1170,35 @@ private async Task loadCalendarioEvents(object bindingContext)
     }
 }
 
-private string StatusDefinitiefToekennenOfRener(Tijdregistratie calendarPageUpdate)
+private string StatusDefinitiefToekennenOfRener(Tijdregistratie tijdregistratie)
 {
-    string isDefinitief;
-    if (calendarPageUpdate.StatusMutatieString == null && calendarPageUpdate.IsFinal == false && calendarPageUpdate.Medewerker.HasEigenWerkmetTijd)
+    string kleur;
+    if (tijdregistratie.StatusMutatieString == null && tijdregistratie.IsFinal == false && tijdregistratie.Medewerker.HasEigenWerkmetTijd)
     {
-        isDefinitief = "#FFFFFF";
+        kleur = "#FFFFFF";
     }
-    else if (calendarPageUpdate.StatusMutatieString == null && calendarPageUpdate.TijdregimeBronString.ToUpper().IndexOf("WSN", StringComparison.CurrentCultureIgnoreCase) == 0 && calendarPageUpdate.HasErrorsInGevalAllesNormaal == false && calendarPageUpdate.IsFinal == true)
+    else if (tijdregistratie.StatusMutatieString == null && tijdregistratie.TijdregimeBronString.ToUpper().IndexOf("WSN", StringComparison.CurrentCultureIgnoreCase) == 0 && tijdregistratie.HasErrorsInGevalAllesNormaal == false && tijdregistratie.IsFinal == true)
     {
-        isDefinitief = "#FFC312";
+        kleur = "#FFC312";
     }
-    else if (calendarPageUpdate.StatusMutatieString == null && calendarPageUpdate.TijdregimeBronString.ToUpper().IndexOf("WSN", StringComparison.CurrentCultureIgnoreCase) != 0 && calendarPageUpdate.HasErrorsInGevalAllesNormaal == false && calendarPageUpdate.IsFinal == true)
+    else if (tijdregistratie.StatusMutatieString == null && tijdregistratie.TijdregimeBronString.ToUpper().IndexOf("WSN", StringComparison.CurrentCultureIgnoreCase) != 0 && tijdregistratie.HasErrorsInGevalAllesNormaal == false && tijdregistratie.IsFinal == true)
     {
-        isDefinitief = "#12CBC4";
+        kleur = "#12CBC4";
     }
-    else if (calendarPageUpdate.StatusMutatieString == null && calendarPageUpdate.TijdregimeBronString.ToUpper().IndexOf("WSN", StringComparison.CurrentCultureIgnoreCase) == 0 && calendarPageUpdate.HasErrorsInGevalAllesNormaal == true && calendarPageUpdate.IsFinal == true)
+    else if (tijdregistratie.StatusMutatieString == null && tijdregistratie.TijdregimeBronString.ToUpper().IndexOf("WSN", StringComparison.CurrentCultureIgnoreCase) == 0 && tijdregistratie.HasErrorsInGevalAllesNormaal == true && tijdregistratie.IsFinal == true)
     {
-        isDefinitief = "#FDA7DF";
+        kleur = "#FDA7DF";
     }
-    else if (calendarPageUpdate.StatusMutatieString == null && calendarPageUpdate.TijdregimeBronString.ToUpper().IndexOf("WSN", StringComparison.CurrentCultureIgnoreCase) != 0 && calendarPageUpdate.HasErrorsInGevalAllesNormaal == true && calendarPageUpdate.IsFinal == true)
+    else if (tijdregistratie.StatusMutatieString == null && tijdregistratie.TijdregimeBronString.ToUpper().IndexOf("WSN", StringComparison.CurrentCultureIgnoreCase) != 0 && tijdregistratie.HasErrorsInGevalAllesNormaal == true && tijdregistratie.IsFinal == true)
     {
-        isDefinitief = "#A3CB38";
+        kleur = "#A3CB38";
     }
     else
     {
-        isDefinitief = "#FFFFFF";
+        kleur = "#FFFFFF";
     }
 
-    return isDefinitief;
+    return kleur;
 }
 
 private void DetailsView_DetailPressed(object sender, EventArgs e)
@@ -1354,21 +1354,21 @@ private void ListViewDagenClicked(object sender, EventArgs e)
     Tijdregistratie tijdregistratie = ((Tijdregistratie)((Button)sender).BindingContext);
     var beginSelectedDate = GetBeginDatumVanWeek();
 
-    var crrentDay = (int)tijdregistratie.DatumRegistratie.DayOfWeek == 0 ? 6 : (int)tijdregistratie.DatumRegistratie.DayOfWeek - 1;
-    var selectedDate = beginSelectedDate.AddDays(crrentDay);
+    var dagIndex = (int)tijdregistratie.DatumRegistratie.DayOfWeek == 0 ? 6 : (int)tijdregistratie.DatumRegistratie.DayOfWeek - 1;
+    var selectedDate = beginSelectedDate.AddDays(dagIndex);
 
-    var calDay = _events[crrentDay];
+    var calDay = _events[dagIndex];
 
     calDay.SelectedIndex = -1;
     calDay.SelectedItem = tijdregistratie;
 
-    _events[crrentDay] = new CalendarioEvent
+    _events[dagIndex] = new CalendarioEvent
     {
         Events = calDay.Events,
         SelectedIndex = -1,
         SelectedItem = tijdregistratie,
         Date = selectedDate,
-        BackgroundColor = StatusDefinitiefToekennenOfRener(tijdregistratie) == "#FFFFFF" ? (Color)Resources["PrimaryColorBackground"] : (Color)Color.FromHex(StatusDefinitiefToekennenOfRener(tijdregistratie))
+        BackgroundColor = StatusDefinitiefToekennenOfRener(tijdregistratie) == "#FFFFFF" ? (Color)Resources["PrimaryColorBackground"] : Color.FromHex(StatusDefinitiefToekennenOfRener(tijdregistratie))
     };
 
     Calendar.ItemsSource = _events;
@@ -1477,7 +1477,7 @@ private async void StackLayoutLooncomponentKlokkenCorrectieTouch_Touch(object se
             _webClient.Headers.Add("content-type", "application/x-www-form-urlencoded");
             _webClient.Headers.Add("Authorization", $"Bearer {ToestemmingData.Current.Access_token}");
 
-            var uriTimoUpload = $"{APIConnection.APIConnection.BaseAddress}/api/Tijdregistraties/KlokkenCorrectieOpbouwen/{PersoonIdPicker.SelectedItem}/{WeeknummerRapportage}/{5}/{4}";
+            var uriTimoUpload = $"{APIConnection.APIConnection.BaseAddress}/api/Tijdregistraties/KlokkenCorrectieOpbouwen/{PersoonIdPicker.SelectedItem}/{WeeknummerRapportage}/5/4";
 
             ManualResetEvent wait = new ManualResetEvent(false);
             Exception exc = null;
@@ -1518,10 +1518,10 @@ private async void StackLayoutLooncomponentKlokkenCorrectieTouch_Touch(object se
     catch (Exception ex)
     {
         error = JsonConvert.DeserializeObject<Error>(ex.Message, foutSettings);
-        var bla = error == null ? ex.Message : error.Message;
-        if (bla == $"{AppResources.IncorrectWerkschemaString} (Catcode=2)")
+        var foutmelding = error == null ? ex.Message : error.Message;
+        if (foutmelding == $"{AppResources.IncorrectWerkschemaString} (Catcode=2)")
         {
-            error.Message = $"{AppResources.NoDataFounString}";
+            error.Message = AppResources.NoDataFounString;
         }
 
         var answer = await DisplayAlert(AppResources.ErrorMessageString, error == null ? ex.Message : error.Message, AppResources.OKString);
@@ -1538,7 +1538,7 @@ private async void StackLayoutLooncomponentReistijdenWSNTouch_TouchAsync(object 
             _webClient.Headers.Add("content-type", "application/x-www-form-urlencoded");
             _webClient.Headers.Add("Authorization", $"Bearer {ToestemmingData.Current.Access_token}");
 
-            var uriTimoUpload = $"{APIConnection.APIConnection.BaseAddress}/api/Tijdregistraties/KlokkenCorrectieOpbouwen/{PersoonIdPicker.SelectedItem}/{WeeknummerRapportage}/{5}/{6}";
+            var uriTimoUpload = $"{APIConnection.APIConnection.BaseAddress}/api/Tijdregistraties/KlokkenCorrectieOpbouwen/{PersoonIdPicker.SelectedItem}/{WeeknummerRapportage}/5/6";
 
             ManualResetEvent wait = new ManualResetEvent(false);
             Exception exc = null;
@@ -1579,10 +1579,10 @@ private async void StackLayoutLooncomponentReistijdenWSNTouch_TouchAsync(object 
     catch (Exception ex)
     {
         error = JsonConvert.DeserializeObject<Error>(ex.Message, foutSettings);
-        var bla = error == null ? ex.Message : error.Message;
-        if (bla == $"{AppResources.IncorrectWerkschemaString} (Catcode=2)")
+        var foutmelding = error == null ? ex.Message : error.Message;
+        if (foutmelding == $"{AppResources.IncorrectWerkschemaString} (Catcode=2)")
         {
-            error.Message = $"{AppResources.NoDataFounString}";
+            error.Message = AppResources.NoDataFounString;
         }
 
         var answer = await DisplayAlert(AppResources.ErrorMessageString, error == null ? ex.Message : error.Message, AppResources.OKString);
@@ -1634,7 +1634,7 @@ private async void StackLayoutLooncomponentURENTouch_TouchAsync(object sender, T
 
             UserDialogs.Instance.ShowLoading();
 
-            var uriTimo = $"{APIConnection.APIConnection.BaseAddress}/api/Tijdregistraties/Rapportage/{WeeknummerRapportage}/{voorbereidingtype}/{1}/{PersoonIdPicker.SelectedItem}/{Guid.NewGuid()}";
+            var uriTimo = $"{APIConnection.APIConnection.BaseAddress}/api/Tijdregistraties/Rapportage/{WeeknummerRapportage}/{voorbereidingtype}/1/{PersoonIdPicker.SelectedItem}/{Guid.NewGuid()}";
 
             ManualResetEvent wait = new ManualResetEvent(false);
             Exception exc = null;
@@ -1647,7 +1647,7 @@ private async void StackLayoutLooncomponentURENTouch_TouchAsync(object sender, T
 
                     if (isExcel)
                     {
-                        string bla = JsonConvert.DeserializeObject<string>(content);
+                        _ = JsonConvert.DeserializeObject<string>(content);
 
                         var uriTimoDownload = $"{APIConnection.APIConnection.BaseAddress}/api/Trigger/";
 
@@ -1656,7 +1656,7 @@ private async void StackLayoutLooncomponentURENTouch_TouchAsync(object sender, T
                     }
                     else
                     {
-                        string bla = JsonConvert.DeserializeObject<string>(content);
+                        _ = JsonConvert.DeserializeObject<string>(content);
 
                         var uriTimoDownload = $"{APIConnection.APIConnection.BaseAddress}/api/Trigger/";
 
@@ -1691,10 +1691,10 @@ private async void StackLayoutLooncomponentURENTouch_TouchAsync(object sender, T
     catch (Exception ex)
     {
         error = JsonConvert.DeserializeObject<Error>(ex.Message, foutSettings);
-        var bla = error == null ? ex.Message : error.Message;
-        if (bla == $"{AppResources.IncorrectWerkschemaString} (Catcode=2)")
+        var foutmelding = error == null ? ex.Message : error.Message;
+        if (foutmelding == $"{AppResources.IncorrectWerkschemaString} (Catcode=2)")
         {
-            error.Message = $"{AppResources.NoDataFounString}";
+            error.Message = AppResources.NoDataFounString;
         }
 
         var answer = await DisplayAlert(AppResources.ErrorMessageString, error == null ? ex.Message : error.Message, AppResources.OKString);
@@ -1746,8 +1746,8 @@ string oldTaal = "";
             var managementrapportSelector = new KeyValuePair<int, string>(-1, "Selecteer een subtype: ");
             ManagementrapportSubtypeOpties.Add(managementrapportSelector);
 
-            var managementrapport2 = new KeyValuePair<int, string>(0, AppResources.ManagementrapportString);
-            ManagementrapportSubtypeOpties.Add(managementrapport2);
+            var managementrapportAlgemeen = new KeyValuePair<int, string>(0, AppResources.ManagementrapportString);
+            ManagementrapportSubtypeOpties.Add(managementrapportAlgemeen);
 
             var managementrapportAfwijkingenLooncomponenten = new KeyValuePair<int, string>(0, AppResources.ManagementrapportAfwijkingenLooncomponentenString);
             ManagementrapportSubtypeOpties.Add(managementrapportAfwijkingenLooncomponenten);
