@@ -12,9 +12,9 @@ namespace AlviVio.Droid
 		/// <summary>
 		/// Writes the stream to filePath (replacing a file there) and returns filePath.
 		/// </summary>
-		public async System.Threading.Tasks.Task<string> SaveFileToDisk(Stream pdfStream, string filePath)
+		public async System.Threading.Tasks.Task<string> SaveFileToDisk(Stream stream, string filePath)
 		{
-			using (var fs = File.Create(filePath)) await pdfStream.CopyToAsync(fs);
+			using (var fs = File.Create(filePath)) await stream.CopyToAsync(fs);
 			return filePath;
 		}
 	}

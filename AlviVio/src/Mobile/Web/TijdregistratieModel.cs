@@ -86,7 +86,7 @@ namespace AlviVio.Mobile.Web
 
 				attributes = new List<string>();
 				if (timespan.Days==1) {
-					attributes.Add($"1 dag");
+					attributes.Add("1 dag");
 				} else if (timespan.Days>1){
                     attributes.Add($"{timespan.Days} dagen");
 				}
@@ -95,7 +95,7 @@ namespace AlviVio.Mobile.Web
                     attributes.Add($"{timespan.Hours} uur");
 				}
 				if (timespan.Minutes==1) {
-					attributes.Add($"1 minuut");
+					attributes.Add("1 minuut");
 				} else if (timespan.Minutes>1){
                     attributes.Add($"{timespan.Minutes} minuten");
 				}
